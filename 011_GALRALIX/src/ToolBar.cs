@@ -1,0 +1,47 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Collections;
+
+namespace GALRALIX
+{
+    /// <summary>
+    /// Command bar whose indexer reads a private list while Add and Remove change only the Controls
+    /// collection, so Count and the indexer never see items added through Add.
+    /// </summary>
+    public class ToolBar : System.Windows.Forms.ToolStrip, Elegant.Ui.ICommandBar, Elegant.Ui.IContainer
+    {
+        ArrayList items = new ArrayList ( );
+
+        public ToolBar ( ) : base ( ) { }
+
+        public Elegant.Ui.ICommandBarItem this[int index]
+        {
+            get { return (Elegant.Ui.ICommandBarItem)items [ index ]; }
+            set { items [ index ] = value; }
+        }
+
+        public int Count { get { return items.Count; } }
+
+        /// <summary>
+        /// Every added item must be a Control; anything else throws InvalidCastException on the
+        /// cast.
+        /// </summary>
+        public void Add ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Add ( (Control)containerItem ); }
+
+        public void Add ( object value ) { Controls.Add ( (Control)value ); }
+
+        /// <summary>
+        /// The array itself must be a Control array, not an object array holding controls, or the
+        /// cast throws.
+        /// </summary>
+        public void AddRange ( object [ ] containerItem ) { Controls.AddRange ( (Control [ ])containerItem ); }
+
+        public void Remove ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Remove ( (Control)containerItem ); }
+
+        public void Remove ( object value ) { Controls.Remove ( (Control)value ); }
+
+        public void RemoveAll ( ) { Controls.Clear ( ); }
+
+
+    }
+}
