@@ -7,10 +7,6 @@ using Model.Utils;
 using Foundation.Diagnostics;
 using System.Collections;
 using System.Runtime.InteropServices;
-using Model.Data.Entity;
-using Model.Data.Entity.PropertyTypes;
-using GALRALIX.Settings;
-using GALRALIX.Settings.Nodes;
 
 namespace GALRALIX.PluginManager
 {

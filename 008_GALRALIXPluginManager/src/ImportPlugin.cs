@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using Foundation.Diagnostics;
-using GALRALIX.Common.TempFiles;
-using GALRALIX.Common.StorageFile;
 
 namespace GALRALIX.PluginManager
 {

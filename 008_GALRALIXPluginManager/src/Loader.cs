@@ -4,12 +4,11 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
-using DS.Utils;
 using Microsoft.Win32;
 
 namespace GALRALIX.PluginManager
 {
-  public class Loader : IDisposable
+  public partial class Loader : IDisposable
   {
 
     [DllImport("ldr.dll", CallingConvention = CallingConvention.Cdecl)]

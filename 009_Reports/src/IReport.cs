@@ -7,12 +7,15 @@ namespace Reports
     public enum ReportType
     {
         Undefined = 0,
+        nothing = Undefined,
         HTML = 1,
         PDF = 2,
         RTF = 3,
         TXT = 4,
+        TEXT = TXT,
         CSV = 5,
         EXCEL = 6,
+        XLS = EXCEL,
         XML = 7
     }
 

@@ -147,6 +147,11 @@ namespace GALRALIX
 						{
 							extension = ".ws";
 						}
+						else if (service == MD.ServiceEnum.Zalvetor)
+						{
+							// The main case format (PDAConstructor.CaseFileMainExtension).
+							extension = ".case";
+						}
 					}
 				}
 			}
@@ -272,6 +277,14 @@ namespace GALRALIX
 					break;
 				
 				case MD.ServiceEnum.All:
+				// The program's own editions keep their images in the shared folder.
+				case MD.ServiceEnum.Zalvetor:
+				case MD.ServiceEnum.Device7:
+				case MD.ServiceEnum.Analyvist:
+				case MD.ServiceEnum.Upgrade:
+				case MD.ServiceEnum.RPC:
+				case MD.ServiceEnum.Vega:
+				case MD.ServiceEnum.StaticSolutions:
 					pathPrefix = "";
 					break;
 				

@@ -11,10 +11,9 @@ namespace GALRALIX
 	using GALRALIX.PluginManager;
 
 	using Model.Data;
-	using Model.Data.Storage.ModelPool;
+	using static Model.Data.Storage.ModelPool;
 
 	using Foundation.Diagnostics;
-	using Common = Model.Data.Common;
 
 	/// <summary>
 	/// Contol the acquisition process.
@@ -127,7 +126,7 @@ namespace GALRALIX
 		{
 			var items = new List<Model.Data.TreeItem>();
 
-			foreach (var item in Common.Model.Root)
+			foreach (TreeItem item in Common.Model.Root)
 			{
 				var nodes = GetContAcqNodes(item);
 				if (nodes.Count > 0)

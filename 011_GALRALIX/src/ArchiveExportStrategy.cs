@@ -7,12 +7,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using GALRALIX.Export;
-using GALRALIX.Model.Data;
-using GALRALIX.Utils;
+using Model.Data;
 using ExportLibrary;
 using Utils;
-using Path=GALRALIX.Model.Data.Path;
 
 namespace GALRALIX
 {

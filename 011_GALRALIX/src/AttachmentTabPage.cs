@@ -8,7 +8,6 @@ using WeifenLuo.WinFormsUI.Docking;
 using Foundation;
 using Model.Data.Components;
 using Model.Data;
-using Common;
 using System.IO;
 using System.ComponentModel;
 using Elegant.Grid;
@@ -37,7 +36,7 @@ namespace GALRALIX
         private ToolStripMenuItem menuItemCopy;
         private DataTable attachmentsDataTable = new DataTable();
         private List<Attachment> attachments = new List<Attachment>();
-        private IContainer components; 
+        private System.ComponentModel.IContainer components; 
         private ToolStripContainer toolStripContainer;
         private ToolStrip toolStrip;
         private ToolStripButton toolStripItemAttach;

@@ -6,9 +6,9 @@ using System.Collections.Generic;
 
 using Model.Data;
 using Elegant.Grid;
+using Cell = Elegant.Grid.Cell;
 
-using Model.Data.Extensions;
-using Common = DS.Classes.Common;
+using Common = GALRALIX.Common;
 
 namespace GALRALIX
 {

@@ -4,7 +4,7 @@ using Model.Data;
 using System.Windows.Forms;
 using Model.Data.Utils;
 
-using Common = Tarpan.Common;
+using Common = GALRALIX.Common;
 
 namespace GALRALIX {
     public class BookmarkData {
@@ -78,7 +78,7 @@ namespace GALRALIX {
         public void OnShowBookmarkDialog(Form parentForm, TreeItem node, Cell cell) {
             bookmarkedNode = node;
             if (!Common.Manager.SelectedData.IsEmpty) {
-                Common.Manager.SelectedData.Encoding = Common.Manager.CurrentEncoding;
+                Common.Manager.SelectedData.Encoding = GALRALIX.Search.SearchMatcher.GetEncoding(Common.Manager.CurrentEncoding);
             }
 
             Form dlg = (Form) Manager.GUIFactory.CreateBookmarkDialog(node, cell);

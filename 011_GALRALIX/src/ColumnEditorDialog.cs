@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
-using Common;
 using GlacialComponents.Controls;
 
 namespace GALRALIX

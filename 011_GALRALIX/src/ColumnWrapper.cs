@@ -1,6 +1,5 @@
 using Elegant.Grid;
 
-using Tarpan.Resources;
 
 namespace GALRALIX
 {

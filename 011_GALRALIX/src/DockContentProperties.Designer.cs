@@ -1,7 +1,6 @@
 using Elegant.Auxilary;
 using Elegant.Grid;
 using Model.Data;
-using TCD.Gui.WinApp;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace GALRALIX

@@ -5,9 +5,8 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using Model.Data;
 using Model.Data.Storage;
-using DS.Search;
+using GALRALIX.Search;
 using Elegant.Grid;
-using TCD.Gui.WinApp;
 using System.ComponentModel;
 
 namespace GALRALIX

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using GALRALIX.PluginManager;
 using GALRALIX.GUI.MWF;
 using Model.Services;
-using Model.Data.EventArguments;
 
 namespace GALRALIX
 {

@@ -76,6 +76,7 @@ namespace GALRALIX
 
 			// set search manager event references
 			HookToSearchManager();
+			HookToManager();
 		}
 
 		#region IDisposable Members

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Foundation.Diagnostics;
 
-using GALRALIX.Resources;
 
 namespace GALRALIX
 {

@@ -4,17 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Resources;
 using System.Runtime.CompilerServices;
-using XmlControls;
 using Model.Data.Storage;
-using Sessions;
 
 namespace GALRALIX
 {
-	/// <summary>
-	/// Delegate for settings changed event.
-	/// </summary>
-	public delegate void SettingsChangedEventHandler();
-	
 	/// <summary>
 	/// Class for access to base settings.
 	/// </summary>
@@ -142,7 +135,7 @@ namespace GALRALIX
             if (section == null)
             {
                 section = new Encodings();
-                Common.Configuration.AddSection(section as Section);
+                Common.Configuration.AddSection(section);
             }
 
             encodings_ = section as Encodings;           
@@ -152,7 +145,7 @@ namespace GALRALIX
 			if (section==null) 
 			{
 				section = new RecentFiles();
-				Common.Configuration.AddSection(section as Section);
+				Common.Configuration.AddSection(section);
 			}
 			recentFiles = section as RecentFiles;
 
@@ -160,7 +153,7 @@ namespace GALRALIX
 			if (section==null) 
 			{
 				section = new AppSettings();
-				Common.Configuration.AddSection(section as Section);
+				Common.Configuration.AddSection(section);
 			}
 			settings = section as AppSettings;
 
@@ -168,7 +161,7 @@ namespace GALRALIX
 			if (section==null) 
 			{
 				section = new BinarySettings();
-				Common.Configuration.AddSection(section as Section);
+				Common.Configuration.AddSection(section);
 			}
 			binaries = section as BinarySettings;
 

@@ -3,15 +3,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 
-using GALRALIX.Utils;
 using GALRALIX.GUI;
-using GALRALIX.Model.Data;
+using Model.Data;
 using ExportLibrary;
 using Utils;
 
 using DockState = WeifenLuo.WinFormsUI.Docking.DockState;
-using GALRALIX.Interface;
-using Model = GALRALIX.Model.Data;
 using Elegant.Grid;
 
 namespace GALRALIX
@@ -50,14 +47,14 @@ namespace GALRALIX
 		
 		private void HookToModel()
 		{
-			Common.Model.DatabaseSaving += new GALRALIX.Model.Data.Storage.IStorageModel.DatabaseSaveEventHandler(Model_DatabaseSaving);			
-			Common.Model.DatabaseClosing += new GALRALIX.Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
+			Common.Model.DatabaseSaving += new Model.Data.Storage.IStorageModel.DatabaseSaveEventHandler(Model_DatabaseSaving);			
+			Common.Model.DatabaseClosing += new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
 		}
 		
 		private void UnhookFormModel()
 		{
-			Common.Model.DatabaseSaving -= new GALRALIX.Model.Data.Storage.IStorageModel.DatabaseSaveEventHandler(Model_DatabaseSaving);			
-			Common.Model.DatabaseClosing -= new GALRALIX.Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);		
+			Common.Model.DatabaseSaving -= new Model.Data.Storage.IStorageModel.DatabaseSaveEventHandler(Model_DatabaseSaving);			
+			Common.Model.DatabaseClosing -= new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);		
 		}
 		
 		private void Model_DatabaseClosing()
@@ -77,9 +74,9 @@ namespace GALRALIX
 			{
 				if (IsActivated)
 				{
-					if ((dataGrid.FocusedCell.DataValue as GALRALIX.Model.Data.AbstractItemModel).DataType != Model.Data.DataType.Hex)
+					if ((dataGrid.FocusedCell.DataValue as Model.Data.AbstractItemModel).DataType != Model.Data.DataType.Hex)
 					{
-						System.Windows.Forms.Clipboard.SetDataObject((dataGrid.FocusedCell.DataValue as GALRALIX.Model.Data.AbstractItemModel).ToString());
+						System.Windows.Forms.Clipboard.SetDataObject((dataGrid.FocusedCell.DataValue as Model.Data.AbstractItemModel).ToString());
 					}
 				}
 			}
@@ -102,8 +99,8 @@ namespace GALRALIX
 		#region handlers
 		public override void ReDraw()
 		{
-			// The grid is shown only for SIM_File nodes. Any other selection clears and hides it.
-			if (Common.Manager.SelectedNode != null && (Common.Manager.SelectedNode as GALRALIX.Model.Data.AbstractItemModel).Meaning == Model.Data.Meaning.SIM_File)
+			// The grid is shown only for table nodes (the grid reads the node as a Table). Any other selection clears and hides it.
+			if (Common.Manager.SelectedNode is Model.Data.Table)
 			{	
 				Common.Manager.CurrentFile = true;
 				OnMenuStatusChanged(true);

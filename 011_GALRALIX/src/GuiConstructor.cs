@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Common;
 
 namespace GALRALIX
 {
@@ -13,7 +12,7 @@ namespace GALRALIX
 		{
 			// Registration happens in the base constructor, so any subclass instance replaces the
 			// previous one.
-			Manager.GuiConstructor = this;
+			Common.Manager.GuiConstructor = this;
 		}
 
 		protected ICommandBarContainer commandBarContainer = null;

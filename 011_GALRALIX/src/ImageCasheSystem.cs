@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Model.Data.Storage.Sorter;
 using System.Windows.Forms;
 using GALRALIX.GUI.MWF;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using System;
 using GALRALIX.PluginManager;
 
 namespace GALRALIX
@@ -9,13 +10,18 @@ namespace GALRALIX
 	{
         private KeyLicenseInfo keyLicenseInfo_;
 
+		/// <summary>
+		/// Until the loader reports a trial state the copy counts as unregistered: no name, no
+		/// company, no key, no trial days or runs, and an invalid key.
+		/// </summary>
 		public KeyLicenseManager()
 		{
+			this.keyLicenseInfo_ = new KeyLicenseInfo(GALRALIX.Logic.NLib.HardwareId(), 0, 0, String.Empty, String.Empty, String.Empty, false, LicenseStatus.InvalidKey);
 		}
 
 
 			/// <summary>
-			/// Stays null until a trial state event has been received.
+			/// Replaced by the loader's trial handlers on each trial state event.
 			/// </summary>
 			public KeyLicenseInfo KeyLicenseInfo
 			{

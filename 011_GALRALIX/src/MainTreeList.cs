@@ -358,7 +358,7 @@ namespace GALRALIX
 					parent.Nodes.Remove(nodeParent);
 					// The parent row is re-setup in its current state after the child is removed,
 					// so the way it displays reflects the change.
-					parent.TopSetup(parent.State);
+					parent.TopSetup(parent.CheckState);
 					TreeItem item = node.Parent as TreeItem;
 					while (item != Common.Model.Root)
 					{

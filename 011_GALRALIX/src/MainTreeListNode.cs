@@ -7,11 +7,8 @@ using System.Drawing;
 
 using GlacialComponents.Controls.GlacialTreeList;
 
-using GALRALIX.Utils;
-using GALRALIX.Exceptions;
 
 using Model;
-using Model.Services.ResourceStore;
 using Model.Data;
 using Model.Utils;
 

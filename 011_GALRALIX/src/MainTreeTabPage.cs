@@ -4,8 +4,8 @@ using System.Resources;
 using System.Windows.Forms;
 using GlacialComponents.Controls;
 using GlacialComponents.Controls.GlacialTreeList;
-using GALRALIX.Model.Data;
-using GALRALIX.Model.Data.Storage;
+using Model.Data;
+using Model.Data.Storage;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace GALRALIX

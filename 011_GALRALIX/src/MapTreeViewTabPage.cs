@@ -7,7 +7,7 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 
-using Common = DS.Classes.Common;
+using Common = GALRALIX.Common;
 
 namespace GALRALIX
 {

@@ -7,10 +7,9 @@ using System.IO;
 using System.Data;
 using Model.Data;
 
-using Common = Tarpan.Common;
-using Foundation.Threading;
+using Common = GALRALIX.Common;
 using System.Runtime.CompilerServices;
-using CrossThreadOperation = GALRALIX.GUI.MWF.CrossThreadOperation;
+using CrossThreadOperation = GALRALIX.CrossThreadOperation;
 using WaitingForm = GALRALIX.GUI.MWF.WaitingForm;
 
 

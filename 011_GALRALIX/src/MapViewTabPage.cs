@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using GALRALIX.MapViewer;
+using Point = System.Drawing.Point;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace GALRALIX

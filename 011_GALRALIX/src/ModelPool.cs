@@ -5,20 +5,18 @@ using Model.Data;
 using Model.Data.Components;
 using Model.Data.Components.Firebird;
 using Model.Data.Components.Old;
-using Model.Data.CSSU.UpdateCenter;
 using Model.Data.Storage;
 using Model.Data.Storage.Factory;
 using Model.Data.Storage.Firebird;
 using Model.Data.Storage.Firebird.Factory;
 using Model.Data.Storage.Old;
 using Model.Data.Storage.Old.Factory;
-using Model.Data.Storage.Parameters;
 using Model.Services;
 using Model.Services.Firebird;
 using Model.Services.Old;
 using System;
 using System.Collections.Generic;
-using Common = DS.Classes.Common;
+using Common = GALRALIX.Common;
 
 namespace GALRALIX
 {
@@ -28,7 +26,6 @@ namespace GALRALIX
     /// </summary>
     public class ModelPool : Model.Data.Storage.ModelPool
     {
-        public delegate void ModelSwitchedEventHandler(IStorageModel model);
 
         /// <summary>
         /// These fields are static, so every pool shares them, and each Create method overwrites
@@ -49,7 +46,8 @@ namespace GALRALIX
         {
             IStorageModel created = null;
 
-            if (ModelTypes.Old == type)
+            // BinaryFile is the old binary case file the converter reads, so it gets the old model.
+            if (ModelTypes.Old == type || ModelTypes.BinaryFile == type)
             {
                 created = CreateOldModel();
             }
@@ -145,6 +143,7 @@ namespace GALRALIX
             {
                 list_.Remove(model);
             }
+            Common.OnModelRemoved(model);
         }
 
         /// <summary>

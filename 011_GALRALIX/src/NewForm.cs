@@ -3,25 +3,11 @@ using System.Collections;
 using System.IO;
 using System.Windows.Forms;
 using Model;
-using ResourceManager;
-using Model.Export.MSExcel;
-using Model.Export;
-using Model.Data.StoreClient;
 using Model.Data;
-using Model.Opc;
 using Model.Data.Storage;
-using Model.Opc.Kepware;
-using Model.Opc.Flute;
-using DS.Searches;
-using DS.SchemeCheck;
-using DS.Tools;
-using DS.Statistics;
-using Tarpan.Common;
-using TarpanViewManager;
 using Reports;
 using Utils;
 using GALRALIX.WizardAcquisition;
-using DS.WizardStatistics;
 
 namespace GALRALIX
 {

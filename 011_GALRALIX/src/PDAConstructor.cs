@@ -14,18 +14,12 @@ namespace GALRALIX
 
     using GALRALIX.GUI.MWF;
     using GlacialComponents.Controls.GlacialTreeList;
-    using GlacialComponents.Controls.GlacialTreeList.Renderers;
 
     using GALRALIX.Help;
-    using GALRALIX.Converter.Common;
-    using GALRALIX.FilterManager;
+    using static GALRALIX.Converter.Common;
 
     using Model.Data.Utils;
-    using Model.Data.Domain;
-    using Model.Data.FileReaderWriter;
     using RennoVia.Controls;
-    using TarpanViewManager;
-    using Model.Data.Services;
     using Model.Services;
 
     /// <summary>
@@ -271,15 +265,17 @@ namespace GALRALIX
             this.statusBar = new StatusBar();
             // Only used for panels whose style is OwnerDraw, which SetStatusBarMessage with a
             // colour sets.
-            this.statusBar.DrawItem += new System.Windows.Forms.StatusBarDrawItemEventHandler(this.PDAConstructor_DrawItem);
+            ((StatusBar)this.statusBar).DrawItem += new System.Windows.Forms.StatusBarDrawItemEventHandler(this.PDAConstructor_DrawItem);
             this.viewContainer = new ViewContainer();
             this.statusBar1 = new StatusBar1(this);
 
             Common.ModelPool.ModelSwitched += new Model.Data.Storage.ModelPool.ModelSwitchedEventHandler(Common_ModelSwitched);
             HookToSorterManager();
 
-            Common.Settings.SettingsChanged += new Model.Data.Storage.SettingsChangedEventHandler(Settings_Changed);
+            Common.Settings.SettingsChanged += new SettingsChangedEventHandler(Settings_Changed);
 
+            // DockPanelSuite ships no usable theme; the plain stand-in theme draws the panes.
+            this.dockPanel.Theme = new PlainTheme();
             this.dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
         }
 
@@ -1359,13 +1355,13 @@ namespace GALRALIX
         {
             // Search results open as a tab in the bookmark pane, so the bookmark pane must already
             // be docked.
-            this.searchTabPage.Show(this.bookmarkTabPage.Pane);
+            this.searchTabPage.Show(this.bookmarkTabPage.Pane, null);
             Common.SearchManager.ShowSearchDialog(ParentControl);
         }
 
         private void menuItemFindAgain_Click(object sender, EventArgs args)
         {
-            this.searchTabPage.Show(this.bookmarkTabPage.Pane);
+            this.searchTabPage.Show(this.bookmarkTabPage.Pane, null);
             Common.SearchManager.ShowSearchDialog(ParentControl);
         }
 
@@ -1439,11 +1435,11 @@ namespace GALRALIX
             this.menuItemRussian.Checked = englishChecked;
             if (this.menuItemRussian.Checked)
             {
-                Common.Options.Language = Language.Russian;
+                Common.Options.Language = Language.RU;
             }
             else
             {
-                Common.Options.Language = Language.English;
+                Common.Options.Language = Language.EN;
             }
             // Update settings
             Common.Options = new GALRALIX.OptionsComponents.Options(Common.Options);
@@ -1813,7 +1809,7 @@ namespace GALRALIX
 
             if (args.ClickedItem.Equals(this.toolBarButtonFind))
             {
-                this.searchTabPage.Show(this.bookmarkTabPage.Pane);
+                this.searchTabPage.Show(this.bookmarkTabPage.Pane, null);
                 Common.SearchManager.ShowSearchDialog(ParentControl);
             }
 
@@ -2450,13 +2446,13 @@ namespace GALRALIX
             // language
             this.menuItemEnglish.MergeIndex = 0;
             // Exactly one language item starts checked, taken from the current options.
-            this.menuItemEnglish.Checked = Common.Options.Language == Language.English;
+            this.menuItemEnglish.Checked = Common.Options.Language == Language.EN;
             this.menuItemEnglish.CheckOnClick = true;
             this.menuItemEnglish.Text = Common.ResourceManager.GetString("Menu.Language.English");
             this.menuItemEnglish.Click += new EventHandler(menuItemLanguage_Click);
 
             this.menuItemRussian.MergeIndex = 1;
-            this.menuItemRussian.Checked = Common.Options.Language == Language.Russian;
+            this.menuItemRussian.Checked = Common.Options.Language == Language.RU;
             this.menuItemRussian.CheckOnClick = true;
             this.menuItemRussian.Text = Common.ResourceManager.GetString("Menu.Language.Russian");
             this.menuItemRussian.Click += new EventHandler(menuItemLanguage_Click);
@@ -2888,17 +2884,17 @@ namespace GALRALIX
             this.menuItemDockContentProperties.Checked = true;
             this.bookmarkTabPage.Show(this.dockPanel, DockState.DockBottom);
             this.menuItemBookmarks.Checked = true;
-            this.attachmentTabPage.Show(this.bookmarkTabPage.Pane);
-            this.searchTabPage.Show(this.bookmarkTabPage.Pane);
+            this.attachmentTabPage.Show(this.bookmarkTabPage.Pane, null);
+            this.searchTabPage.Show(this.bookmarkTabPage.Pane, null);
             this.menuItemSearchResults.Checked = true;
             if (Common.Service != ServiceEnum.Analyvist)
-                this.sorterTabPage.Show(this.bookmarkTabPage.Pane);
+                this.sorterTabPage.Show(this.bookmarkTabPage.Pane, null);
             this.gridTabPage.Show(this.dockPanel);
             // The text viewer takes the bottom 30% of the grid's pane area. Hex and placemarks are
             // then added as tabs into that same pane.
             this.streamTextViewTabPage.Show(this.gridTabPage.Pane, DockAlignment.Bottom, 0.3);
-            this.streamHexViewTabPage.Show(this.streamTextViewTabPage.Pane);
-            this.mapTreeViewTabPage.Show(this.streamTextViewTabPage.Pane);
+            this.streamHexViewTabPage.Show(this.streamTextViewTabPage.Pane, null);
+            this.mapTreeViewTabPage.Show(this.streamTextViewTabPage.Pane, null);
             // Shown and then hidden at once, so the pane is registered with the dock panel and can
             // later be toggled with a plain Show. The gallery and RTF viewer below follow the same
             // pattern.

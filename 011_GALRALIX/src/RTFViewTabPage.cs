@@ -1,17 +1,13 @@
 using System;
 using System.Windows.Forms;
 using GALRALIX;
-using DS.Search;
-using DS.TabControl;
+using GALRALIX.Search;
 using WeifenLuo.WinFormsUI.Docking;
 using System.ComponentModel;
-using DS.FilterSet;
 using Model.Data;
 using Model.Data.Storage;
 using System.IO;
 using System.Text;
-using GALRALIX.GUI.Logs;
-using GALRALIX.GUI.Utils;
 
 namespace GALRALIX
 {
@@ -275,8 +271,7 @@ namespace GALRALIX
 		private int FindFromPos(int pos, bool forward)
 		{
 			RichTextBoxFinds finds = RichTextBoxFinds.None;
-			// MatchCase is also tied to the WholeWord setting, so both flags are set together.
-			if (Common.View.SearchSettings.WholeWord)
+			if (Common.View.SearchSettings.MatchCase)
 			{
 				finds |= RichTextBoxFinds.MatchCase;
 			}

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using DS.Model.Data;
+using Model.Data;
 
 namespace GALRALIX
 {

@@ -9,6 +9,7 @@ using GlacialComponents.Controls.GlacialTreeList;
 using GlacialComponents.Controls.GTLCommon;
 using Model.Data.Storage;
 using WeifenLuo.WinFormsUI.Docking;
+using SearchSettings = GALRALIX.DatabaseModel.Database.SearchSettings;
 
 namespace GALRALIX {
   public class SearchTabPage : DockContent {

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
-using Common;
 
 
 
@@ -24,15 +23,15 @@ namespace GALRALIX
         /// </summary>
         static Shadow()
         {
-            shadowDownRight = ResourceManager.GetImage("Shadow.tshadowdownright.png");
+            shadowDownRight = Common.ResourceManager.GetImage("Shadow.tshadowdownright.png");
 
-            shadowDownLeft = ResourceManager.GetImage("Shadow.tshadowdownleft.png");
+            shadowDownLeft = Common.ResourceManager.GetImage("Shadow.tshadowdownleft.png");
 
-            shadowDown = ResourceManager.GetImage("Shadow.tshadowdown.png");
+            shadowDown = Common.ResourceManager.GetImage("Shadow.tshadowdown.png");
 
-            shadowRight = ResourceManager.GetImage("Shadow.tshadowright.png");
+            shadowRight = Common.ResourceManager.GetImage("Shadow.tshadowright.png");
 
-            shadowTopRight = ResourceManager.GetImage("Shadow.tshadowtopright.png");
+            shadowTopRight = Common.ResourceManager.GetImage("Shadow.tshadowtopright.png");
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using GlacialComponents.Controls.GlacialTreeList;
 using GlacialComponents.Controls.GTLCommon;
-using GlacialComponents.Controls.GTLEventArgs;
 
 using WeifenLuo.WinFormsUI.Docking;
 
@@ -18,7 +17,7 @@ using Model.Data.Sorter;
 
 using Utils;
 
-using Common = DS.PluginGlobals;
+using Common = GALRALIX.Common;
 
 #pragma warning disable 618
 

@@ -3,10 +3,6 @@ using System.Resources;
 using System.Windows.Forms;
 using Model.Data;
 using Model.Data.Storage;
-using Model.Opc;
-using Tarpan.Common;
-using TarpanViewManager;
-using Model.Opc.Flute;
 
 namespace GALRALIX
 {

@@ -6,12 +6,10 @@ using System.Windows.Forms;
 using Model.Data;
 using Model.Data.Storage;
 using Model.Data.Utils;
-using Tarpan.Common.Editors;
-using Tarpan.Common;
 using RennoVia.Controls;
-using DS.Search;
+using GALRALIX.Search;
+using Selection = Model.Data.Selection;
 
-using RennoVia.Utils;
 
 namespace GALRALIX
 {

@@ -4,17 +4,9 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using SessionWrapper = SessionsWrapper;
-using Tarpan.Common;
 using Model.Data;
-using Model.Data.Layouts;
 using Model.Data.Storage;
 using Model.Data.Utils;
-using DS.Forms;
-using DS.Formats;
-using DS.Bookmarks;
-using DS.Export;
-using Model.Data.Storage.SPI;
-using Model.Data.Storage.SPI.MM;
 
 namespace GALRALIX
 {

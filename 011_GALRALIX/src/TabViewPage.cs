@@ -5,7 +5,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
-using Common = DS.Classes.Common;
+using Common = GALRALIX.Common;
 
 namespace GALRALIX
 {

@@ -24,7 +24,7 @@ namespace GALRALIX
         private ToolStripSeparator ctxItemSeparator;
         private ToolStrip toolStrip;
         private ToolStripContainer toolStripContainer;
-        private IContainer components;
+        private System.ComponentModel.IContainer components;
         private ImageViewControl imageViewControl_;
         private GALRALIX.Controls.HTMLViewer.HTMLControl htmlControl_;
 

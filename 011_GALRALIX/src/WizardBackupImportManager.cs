@@ -5,10 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 
-using Common;
 using GALRALIX.PluginManager;
-using DS.XMLOptionsReport;
-using Manager;
 using Model;
 using Model.Data;
 

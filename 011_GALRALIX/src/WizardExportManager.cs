@@ -13,26 +13,11 @@ using System.Threading;
 
 using GALRALIX.WizardExport;
 using GALRALIX.WizardReport;
-using DS.Utils;
-using DS.Wizard;
-using DS.Export;
-using DS.Utils.ColumnSupplier;
 using Utils;
 using Model.Data;
-using Tarpan.Actions;
 using ExportLibrary;
 using Model.Services;
-using TreeListView;
-using Tarpan.Views.Survey;
-using Model.Data.Export;
-using Model.Data.Links;
-using Model.Options;
 using Model.Data.Storage;   
-using Model.Data.Interfaces;
-using Model.Survey.Surveys;
-using Model.Data.Database;
-using DS.Exceptions;
-using DS.Actions;
 
 
 namespace GALRALIX
@@ -200,14 +185,14 @@ namespace GALRALIX
 
 		private void HookToExportEngine()
 		{
-			exportEngine_.ProgressChanged+=new ExportLibrary.ExportEngine.ProgressChangedEventHandler(ExportEngine_ProgressChanged);
-          	exportEngine_.ProgressMaxValueChanged+=new ExportLibrary.ExportEngine.ProgressMaxValueChangedEventHandler(ExportEngine_ProgressMaxValueChanged);
+			exportEngine_.ProgressChanged+=new ExportEngine.ProgressChangedEventHandler(ExportEngine_ProgressChanged);
+          	exportEngine_.ProgressMaxValueChanged+=new ExportEngine.ProgressMaxValueChangedEventHandler(ExportEngine_ProgressMaxValueChanged);
 		}
 
         private void UnhookFromExportEngine()
 		{
-            exportEngine_.ProgressMaxValueChanged-=new ExportLibrary.ExportEngine.ProgressMaxValueChangedEventHandler(ExportEngine_ProgressMaxValueChanged);
-			exportEngine_.ProgressChanged-=new ExportLibrary.ExportEngine.ProgressChangedEventHandler(ExportEngine_ProgressChanged);
+            exportEngine_.ProgressMaxValueChanged-=new ExportEngine.ProgressMaxValueChangedEventHandler(ExportEngine_ProgressMaxValueChanged);
+			exportEngine_.ProgressChanged-=new ExportEngine.ProgressChangedEventHandler(ExportEngine_ProgressChanged);
 		}
 
         protected virtual void OnAborted()
@@ -570,7 +555,7 @@ namespace GALRALIX
 
         #region Static Export Engine
 
-        static ExportLibrary.ExportEngine exportEngine_= new ExportEngine();
+        static ExportEngine exportEngine_= new ExportEngine();
 
         #endregion
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 
-using Tarpan.Common;
 using Foundation.Diagnostics;
 
 using ExportLibrary;

@@ -72,13 +72,13 @@ namespace ExportLibrary
 
 				if (objBook != null)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(objBook);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(objBook)) System.Runtime.InteropServices.Marshal.ReleaseComObject(objBook);
 					objBook = null;
 				}
 				
 				if (exApp != null)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(exApp);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(exApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(exApp);
 					exApp = null;
 				}
 			}
@@ -195,7 +195,7 @@ namespace ExportLibrary
 			{
 				if (caseInfoSheet != null)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(caseInfoSheet);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(caseInfoSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(caseInfoSheet);
 					caseInfoSheet = null;
 				}
 			}
@@ -225,10 +225,10 @@ namespace ExportLibrary
 					Microsoft.Office.Interop.Excel.Range currentGrid = FillGridInExcel(tableNode, currentTitle, caseStorageWorksheet);
 					// graphics
 					AddStyle(currentGrid, caseStorageWorksheet);
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(currentGrid)) System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
 					currentGrid = null;
 					previousSheetName = caseStorageWorksheet.Name;
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(caseStorageWorksheet);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(caseStorageWorksheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(caseStorageWorksheet);
 					caseStorageWorksheet = null;
 				}
 			}
@@ -334,10 +334,10 @@ namespace ExportLibrary
 						currentGrid.Select();
 						// graphics
 						AddStyle(currentGrid, featureSheet);
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
+						if (System.Runtime.InteropServices.Marshal.IsComObject(currentGrid)) System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
 						currentGrid = null;
 						previousSheetName = featureSheet.Name;
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
+						if (System.Runtime.InteropServices.Marshal.IsComObject(featureSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
 						featureSheet = null;
 					}
 				}
@@ -354,7 +354,7 @@ namespace ExportLibrary
 				// to null after each normal release.
 				if (featureSheet != null)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(featureSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
 					featureSheet = null;
 				}
 			}

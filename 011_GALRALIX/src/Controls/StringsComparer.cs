@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Model.Data.Utils.Members;
 
 namespace GALRALIX.Controls
 {

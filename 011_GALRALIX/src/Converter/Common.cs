@@ -14,7 +14,7 @@ namespace GALRALIX.Converter {
     /// Each call replaces the shared manager outright. ConverterManager stays null until Init or
     /// the setter runs.
     /// </summary>
-    public static void Init(ServiceEnum service, IStorageModel model, ModelPool modelPool) {
+    public static void Init(ServiceEnum service, IStorageModel model, GALRALIX.ModelPool modelPool) {
       converterManager = new ConverterManager(service, model, modelPool);
     }
   }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using CMFConverter;
-using EaiHash;
 using Foundation.Diagnostics;
 using Utils;
 using Model.Data;
@@ -175,8 +173,8 @@ namespace GALRALIX.Converter
 
 			OnConverting();
 
-			if( Common.Model == null )
-				Common.ModelPool.New( ModelPool.ModelTypes.CaseStructure );
+			if( GALRALIX.Common.Model == null )
+				GALRALIX.Common.ModelPool.New( ModelPool.ModelTypes.CaseStructure );
 
 			//We open the old model file
 			IStorageModel oldModel = modelPool_.New(ModelPool.ModelTypes.BinaryFile);
@@ -188,14 +186,14 @@ namespace GALRALIX.Converter
 			{
 				// The progress text is raised before the old file is opened. An open failure
 				// therefore still leaves the reading-data text shown.
-				OnProgessTextChanged( Common.ResourceManager.GetString( "DBConverter.MainForm.Convert.ReadingData" ) );
+				OnProgessTextChanged( GALRALIX.Common.ResourceManager.GetString( "DBConverter.MainForm.Convert.ReadingData" ) );
 				if( !oldModel.Open( name ) )
-					throw new Exception("Application.CaseOpeningError");
+					throw new Exception(GALRALIX.Common.ResourceManager.GetString("Application.CaseOpeningError"));
 
 				string caseFile = Path.GetFileNameWithoutExtension( name );
 				string newFileName = DSUtils.CreateUniqueFileName( caseFile, 
 					Path.GetDirectoryName( name ), 
-					Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"), true );
+					GALRALIX.Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"), true );
 				// The unique name is built in the same directory as the source file, so the
 				// converted case sits next to the original.
 				newFileName = Path.GetDirectoryName( name ) + Path.DirectorySeparatorChar + newFileName;
@@ -235,7 +233,9 @@ namespace GALRALIX.Converter
 		}
 
 		/// <summary>
-		/// This only records both paths and raises Converting; it converts nothing here.
+		/// Records the legacy backup to convert and raises Converting, whose handler starts the
+		/// conversion with StartConvertation. dataFile is where the converted case goes; backupFile
+		/// is the legacy file (moved there from dataFile first when it is not there yet).
 		/// </summary>
 		public void ConvertFile( string dataFile, string backupFile )
 		{
@@ -249,8 +249,66 @@ namespace GALRALIX.Converter
 			System.Diagnostics.Trace.Unindent();
 		}
 
+		/// <summary>
+		/// Converts the legacy backup recorded by ConvertFile, if any, into an old-format case at
+		/// the data file's place, reporting each entity through the progress events. On failure
+		/// the new files are removed and the backup is moved back. Each recorded backup is
+		/// converted once.
+		/// </summary>
 		public void StartConvertation()
 		{
+			if( string.IsNullOrEmpty( dataFile ) || string.IsNullOrEmpty( backupFile ) )
+				return;
+
+			string data = dataFile;
+			string backup = backupFile;
+			dataFile = null;
+			backupFile = null;
+
+			if( !File.Exists( backup ) )
+				File.Move( data, backup );
+
+			GALRALIX.DatabaseModel.Common.Service = service_;
+			GALRALIX.DatabaseModel.Common.Init();
+			GALRALIX.DatabaseModel.Common.Model.Close();
+			GALRALIX.DatabaseModel.Common.Data.Root = new GALRALIX.DatabaseModel.Database.Node( "" );
+			GALRALIX.DatabaseModel.Common.View = new GALRALIX.DatabaseModel.View();
+
+			GALRALIX.DatabaseModel.Convertors.PDAConvertor convertor = new GALRALIX.DatabaseModel.Convertors.PDAConvertor();
+			convertor.GetEntityCount += new GALRALIX.DatabaseModel.Convertors.PDAConvertor.CountDelegate( OnProgressInitialization );
+			convertor.GetNextEntity += new GALRALIX.DatabaseModel.Convertors.PDAConvertor.CountNameDelegate( Convertor_GetNextEntity );
+
+			string newFile = Path.Combine( Path.GetDirectoryName( Path.GetFullPath( data ) ),
+				Path.GetFileNameWithoutExtension( data ) + GALRALIX.DatabaseModel.Model.ServiceToExt( service_ ) );
+			try
+			{
+				convertor.ConvertFile( data, backup );
+				// Closing records the data file's hashes, the view and the version file.
+				GALRALIX.DatabaseModel.Common.Model.Database = newFile;
+				GALRALIX.DatabaseModel.Common.Model.Close();
+			}
+			catch( Exception e )
+			{
+				Tracer.WriteLine( "Legacy backup conversion failed." );
+				Tracer.WriteLine( string.Format( "Message : {0}. Stack trace : {1}", e.Message, e.StackTrace ) );
+				try
+				{
+					GALRALIX.DatabaseModel.Common.Data.CloseAll( GALRALIX.DatabaseModel.Common.Data.Root );
+				}
+				catch( Exception )
+				{
+				}
+				GALRALIX.DatabaseModel.Common.Data.Root = new GALRALIX.DatabaseModel.Database.Node( "" );
+				GALRALIX.DatabaseModel.Common.Model.Database = string.Empty;
+				convertor.Rollback();
+				throw;
+			}
+		}
+
+		private void Convertor_GetNextEntity( int count, string name )
+		{
+			OnProgessChanged( count + 1 );
+			OnProgessTextChanged( name );
 		}
 
 		#region Sending Events
@@ -350,10 +408,11 @@ namespace GALRALIX.Converter
 		private void ConvertTreeItems( TreeItem oldCaseItem, TreeItem newCaseItem, IStorageModel newModel)
 		{
 			// process item whose sub items can contain
-			if( oldCaseItem.Meaning == Meaning.CaseInfo || oldCaseItem.Meaning == Meaning.Device || oldCaseItem.Meaning == Meaning.Case )
+			if( oldCaseItem.Meaning == Meaning.CaseInfo || oldCaseItem.Meaning == Meaning.Device || oldCaseItem.Meaning == Meaning.Case ||
+			    oldCaseItem.Meaning == Meaning.Root || oldCaseItem.Meaning == Meaning.Folder )
 			{
-				// Only CaseInfo, Device and Case items are walked into. Items with any other
-				// meaning are converted as leaves, and their children are not copied.
+				// Only the root and CaseInfo, Device, Case and Folder items are walked into. Items
+				// with any other meaning are converted as leaves, and their children are not copied.
 				foreach( TreeItem oldItem in oldCaseItem )
 				{
 					// Each child node is created under the new parent before the recursive call,

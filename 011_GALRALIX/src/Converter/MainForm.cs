@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Model.Data;
 using Model.Data.Storage;
 using Utils;
-using UpgradeVersion.DataProvider;
 using Trace=System.Diagnostics.Trace;
 
 namespace GALRALIX.Converter

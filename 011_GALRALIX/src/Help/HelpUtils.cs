@@ -12,7 +12,8 @@ namespace GALRALIX.Help
     class HelpUtils
     {
         /// <summary>
-        /// Throws for any edition other than SimSeizure, DeviceSeizure and DeviceSeizureLite.
+        /// Throws for any edition other than SimSeizure, DeviceSeizure, DeviceSeizureLite and the
+        /// program's own editions (Zalvetor, Device7, Analyvist).
         /// </summary>
         public static string GetHelpFullPath ( )
         {
@@ -27,6 +28,12 @@ namespace GALRALIX.Help
                     	break;
                     case ServiceEnum.DeviceSeizureLite:
                     path = Path.GetDirectoryName ( Application.ExecutablePath ) + "\\Help\\DS_Lite.chm";
+                    	break;
+                    // The program's own editions ship their help as a plain HTML document.
+                    case ServiceEnum.Zalvetor:
+                    case ServiceEnum.Device7:
+                    case ServiceEnum.Analyvist:
+                    path = Path.Combine ( Path.GetDirectoryName ( Application.ExecutablePath ), "Help", Common.Service + ".html" );
                     	break;
                     default:
                         throw new Exception("Not selected configuration");
@@ -50,6 +57,11 @@ namespace GALRALIX.Help
                     	break;
                     case ServiceEnum.DeviceSeizureLite:
                     path = Path.GetDirectoryName ( Application.ExecutablePath ) + "\\Help\\DS_LiteHowTo.chm";
+                    	break;
+                    case ServiceEnum.Zalvetor:
+                    case ServiceEnum.Device7:
+                    case ServiceEnum.Analyvist:
+                    path = Path.Combine ( Path.GetDirectoryName ( Application.ExecutablePath ), "Help", Common.Service + "HowTo.html" );
                     	break;
                 default:
                     throw new Exception("Not selected configuration");

@@ -7,22 +7,14 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Model;
-using Model.DataEventArgs;
 using Model.Utils;
 using Model.Services;
-using Model.Services.Synchronization;
 
-using SIMCardInsert;
-using GALRALIX.Reports;
 using GALRALIX.Converter;
 using GALRALIX.GUI.MWF;
-using GALRALIX.Import;
 using GALRALIX.PluginManager;
 using GALRALIX.OptionsComponents;
-using GALRALIX.WizardBackupImport;
-using ManagerGUI;
 
-using GALRALIX.Utils;
 using System.Diagnostics;
 
 #endregion

@@ -287,7 +287,7 @@ namespace GALRALIX.Logic
             Model.Services.Firebird.Updater updater = new Model.Services.Firebird.Updater();
 
             // The cryptor is given the latest database version known to the updater.
-            Utils.Cryptor.SetService(Common.Service, updater.LatestDBVersion);
+            Utils.Cryptor.SetService(Common.Service, updater.LatestDBVersion.ToString());
             
             this.splashForm.SetText(Common.ResourceManager.GetString("PDAConstructor.ctor.ReadingPluginsDone"));
             System.Threading.Thread.Sleep(500);

@@ -6,8 +6,8 @@ namespace GALRALIX.Logic
 {
 	class NLib
 	{
-		[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "GetEnvironmentVariable")]
-		public static extern Int32 GetEnviromentVariable(String lpName, out StringBuilder lpBuilder, Int32 size);
+		[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "GetEnvironmentVariableW", CharSet = CharSet.Unicode)]
+		public static extern Int32 GetEnviromentVariable(String lpName, StringBuilder lpBuilder, Int32 size);
 		/// <summary>
 		/// Возвращает идентификатор компьютера.
 		/// </summary>
@@ -16,10 +16,13 @@ namespace GALRALIX.Logic
 		{
 			try
 			{
-				StringBuilder sb = new StringBuilder();
+				StringBuilder sb = new StringBuilder(100);
 				// Reads the WLHardwareGetID environment variable, with the buffer size capped at
-				// 100.
-				GALRALIX.Logic.NLib.GetEnviromentVariable("WLHardwareGetID", out sb, 100);
+				// 100. The process environment is read the same way where kernel32 is absent.
+				if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+					GALRALIX.Logic.NLib.GetEnviromentVariable("WLHardwareGetID", sb, sb.Capacity);
+				else
+					sb.Append(Environment.GetEnvironmentVariable("WLHardwareGetID"));
 				if (sb != null)
 					return sb.ToString();
 				else return null;

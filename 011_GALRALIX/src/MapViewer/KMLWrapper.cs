@@ -5,7 +5,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Globalization;
 
-using GALRALIX.Resources;
 
 namespace GALRALIX.MapViewer
 {

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
-using PluginManager;
-using XmlControls;
+using GALRALIX.PluginManager;
 
 namespace GALRALIX.OptionsComponents
 {
@@ -34,7 +33,7 @@ namespace GALRALIX.OptionsComponents
 			if (section==null) 
 			{
 				section = new AppSettings();
-				Common.Configuration.AddSection(section as Section);
+				Common.Configuration.AddSection(section);
 			}
 			AppSettings settings = (AppSettings)section;
 
@@ -54,9 +53,9 @@ namespace GALRALIX.OptionsComponents
 			// Only "RU" and "EN" are recognized; anything else leaves the language at its default
 			// enum value. AddSettings writes Language.ToString(), which this does not match.
 			if ("RU" == langStr)
-				_language = Language.Russian;
+				_language = Language.RU;
 			if ("EN" == langStr)
-				_language = Language.English;
+				_language = Language.EN;
 
 		
 			string nValue = settings["logs.serialLog"];
@@ -228,7 +227,7 @@ namespace GALRALIX.OptionsComponents
 			if (settings==null) 
 			{
 				settings = new AppSettings();
-				Common.Configuration.AddSection(settings as Section);
+				Common.Configuration.AddSection(settings);
 			}
 			settings["plugins.path"]			= _plugins.Path;
 			settings["cases.path"]				= _cases.Path;
@@ -247,7 +246,7 @@ namespace GALRALIX.OptionsComponents
 		/// Defaults point to folders next to the executable and are read once, when the type is
 		/// first used.
 		/// </summary>
-		internal static string DefaultPluginsPath	= Application.StartupPath + @"\Plugins";
+		internal static string DefaultPluginsPath	= System.IO.Path.Combine(Application.StartupPath, "Plugins");
 		internal static string DefaultReportsPath	= Application.StartupPath + @"\Schemes";		
 		internal static string DefaultCasesPath		= Application.StartupPath + @"\Cases";
 	}

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DataSpace;
 
 #endregion
 
@@ -471,8 +470,8 @@ namespace GALRALIX.OptionsComponents
             // ShowDialog() leaves options null, and OnLoad dereferences it.
             options = new Options(Common.Options);
             //Обработчики событий для оповещения о смене пути
-            options.Plugins.Changed += new DataSpace.Options.ChangedEvent(PluginsChanged);
-            options.Reports.Changed += new DataSpace.Options.ChangedEvent(ReportsChanged);
+            options.Plugins.Changed += new Options.ChangedEvent(PluginsChanged);
+            options.Reports.Changed += new Options.ChangedEvent(ReportsChanged);
 			options.Cases.Changed += new Options.ChangedEvent(Cases_Changed);
             options.Plugins.Selected += new Plugins.SelectedEvent(PluginsSelected);
             // Handlers are attached before Refresh, so any Changed or Selected raised during it
@@ -493,9 +492,9 @@ namespace GALRALIX.OptionsComponents
             }
             // Detached so the copy does not keep calling into this form after it closes.
             options.Plugins.Selected -= new Plugins.SelectedEvent(PluginsSelected);
-            options.Plugins.Changed -= new DataSpace.Options.ChangedEvent(PluginsChanged);
-            options.Reports.Changed -= new DataSpace.Options.ChangedEvent(ReportsChanged);
-			options.Cases.Changed -= new DataSpace.Options.ChangedEvent(Cases_Changed);
+            options.Plugins.Changed -= new Options.ChangedEvent(PluginsChanged);
+            options.Reports.Changed -= new Options.ChangedEvent(ReportsChanged);
+			options.Cases.Changed -= new Options.ChangedEvent(Cases_Changed);
             return dialogResult;
         }
 	

@@ -1,4 +1,4 @@
-using GALRALIX.Utils;
+using Utils;
 
 namespace GALRALIX.Validators
 {

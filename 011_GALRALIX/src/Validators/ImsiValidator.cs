@@ -1,4 +1,3 @@
-using Model.Data.Mobile;
 using Utils;
 
 namespace GALRALIX.Validators

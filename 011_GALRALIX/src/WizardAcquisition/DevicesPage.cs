@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Common;
 using GALRALIX.PluginManager;
 using Model.Data;
 using RennoVia.Controls.Wizard;
@@ -94,7 +93,7 @@ namespace GALRALIX.WizardAcquisition
       prevPage = PrevPage;
       comboBoxDevices.Items.Clear();
       // fill the combo box with continuous acquisition devices
-      if ( Common.AcquisitionManager.AcquisitionType == AcquisitionType.ContinuousAcquisition )
+      if ( Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire )
       {
         TreeItem[] nodes = Common.AcquisitionManager.GetContAcqDevices();
         foreach ( TreeItem node in nodes )
@@ -129,7 +128,7 @@ namespace GALRALIX.WizardAcquisition
           {
             // Only the first node is used to choose the plugin, while CheckPluginForDevice accepts
             // a match on any node.
-            PluginIdEnum pluginId = list[ 0 ].InternalInfo.PluginId;
+            int pluginId = list[ 0 ].InternalInfo.PluginId;
             foreach ( PluginInfo info in Common.Loader.AcquisitionPlugins )
             {
               if ( info.Id == pluginId )
@@ -182,11 +181,11 @@ namespace GALRALIX.WizardAcquisition
       {
         if ( !CheckPluginForDevice( item ) )
         {
-          NextPage = (int)Page.p_CompatibilityFail;
+          NextPage = (int)Wizards.WizardPage.CONTINUE_ACQUIRE_FAILED;
         }
         else
         {
-          NextPage = (int)Page.p_CommandSelection;
+          NextPage = (int)Wizards.WizardPage.CONTINUE_ACQUIRE_SELECTION;
         }
       }
 

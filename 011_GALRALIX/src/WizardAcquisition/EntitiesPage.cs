@@ -5,8 +5,7 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
 using RennoVia.Controls.Wizard;
-using GALRALIX.Export;
-using GALRALIX.Model.Data;
+using ServiceEnum = Model.Data.ServiceEnum;
 
 namespace GALRALIX.WizardAcquisition
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 
-using DS.DeviceManager;
 using Model.Data;
 using RennoVia.Controls.Wizard;
 using RennoVia.Controls;

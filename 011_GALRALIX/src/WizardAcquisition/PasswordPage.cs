@@ -47,7 +47,7 @@ namespace GALRALIX.WizardAcquisition
 			labelPasswordDesc.Name = "labelPasswordDesc";
 			labelPasswordDesc.Size = new System.Drawing.Size(440, 120);
 			labelPasswordDesc.TabIndex = 0;
-			labelPasswordDesc.Text = GALRALIX.WizardAcquisition.Common.ResourceManager.GetString("WizardAcquisition.PasswordPage.labelPasswordDesc.Text");
+			labelPasswordDesc.Text = Common.ResourceManager.GetString("WizardAcquisition.PasswordPage.labelPasswordDesc.Text");
 			// 
 			// editPassword
 			// 
@@ -66,7 +66,7 @@ namespace GALRALIX.WizardAcquisition
 			labelEnterPassword.Name = "labelEnterPassword";
 			labelEnterPassword.Size = new System.Drawing.Size(112, 23);
 			labelEnterPassword.TabIndex = 2;
-			labelEnterPassword.Text = GALRALIX.WizardAcquisition.Common.ResourceManager.GetString("WizardAcquisition.PasswordPage.labelEnterPassword.Text");
+			labelEnterPassword.Text = Common.ResourceManager.GetString("WizardAcquisition.PasswordPage.labelEnterPassword.Text");
 			// 
 			// PasswordPage
 			// 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using RennoVia.Controls.Wizard;
-using SIM_DsNew;
 using System.Diagnostics;
 
 

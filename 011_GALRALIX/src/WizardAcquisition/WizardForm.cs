@@ -9,7 +9,7 @@ using GALRALIX.AcquisitionResult;
 using GALRALIX.PluginManager;
 using Model.Algorithms;
 using Model.Data;
-using TarpanViewManager;
+using GALRALIX.MagicSorter;
 
 namespace GALRALIX.WizardAcquisition {
 

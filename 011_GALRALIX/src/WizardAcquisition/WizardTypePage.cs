@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using RennoVia.Controls.Wizard;
 using RennoVia.Controls;
 
-using DS.DeviceManager;
 using Model.Data;
 
 namespace GALRALIX.WizardAcquisition

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using RennoVia.Controls.Wizard;
+using DeviceManager;
 
 namespace GALRALIX.WizardBurn
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using GALRALIX.WizardBurn;
 using Model.Data;
-using ResourceManager = Common.ResourceManager;
 
 namespace GALRALIX.WizardBurn
 {
@@ -150,7 +149,7 @@ namespace GALRALIX.WizardBurn
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "BurnForm";
-            this.Text = ResourceManager.GetString("WizardBurn.Title");
+            this.Text = Common.ResourceManager.GetString("WizardBurn.Title");
             this.ShowInTaskbar = false;
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
@@ -178,8 +177,8 @@ namespace GALRALIX.WizardBurn
 			{
 				//  If wizard is currently burning
 				DialogResult dr = MessageBox.Show(
-					this, ResourceManager.GetString("WizardBurn.Messages.CancelBurn"),
-					ResourceManager.GetString("WizardBurn.Title"),
+					this, Common.ResourceManager.GetString("WizardBurn.Messages.CancelBurn"),
+					Common.ResourceManager.GetString("WizardBurn.Title"),
 					MessageBoxButtons.YesNo,
 					MessageBoxIcon.Exclamation);
 				// During the burn, answering Yes only asks for the write to stop. The form stays
@@ -192,8 +191,8 @@ namespace GALRALIX.WizardBurn
 			else
 			{
 				DialogResult dr = MessageBox.Show(
-					this, ResourceManager.GetString("WizardBurn.Messages.Cancel"),
-					ResourceManager.GetString("WizardBurn.Title"),
+					this, Common.ResourceManager.GetString("WizardBurn.Messages.Cancel"),
+					Common.ResourceManager.GetString("WizardBurn.Title"),
 					MessageBoxButtons.YesNo,
 					MessageBoxIcon.Question);
 				if (DialogResult.Yes == dr)

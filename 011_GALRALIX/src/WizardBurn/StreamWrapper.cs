@@ -22,8 +22,8 @@ namespace GALRALIX.WizardBurn
         /// With PreserveSig false, a failing HRESULT is thrown as an exception instead of being
         /// returned.
         /// </summary>
-        [DllImport("shlwapi.dll", EntryPoint = "SHCreateStreamOnFileW", ExactSpelling = true, CharSet = CharSet.Unicode, PreserveSig = false)]
-        static extern void SHCreateStreamOnFile(string fileName, uint mode, ref IStream stream);
+        // shlwapi's SHCreateStreamOnFileW, joined to the IMAPI2 stand-in's stream over the file.
+        static void SHCreateStreamOnFile(string fileName, uint mode, ref IStream stream) { stream = IMAPI2.Interop.StreamOnFile.Create(fileName, mode); }
         
         #region private data
         IStream impl_;
@@ -47,7 +47,7 @@ namespace GALRALIX.WizardBurn
         {
             if (null != impl_)
             {
-                Marshal.ReleaseComObject(impl_);
+                if (Marshal.IsComObject(impl_)) Marshal.ReleaseComObject(impl_); else ((IDisposable)impl_).Dispose();
                 impl_ = null;
             }
         }

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Data;
 
-using Tarpan.Tools;
 using RennoVia.Controls.Wizard;
 using RennoVia.Controls;
 

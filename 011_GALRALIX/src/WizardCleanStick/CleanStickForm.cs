@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using GALRALIX.PluginManager;
-using DS.Model;
 
 
 namespace GALRALIX.WizardCleanStick

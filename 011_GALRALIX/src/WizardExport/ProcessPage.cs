@@ -35,17 +35,17 @@ namespace GALRALIX.WizardExport
 		#region internal methods: delegates
 		private void HookToManager()
 		{
-			Common.WizardExportManager.Exporting+= new GALRALIX.WizardExport.WizardExportManager.ExportingEventHandler(ManagerExporting);
-			Common.WizardExportManager.Aborted+= new GALRALIX.WizardExport.WizardExportManager.AbortedEventHandler(ManagerAborted);
-			Common.WizardExportManager.Exported+= new GALRALIX.WizardExport.WizardExportManager.ExportedEventHandler(ManagerExported);
-			Common.WizardExportManager.Progress+= new GALRALIX.WizardExport.WizardExportManager.ProgressEventHandler(ManagerProgress);
+			Common.WizardExportManager.Exporting+= new GALRALIX.WizardExportManager.ExportingEventHandler(ManagerExporting);
+			Common.WizardExportManager.Aborted+= new GALRALIX.WizardExportManager.AbortedEventHandler(ManagerAborted);
+			Common.WizardExportManager.Exported+= new GALRALIX.WizardExportManager.ExportedEventHandler(ManagerExported);
+			Common.WizardExportManager.Progress+= new GALRALIX.WizardExportManager.ProgressEventHandler(ManagerProgress);
 		}
 		private void UnhookFromManager()
 		{
-			Common.WizardExportManager.Exporting-= new GALRALIX.WizardExport.WizardExportManager.ExportingEventHandler(ManagerExporting);
-			Common.WizardExportManager.Aborted-= new GALRALIX.WizardExport.WizardExportManager.AbortedEventHandler(ManagerAborted);
-			Common.WizardExportManager.Exported-= new GALRALIX.WizardExport.WizardExportManager.ExportedEventHandler(ManagerExported);
-			Common.WizardExportManager.Progress-= new GALRALIX.WizardExport.WizardExportManager.ProgressEventHandler(ManagerProgress);
+			Common.WizardExportManager.Exporting-= new GALRALIX.WizardExportManager.ExportingEventHandler(ManagerExporting);
+			Common.WizardExportManager.Aborted-= new GALRALIX.WizardExportManager.AbortedEventHandler(ManagerAborted);
+			Common.WizardExportManager.Exported-= new GALRALIX.WizardExportManager.ExportedEventHandler(ManagerExported);
+			Common.WizardExportManager.Progress-= new GALRALIX.WizardExportManager.ProgressEventHandler(ManagerProgress);
 		}
 		#endregion
 

@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using RennoVia.Controls.Wizard;
-using Common;
 
 namespace GALRALIX.WizardExport
 {
@@ -31,10 +30,10 @@ namespace GALRALIX.WizardExport
             InitializeComponent();
             HookToManager();
             
-            Icon = ResourceManager.GetImage("icon.bmp", Service);
+            Icon = Common.ResourceManager.GetImage("icon.bmp", Common.Service);
 
-            Title = ResourceManager.GetString("WizardExport.TypePage.Title");
-			Subtitle =  ResourceManager.GetString("WizardExport.TypePage.Subtitle");
+            Title = Common.ResourceManager.GetString("WizardExport.TypePage.Title");
+			Subtitle =  Common.ResourceManager.GetString("WizardExport.TypePage.Subtitle");
 		}
 
 		protected override void Dispose( bool disposing )
@@ -86,12 +85,12 @@ namespace GALRALIX.WizardExport
 		#region private methods
         private void HookToManager()
         {
-            WizardExportManager.TypeChanged += new WizardExportManager.TypeChangedEventHandler(this.ManagerTypeChanged);
+            Common.WizardExportManager.TypeChanged += new WizardExportManager.TypeChangedEventHandler(this.ManagerTypeChanged);
         }
         
         private void UnhookFromManager()
         {
-            WizardExportManager.TypeChanged -= new WizardExportManager.TypeChangedEventHandler(this.ManagerTypeChanged);
+            Common.WizardExportManager.TypeChanged -= new WizardExportManager.TypeChangedEventHandler(this.ManagerTypeChanged);
         }
 		#endregion
 		
@@ -103,7 +102,7 @@ namespace GALRALIX.WizardExport
 		    // Preselects the first entry, common export, when entries exist.
 		    if (TypeComboBox.Items.Count > 0) TypeComboBox.SelectedIndex = 0;
             // Next follows the manager's current type; Undefined keeps it disabled.
-            Wizard.EnableButton(WizardButtons.Next, WizardExportManager.Type != ExportType.Undefined);
+            Wizard.EnableButton(WizardButtons.Next, Common.WizardExportManager.Type != ExportType.Undefined);
 			TypeComboBox.Focus();
 		}
         #endregion
@@ -117,9 +116,9 @@ namespace GALRALIX.WizardExport
 		{
 			switch (TypeComboBox.SelectedIndex)
 			{
-                case 0:     WizardExportManager.Type = ExportType.Simple;   break;
-                case 1:     WizardExportManager.Type = ExportType.Archive;  break;
-				default :   WizardExportManager.Type = ExportType.Undefined;break;
+                case 0:     Common.WizardExportManager.Type = ExportType.Simple;   break;
+                case 1:     Common.WizardExportManager.Type = ExportType.Archive;  break;
+				default :   Common.WizardExportManager.Type = ExportType.Undefined;break;
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace GALRALIX.WizardImport
 	public class PreprocessPage : InteriorPage
 	{
 		private ListBox preprocessListBox_;
-		private IContainer components_;
+		private System.ComponentModel.IContainer components_;
 
 		public PreprocessPage()
 		{

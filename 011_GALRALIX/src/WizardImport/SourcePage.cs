@@ -18,7 +18,7 @@ namespace GALRALIX.WizardImport
 		private GroupBox sourceGroupBox_;
 		private TextBox sourceTextBox_;
 		private Button sourceButton_;
-		private IContainer components_ = null;
+		private System.ComponentModel.IContainer components_ = null;
 		private OpenFileDialog sourceOpenDialog_;
 		#endregion
 

@@ -14,7 +14,7 @@ namespace GALRALIX.WizardImport
 	public class TowerSourcePage : InteriorPage
 	{
 		#region Private members
-		private IContainer components;
+		private System.ComponentModel.IContainer components;
 
 		private Button towerSourceButton_;
 		private GroupBox sourceGroupBox_;

@@ -17,6 +17,9 @@ namespace GALRALIX.WizardImportStick
 		private RennoVia.Controls.MessageListBox listboxMessage;
 		private System.ComponentModel.Container components = null;
 
+		/// <summary>Page code in ImportStickForm.</summary>
+		public static int Id { get { return 4; } }
+
 		public AcqResultPage()
 		{
       this.InitializeComponent();

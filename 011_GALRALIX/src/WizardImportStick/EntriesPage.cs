@@ -16,7 +16,7 @@ namespace GALRALIX.WizardImportStick
 	/// </summary>
 	public class EntriesPage : RennoVia.Controls.Wizard.InteriorPage
 	{
-		private IContainer components = null;
+		private System.ComponentModel.IContainer components = null;
         private CheckedListBoxEx checkedlistboxOptions;
         private CheckBox checkBoxClear;
         private LinkLabel linkSelectAll;
@@ -24,6 +24,9 @@ namespace GALRALIX.WizardImportStick
 		
         private delegate void AddItemHandler(GALRALIX.PluginManager.StickBaseInfo feature);
         private event AddItemHandler AddItem;
+        /// <summary>Page code in ImportStickForm.</summary>
+        public static int Id { get { return 7; } }
+
         public EntriesPage() : base()
 		{
 			InitializeComponent();

@@ -6,6 +6,9 @@ namespace GALRALIX.WizardImportStick
 {
 	public partial class FinishPage : CompletionPage
 	{
+		/// <summary>Page code in ImportStickForm.</summary>
+		public static int Id { get { return 5; } }
+
 		public FinishPage()
 		{
 			InitializeComponent();

@@ -15,6 +15,9 @@ namespace GALRALIX.WizardImportStick
 	/// </summary>
 	public class SourcePage : InteriorPage
 	{
+		/// <summary>Page code in ImportStickForm.</summary>
+		public static int Id { get { return 8; } }
+
 		public SourcePage()
 		{
 			InitializeComponent();
@@ -41,7 +44,7 @@ namespace GALRALIX.WizardImportStick
 		private GroupBox sourceGroupBox_;
 		private TextBox sourceTextBox_;
 		private Button sourceButton_;
-		private IContainer components_;
+		private System.ComponentModel.IContainer components_;
 		private OpenFileDialog sourceOpenDialog_;
 
 		protected override void Dispose( bool disposing )

@@ -5,8 +5,8 @@ using System.Windows.Forms;
 
 using GALRALIX;
 using GALRALIX.AcquisitionResult;
-using Common;
 using GALRALIX.PluginManager;
+using GALRALIX.MagicSorter;
 
 using RennoVia.Controls.Wizard;
 using Model;
@@ -97,7 +97,7 @@ namespace GALRALIX.WizardImportStick
 
 		public void OnSetMessage(string message)
 		{
-			WizardImportStickManager.OnProgress(-1, "", "", message);
+			Common.WizardImportStickManager.OnProgress(-1, "", "", message);
 		}
 
 		public void OnInitProgress(int totalItems)
@@ -109,7 +109,7 @@ namespace GALRALIX.WizardImportStick
 		{	
 			// Multiplying before dividing keeps integer precision: 30 of 120 items gives 3000 /
 			// 120 = 25, while 30 / 120 * 100 would give 0.
-			WizardImportStickManager.OnProgress(100 * items / totalSorter_, null, null, null);	
+			Common.WizardImportStickManager.OnProgress(100 * items / totalSorter_, null, null, null);	
 		}
 		#endregion
         
@@ -147,7 +147,7 @@ namespace GALRALIX.WizardImportStick
 			WizardImportStick.SelectedPage = 0;
 			WizardImportStick.WelcomePage  = -1;
 
-			this.Text = ResourceManager.GetString("WizardImportStick.Text");
+			this.Text = Common.ResourceManager.GetString("WizardImportStick.Text");
 
 			WizardImportStick.SuspendLayout();
 
@@ -173,7 +173,7 @@ namespace GALRALIX.WizardImportStick
 		/// </summary>
 		private void CompleteSaving()
 		{
-			WizardImportStickManager.OnProgress(-1, "", "", ResourceManager.GetString("Application.Database.Saving"));
+			Common.WizardImportStickManager.OnProgress(-1, "", "", Common.ResourceManager.GetString("Application.Database.Saving"));
 			Common.Model.Save();
 			// The path is read before Close so the same database can be reopened.
 			string path = Common.Model.GetPath();
@@ -183,9 +183,9 @@ namespace GALRALIX.WizardImportStick
 
 			// Sorting runs on the reopened model. OnDatabaseAcquired comes last so listeners see
 			// the saved and, if chosen, sorted data.
-			if (AcquisitionManager.SortAfterFinish)
+			if (Common.AcquisitionManager.SortAfterFinish)
 			{
-				SorterManager.Sort(Common.Model.Root);
+				Common.SorterManager.Sort(Common.Model.Root);
 			}
 
 			Common.Model.OnDatabaseAcquired();
@@ -204,16 +204,16 @@ namespace GALRALIX.WizardImportStick
 			else if ( (    WizardImportStick.SelectedPage.Equals(PreprocessPage.Id)) ||
 				      (    WizardImportStick.SelectedPage.Equals(ProcessPage.Id) ) )
 			{
-                DialogResult result = MessageBox.Show(this, ResourceManager.GetString("WizardImportStick.ProcessPage.OnCancel.MessageBox.Text"), ResourceManager.GetString("WizardImportStick.Text"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                DialogResult result = MessageBox.Show(this, Common.ResourceManager.GetString("WizardImportStick.ProcessPage.OnCancel.MessageBox.Text"), Common.ResourceManager.GetString("WizardImportStick.Text"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 				if (DialogResult.Yes == result)
 				{
-					WizardImportStickManager.Abort();
+					Common.WizardImportStickManager.Abort();
 				}
 				return;
 			}
 			else                
             {
-		        DialogResult result = MessageBox.Show(this, ResourceManager.GetString("WizardImportStick.Messages.Cancel"), ResourceManager.GetString("WizardImportStick.Text"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+		        DialogResult result = MessageBox.Show(this, Common.ResourceManager.GetString("WizardImportStick.Messages.Cancel"), Common.ResourceManager.GetString("WizardImportStick.Text"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 				if (DialogResult.Yes != result) return;
             }
 			internalClosing_ = true;
@@ -256,8 +256,8 @@ namespace GALRALIX.WizardImportStick
 
         private void HookToDevice()
         {
-            WizardImportStickManager.Finished += new WizardImportStickManager.FinishedEventHandler(this.AcquisitionManager_AcquisitionFinished);
-            WizardImportStickManager.Failed   += new WizardImportStickManager.FailedEventHandler(this.AcquisitionManager_AcquisitionFailed);
+            Common.WizardImportStickManager.Finished += new WizardImportStickManager.FinishedEventHandler(this.AcquisitionManager_AcquisitionFinished);
+            Common.WizardImportStickManager.Failed   += new WizardImportStickManager.FailedEventHandler(this.AcquisitionManager_AcquisitionFailed);
             
         }
         
@@ -265,8 +265,8 @@ namespace GALRALIX.WizardImportStick
         {
             // A new delegate removes the earlier one because delegates are equal when target and
             // method match.
-            WizardImportStickManager.Finished -= new WizardImportStickManager.FinishedEventHandler(this.AcquisitionManager_AcquisitionFinished);
-            WizardImportStickManager.Failed   -= new WizardImportStickManager.FailedEventHandler(this.AcquisitionManager_AcquisitionFailed);
+            Common.WizardImportStickManager.Finished -= new WizardImportStickManager.FinishedEventHandler(this.AcquisitionManager_AcquisitionFinished);
+            Common.WizardImportStickManager.Failed   -= new WizardImportStickManager.FailedEventHandler(this.AcquisitionManager_AcquisitionFailed);
             
         }
         #endregion

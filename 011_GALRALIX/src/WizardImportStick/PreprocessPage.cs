@@ -6,6 +6,9 @@ namespace GALRALIX.WizardImportStick
 {
 public partial class PreprocessPage : RennoVia.Controls.Wizard.InteriorPage
 {
+	/// <summary>Page code in ImportStickForm.</summary>
+	public static int Id { get { return 2; } }
+
 	public PreprocessPage()
 	{
 		InitializeComponent();

@@ -36,18 +36,18 @@ namespace GALRALIX.WizardReport
         /// </summary>
         private void HookToManager()
         {
-            Common.WizardReportManager.Opened                   += new GALRALIX.Reports.WizardReportManager.OpenedEventHandler(ManagerOpened);
-            Common.WizardReportManager.Opening                  += new GALRALIX.Reports.WizardReportManager.OpeningEventHandler(ManagerOpening);
-            Common.WizardReportManager.Closed                   += new GALRALIX.Reports.WizardReportManager.ClosedEventHandler(ManagerClosed);
-            Common.WizardReportManager.SelectedSchemeChanged    += new GALRALIX.Reports.WizardReportManager.SelSchemeChangedEventHandler(ManagerSelectedSchemeChanged);
+            Common.WizardReportManager.Opened                   += new GALRALIX.WizardReportManager.OpenedEventHandler(ManagerOpened);
+            Common.WizardReportManager.Opening                  += new GALRALIX.WizardReportManager.OpeningEventHandler(ManagerOpening);
+            Common.WizardReportManager.Closed                   += new GALRALIX.WizardReportManager.ClosedEventHandler(ManagerClosed);
+            Common.WizardReportManager.SelectedSchemeChanged    += new GALRALIX.WizardReportManager.SelSchemeChangedEventHandler(ManagerSelectedSchemeChanged);
         }
 
         private void UnhookFromManager()
         {
-            Common.WizardReportManager.Opened                   -= new GALRALIX.Reports.WizardReportManager.OpenedEventHandler(ManagerOpened);
-            Common.WizardReportManager.Opening                  -= new GALRALIX.Reports.WizardReportManager.OpeningEventHandler(ManagerOpening);
-            Common.WizardReportManager.Closed                   -= new GALRALIX.Reports.WizardReportManager.ClosedEventHandler(ManagerClosed);
-            Common.WizardReportManager.SelectedSchemeChanged    -= new GALRALIX.Reports.WizardReportManager.SelSchemeChangedEventHandler(ManagerSelectedSchemeChanged);
+            Common.WizardReportManager.Opened                   -= new GALRALIX.WizardReportManager.OpenedEventHandler(ManagerOpened);
+            Common.WizardReportManager.Opening                  -= new GALRALIX.WizardReportManager.OpeningEventHandler(ManagerOpening);
+            Common.WizardReportManager.Closed                   -= new GALRALIX.WizardReportManager.ClosedEventHandler(ManagerClosed);
+            Common.WizardReportManager.SelectedSchemeChanged    -= new GALRALIX.WizardReportManager.SelSchemeChangedEventHandler(ManagerSelectedSchemeChanged);
         }
 
         public GALRALIX.OptionsComponents.Options Options
@@ -162,14 +162,14 @@ namespace GALRALIX.WizardReport
         /// scheme, with image 1 and the scheme as its Tag. A null Tag is what makes a node
         /// unselectable as a scheme.
         /// </summary>
-        private void ManagerOpening(string Name, List<GALRALIX.Reports.Scheme> Schemes)
+        private void ManagerOpening(string Name, List<GALRALIX.Scheme> Schemes)
         {
             TreeNode treeNode = SchemesTreeView.Nodes.Add(Name);
             treeNode.ImageIndex = 0;
             treeNode.SelectedImageIndex = 0;
             treeNode.Tag = null;
 
-            foreach (GALRALIX.Reports.Scheme scheme in Schemes)
+            foreach (GALRALIX.Scheme scheme in Schemes)
             {
                 TreeNode schemeNode = treeNode.Nodes.Add(scheme.Name);
                 schemeNode.ImageIndex = 1;
@@ -193,7 +193,7 @@ namespace GALRALIX.WizardReport
         /// A null scheme leaves the label as SchemesTreeViewAfterSelect cleared it, and it keeps
         /// Next disabled.
         /// </summary>
-        private void ManagerSelectedSchemeChanged(GALRALIX.Reports.Scheme Scheme)
+        private void ManagerSelectedSchemeChanged(GALRALIX.Scheme Scheme)
         {
             if (Scheme != null)
             {
@@ -211,7 +211,7 @@ namespace GALRALIX.WizardReport
                 // The label is cleared first, so picking a root or placeholder node, whose Tag is
                 // null, shows no stale description.
                 DescriptionLabel.Text = String.Empty;
-                Common.WizardReportManager.SelectedScheme = e.Node.Tag as GALRALIX.Reports.Scheme;
+                Common.WizardReportManager.SelectedScheme = e.Node.Tag as GALRALIX.Scheme;
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using RennoVia.Controls.Wizard;
-using Common;
 
 namespace GALRALIX.WizardWelcome
 {
@@ -18,7 +17,7 @@ namespace GALRALIX.WizardWelcome
         public WelcomeWizardForm()
         {
             InitializeComponent();
-            this.Text = ResourceManager.GetString("WizardWelcome.Text");
+            this.Text = Common.ResourceManager.GetString("WizardWelcome.Text");
         } // WelcomeWizardForm()
 
         protected override void OnLoad(EventArgs e)

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using GALRALIX.Comparer.Logic;
 using GALRALIX.Comparer;
-using ResourceManager;
 
 namespace GALRALIX.Comparer
 {

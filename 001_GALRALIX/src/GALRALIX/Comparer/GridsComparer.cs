@@ -88,9 +88,9 @@ namespace GALRALIX.Comparer
             int columnIndex = 0;
             // These are right columns whose name appears nowhere in the left table. A non-empty
             // value in them counts as compared but can never match.
-            foreach (PropertyCell propertyCell in rightTable.Header)
+            foreach (Model.Data.Column headerColumn in rightTable.Header)
             {
-                if (GetColumnIndexByName(leftTable, propertyCell.ToString()) < 0)
+                if (GetColumnIndexByName(leftTable, headerColumn.Cell.ToString()) < 0)
                     missingColumns.Add(columnIndex);
                 ++columnIndex;
             }
@@ -479,7 +479,7 @@ namespace GALRALIX.Comparer
         {
             CellStyle cellStyle = new CellStyle();
             cellStyle.AllowEdit = false;
-            cellStyle.CustomContentViewerType = typeof(CellImageContentViewer);
+            cellStyle.CustomContentViewerType = typeof(global::Comparer.CellImageContentViewer);
             cellStyle.MinimalHeight = 20;
             return cellStyle;
         }
@@ -488,7 +488,7 @@ namespace GALRALIX.Comparer
         {
             TextCellStyle textCellStyle = new TextCellStyle();
             textCellStyle.AllowEdit = false;
-            textCellStyle.CustomContentViewerType = typeof(CellLinkContentViewer);
+            textCellStyle.CustomContentViewerType = typeof(global::Comparer.CellLinkContentViewer);
             textCellStyle.TextColor = Color.Blue;
             textCellStyle.HoveredTextColor = Color.CornflowerBlue;
             textCellStyle.TextFont = new Font(this.Font, FontStyle.Underline);
@@ -503,7 +503,7 @@ namespace GALRALIX.Comparer
             textCellStyle.SelectedTextColor = Color.White;
             textCellStyle.InactiveSelectedTextColor = Color.Black;
             textCellStyle.TextTrimming = StringTrimming.EllipsisCharacter;
-            textCellStyle.CustomContentViewerType = typeof(CellTextContentViewer);
+            textCellStyle.CustomContentViewerType = typeof(global::Comparer.CellTextContentViewer);
             textCellStyle.BackgroundColor = backGroundColor;
             textCellStyle.MinimalHeight = 20;
             return textCellStyle;
@@ -551,7 +551,7 @@ namespace GALRALIX.Comparer
         {
             RowHeaderCellStyle rowHeaderCellStyle = new RowHeaderCellStyle();
             rowHeaderCellStyle.AllowEdit = false;
-            rowHeaderCellStyle.CustomContentViewerType = typeof(CellTextContentViewer);
+            rowHeaderCellStyle.CustomContentViewerType = typeof(global::Comparer.CellTextContentViewer);
             rowHeaderCellStyle.MinimalHeight = 20;
             return rowHeaderCellStyle;
         }

@@ -7,6 +7,8 @@ using Foundation.Diagnostics;
 
 namespace GALRALIX.DatabaseModel
 {
+	using Settings = GALRALIX.DatabaseModel.Database.Settings;
+
 	/// <summary>
 	/// Working view of the open case. The constructor subscribes to Common.Model events, so
 	/// Common.Model must exist before a View is created.

@@ -28,7 +28,7 @@ namespace GALRALIX.Controls.HTMLViewer
 
             try
             {
-                Module oMod = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0];
+                System.Reflection.Module oMod = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0];
                 // Reading Handle creates this control's Win32 window so the renderer has a parent.
                 // The returned pointer is used only for SetHTML, and the ref handle only for
                 // MoveWindow.

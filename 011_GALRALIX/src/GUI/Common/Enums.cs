@@ -1,4 +1,4 @@
-namespace GALRALIX.GUI.Common {
+namespace GALRALIX.GUI.CommonTypes {
     /// <summary>
     /// These values start at 0 and do not match the numbering of the Windows Forms DialogResult.
     /// Convert by name, not by cast.

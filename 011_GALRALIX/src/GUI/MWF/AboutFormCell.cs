@@ -28,28 +28,28 @@ namespace GALRALIX.GUI.MWF
 		{
 			InitializeComponent();
 
-			if (DS.Common.Service == ServiceEnum.StaticSolutions)
+			if (Common.Service == ServiceEnum.StaticSolutions)
 			{
 				// The picture box auto-sizes, so its size follows the chosen image.
-				pictureProduct.Image = DS.Common.ResourceManager.GetImage("about.bmp",DS. Common.Service);
+				pictureProduct.Image = Common.ResourceManager.GetImage("about.bmp",Common.Service);
 			}
 			else
 			{
-				pictureProduct.Image = DS.Common.ResourceManager.GetImage("logo.bmp",DS. Common.Service);
+				pictureProduct.Image = Common.ResourceManager.GetImage("logo.bmp",Common.Service);
 			}
 			// Cleared so the designer's placeholder pattern never shows before Version is set.
 			labelVersion.Text = "";
-			labelCopyright.Text = DS.Common.ResourceManager.GetString("Application.Copyright");
-			labelLink.Text = DS.Common.ResourceManager.GetString("Application.URL");
-			labelCopyright.Text = DS.Common.ResourceManager.GetString("Application.Copyright");
-			labelHeader.Text = DS.Common.ResourceManager.GetString("Application.Name.Full");
-			labelLicenseOwner.Text = DS.Common.ResourceManager.GetString("AboutForm.labelLicense.Text");
-			textMD5Registered.Text = DS.Common.ResourceManager.GetString("AboutForm.Licenses.MD5");
-			labelProperty.Text = DS.Common.ResourceManager.GetString("AboutForm.labelProperty.Text");
-			labelUnauthorized.Text = DS.Common.ResourceManager.GetString("AboutForm.labelUnauthorized.Text");
+			labelCopyright.Text = Common.ResourceManager.GetString("Application.Copyright");
+			labelLink.Text = Common.ResourceManager.GetString("Application.URL");
+			labelCopyright.Text = Common.ResourceManager.GetString("Application.Copyright");
+			labelHeader.Text = Common.ResourceManager.GetString("Application.Name.Full");
+			labelLicenseOwner.Text = Common.ResourceManager.GetString("AboutForm.labelLicense.Text");
+			textMD5Registered.Text = Common.ResourceManager.GetString("AboutForm.Licenses.MD5");
+			labelProperty.Text = Common.ResourceManager.GetString("AboutForm.labelProperty.Text");
+			labelUnauthorized.Text = Common.ResourceManager.GetString("AboutForm.labelUnauthorized.Text");
 			// AboutForm.Text is a format string whose {0} receives the full application name.
-			this.Text = String.Format(DS.Common.ResourceManager.GetString("AboutForm.Text"), 
-																DS.Common.ResourceManager.GetString("Application.Name.Full"));
+			this.Text = String.Format(Common.ResourceManager.GetString("AboutForm.Text"), 
+																Common.ResourceManager.GetString("Application.Name.Full"));
 		}
 
 		/// <summary>
@@ -269,7 +269,7 @@ namespace GALRALIX.GUI.MWF
 			set
 			{
 				Version version = value;
-				labelVersion.Text = String.Format(DS.Common.ResourceManager.GetString("AboutForm.labelVersion.Text"),
+				labelVersion.Text = String.Format(Common.ResourceManager.GetString("AboutForm.labelVersion.Text"),
 					version.Major, version.Minor, version.Build, version.Revision);
 			}
 		}

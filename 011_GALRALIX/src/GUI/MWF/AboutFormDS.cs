@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Model.Link2;
 using Model.Data;
 
 using Common = GALRALIX.Common;

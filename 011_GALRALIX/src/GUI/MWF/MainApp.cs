@@ -1,6 +1,5 @@
 using GALRALIX.GUI.MWF;
 using GALRALIX.GUI.Interfaces;
-using DS.Model;
 using System.Windows.Forms;
 
 namespace GALRALIX.GUI.MWF
@@ -19,6 +18,9 @@ namespace GALRALIX.GUI.MWF
 		{
             System.Windows.Forms.Application.EnableVisualStyles();
             System.Windows.Forms.Application.DoEvents();
+
+            // The hub is made here, by the first copy only, before the main form needs it.
+            Common.Init();
 
             GUIFactory.Instance.MainForm = new MainForm();
             System.Windows.Forms.Application.Run(GUIFactory.Instance.MainForm);

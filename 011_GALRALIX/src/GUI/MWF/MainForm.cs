@@ -190,7 +190,7 @@ namespace GALRALIX.GUI.MWF
 
 		private void SetCommonParentAsThisForm()
 		{
-			GALRALIX.GUI.GUIFactory.Instance.MainForm = this;
+			GALRALIX.GUI.MWF.GUIFactory.Instance.MainForm = this;
 		}
 
 		#endregion

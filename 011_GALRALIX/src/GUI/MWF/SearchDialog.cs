@@ -8,7 +8,6 @@ using System.Text;
 using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 
-using DS.Common;
 
 using RennoVia.Controls;
 using RennoVia.Controls.Search;
@@ -525,30 +524,30 @@ namespace GALRALIX.GUI.MWF
     {
       // View.
       radioButtonSearchFiles.Checked = true;
-      radioButtonSearchText.Checked = View.SearchSettings.SearchText;
-      radioButtonSearchHex.Checked = View.SearchSettings.SearchHex;
+      radioButtonSearchText.Checked = GALRALIX.Common.View.SearchSettings.SearchText;
+      radioButtonSearchHex.Checked = GALRALIX.Common.View.SearchSettings.SearchHex;
 
-      checkBoxSaveHistory.Checked = View.SearchSettings.SaveHistory;
-      checkBoxMatchCase.Checked = View.SearchSettings.MatchCase;
-      checkBoxWholeWord.Checked = View.SearchSettings.WholeWord;
+      checkBoxSaveHistory.Checked = GALRALIX.Common.View.SearchSettings.SaveHistory;
+      checkBoxMatchCase.Checked = GALRALIX.Common.View.SearchSettings.MatchCase;
+      checkBoxWholeWord.Checked = GALRALIX.Common.View.SearchSettings.WholeWord;
 
-      comboBoxCodePage.Text = View.SearchSettings.ActiveCodePage;
-      comboBoxLocale.Text = View.SearchSettings.ActiveLocale;
-      textBoxFileMask.Text = View.SearchSettings.FileMask;
+      comboBoxCodePage.Text = GALRALIX.Common.View.SearchSettings.ActiveCodePage;
+      comboBoxLocale.Text = GALRALIX.Common.View.SearchSettings.ActiveLocale;
+      textBoxFileMask.Text = GALRALIX.Common.View.SearchSettings.FileMask;
       radioButtonFileMask.Checked = true;
 
       // Text.
-      textBoxSearchText.Text = View.SearchSettings.SearchTextExpression;
+      textBoxSearchText.Text = GALRALIX.Common.View.SearchSettings.SearchTextExpression;
       textBoxSearchText.HideToolTip();
 
       // Hex.
-      textBoxSearchHex.HexData = View.SearchSettings.SearchHexExpression;
+      textBoxSearchHex.HexData = GALRALIX.Common.View.SearchSettings.SearchHexExpression;
       textBoxSearchHex.HideToolTip();
 
       // Plain file search and hex search have no use for Match Case or Whole Word, so these are
       // turned off after EnableSearch(true) turns them on. A text or hex mode with an empty saved
       // expression leaves Start disabled.
-      if (!View.SearchSettings.SearchHex && !View.SearchSettings.SearchText)
+      if (!GALRALIX.Common.View.SearchSettings.SearchHex && !GALRALIX.Common.View.SearchSettings.SearchText)
       {
         EnableSearch(true);
 
@@ -556,7 +555,7 @@ namespace GALRALIX.GUI.MWF
         checkBoxWholeWord.Enabled = false;
 
       }
-      else if (View.SearchSettings.SearchHex && (View.SearchSettings.SearchHexExpression.Length > 0))
+      else if (GALRALIX.Common.View.SearchSettings.SearchHex && (GALRALIX.Common.View.SearchSettings.SearchHexExpression.Length > 0))
       { 
         EnableSearch(true);
         
@@ -564,7 +563,7 @@ namespace GALRALIX.GUI.MWF
         checkBoxWholeWord.Enabled = false;
         
       }
-      else if (View.SearchSettings.SearchText && (View.SearchSettings.SearchTextExpression.Length > 0))
+      else if (GALRALIX.Common.View.SearchSettings.SearchText && (GALRALIX.Common.View.SearchSettings.SearchTextExpression.Length > 0))
       {
         EnableSearch(true);
       }
@@ -576,32 +575,32 @@ namespace GALRALIX.GUI.MWF
 
     public void InitCaptions()
     {
-      labelForSearchParam.Text = ResourceManager.GetString("SearchDialog.Label.SearchParam");
+      labelForSearchParam.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.SearchParam");
 
-      radioButtonSearchFiles.Text = ResourceManager.GetString("SearchDialog.RadioButton.SearchFiles");
-      radioButtonSearchHex.Text = ResourceManager.GetString("SearchDialog.RadioButton.SearchHex");
-      radioButtonSearchText.Text = ResourceManager.GetString("SearchDialog.RadioButton.SearchText");
-      checkBoxMatchCase.Text = ResourceManager.GetString("SearchDialog.CheckBox.MatchCase");
+      radioButtonSearchFiles.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SearchFiles");
+      radioButtonSearchHex.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SearchHex");
+      radioButtonSearchText.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SearchText");
+      checkBoxMatchCase.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.CheckBox.MatchCase");
 
-      buttonLocale.Text = ResourceManager.GetString("SearchDialog.Button.EncLoc");
-      labelLocale.Text = ResourceManager.GetString("SearchDialog.Label.Locale");
+      buttonLocale.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.EncLoc");
+      labelLocale.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.Locale");
 
-      checkBoxWholeWord.Text = ResourceManager.GetString("SearchDialog.CheckBox.WholeWord");
-      buttonCodePage.Text = ResourceManager.GetString("SearchDialog.Button.EncLoc");
-      labelCodePage.Text = ResourceManager.GetString("SearchDialog.Label.CodePage");
+      checkBoxWholeWord.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.CheckBox.WholeWord");
+      buttonCodePage.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.EncLoc");
+      labelCodePage.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.CodePage");
 
-      radioButtonAllFiles.Text = ResourceManager.GetString("SearchDialog.RadioButton.AllFiles");
-      radioButtonFileMask.Text = ResourceManager.GetString("SearchDialog.RadioButton.FileMask");
-      radioButtonSelectedFiles.Text = ResourceManager.GetString("SearchDialog.RadioButton.SelectedFilesOnly");
+      radioButtonAllFiles.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.AllFiles");
+      radioButtonFileMask.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.FileMask");
+      radioButtonSelectedFiles.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SelectedFilesOnly");
 
-      checkBoxSaveHistory.Text = ResourceManager.GetString("SearchDialog.CheckBox.SaveHistory");
+      checkBoxSaveHistory.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.CheckBox.SaveHistory");
       
-      buttonStart.Text = ResourceManager.GetString("SearchDialog.Button.Start");
-      buttonPause.Text = ResourceManager.GetString("SearchDialog.Button.Pause");
-      buttonStop.Text = ResourceManager.GetString("SearchDialog.Button.Stop");
-      buttonClear.Text = ResourceManager.GetString("SearchDialog.Button.Clear");      
+      buttonStart.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Start");
+      buttonPause.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Pause");
+      buttonStop.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Stop");
+      buttonClear.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Clear");      
       
-      this.Text = ResourceManager.GetString("SearchDialog.Title.Text");
+      this.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Title.Text");
     }
 
     /// <summary>
@@ -610,16 +609,16 @@ namespace GALRALIX.GUI.MWF
     /// </summary>
     private void HookToSearchManager()
     {
-      SearchManager.SearchStarted += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
-      SearchManager.SearchFinished += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
-      SearchManager.ProgressChanged += new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
+      GALRALIX.Common.SearchManager.SearchStarted += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
+      GALRALIX.Common.SearchManager.SearchFinished += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
+      GALRALIX.Common.SearchManager.ProgressChanged += new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
     }
 
     private void UnhookFromSearchManager()
     {
-      SearchManager.SearchStarted -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
-      SearchManager.SearchFinished -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
-      SearchManager.ProgressChanged -= new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
+      GALRALIX.Common.SearchManager.SearchStarted -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
+      GALRALIX.Common.SearchManager.SearchFinished -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
+      GALRALIX.Common.SearchManager.ProgressChanged -= new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
     }
 
     /// <summary>
@@ -698,7 +697,7 @@ namespace GALRALIX.GUI.MWF
       comboBoxCodePage.Items.AddRange(supportedEncodings);
 
       // Last one.
-      string supportedEncoding = View.SearchSettings.ActiveCodePage;
+      string supportedEncoding = GALRALIX.Common.View.SearchSettings.ActiveCodePage;
 
       if ((supportedEncoding != string.Empty) && (IsEncoding(supportedEncodings, supportedEncoding)))
       {
@@ -730,7 +729,7 @@ namespace GALRALIX.GUI.MWF
       comboBoxLocale.Items.AddRange(supportedLocales);
 
       // Last one.
-      string supportedLocale = View.SearchSettings.ActiveLocale;
+      string supportedLocale = GALRALIX.Common.View.SearchSettings.ActiveLocale;
 
       // Unlike the code page, the saved locale is not checked against the list. If it is missing,
       // SelectedItem finds no match and the combo keeps its current selection.
@@ -753,30 +752,30 @@ namespace GALRALIX.GUI.MWF
     private void UpdateSearchParameters()
     {
       // Text.
-      View.SearchSettings.SearchTextExpression = textBoxSearchText.Text;
-      View.SearchSettings.ActiveLocale = comboBoxLocale.Text;
+      GALRALIX.Common.View.SearchSettings.SearchTextExpression = textBoxSearchText.Text;
+      GALRALIX.Common.View.SearchSettings.ActiveLocale = comboBoxLocale.Text;
 
-      View.SearchSettings.ActiveCodePage = comboBoxCodePage.Text;
+      GALRALIX.Common.View.SearchSettings.ActiveCodePage = comboBoxCodePage.Text;
 
       if (radioButtonAllFiles.Checked || radioButtonSelectedFiles.Checked)
       {
-        View.SearchSettings.FileMask = "*.*";
+        GALRALIX.Common.View.SearchSettings.FileMask = "*.*";
       }
       else
       {
-        View.SearchSettings.FileMask = textBoxFileMask.Text;
+        GALRALIX.Common.View.SearchSettings.FileMask = textBoxFileMask.Text;
       }
           
       // Hex.
-      View.SearchSettings.SearchHexExpression = textBoxSearchHex.HexData;
-      View.SearchSettings.SearchHexExpressionAsString = textBoxSearchHex.Text;
+      GALRALIX.Common.View.SearchSettings.SearchHexExpression = textBoxSearchHex.HexData;
+      GALRALIX.Common.View.SearchSettings.SearchHexExpressionAsString = textBoxSearchHex.Text;
 
-      View.SearchSettings.SearchText = radioButtonSearchText.Checked;
-      View.SearchSettings.SearchHex = radioButtonSearchHex.Checked;
+      GALRALIX.Common.View.SearchSettings.SearchText = radioButtonSearchText.Checked;
+      GALRALIX.Common.View.SearchSettings.SearchHex = radioButtonSearchHex.Checked;
 
-      View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
-      View.SearchSettings.MatchCase = checkBoxMatchCase.Checked;
-      View.SearchSettings.WholeWord = checkBoxWholeWord.Checked;
+      GALRALIX.Common.View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
+      GALRALIX.Common.View.SearchSettings.MatchCase = checkBoxMatchCase.Checked;
+      GALRALIX.Common.View.SearchSettings.WholeWord = checkBoxWholeWord.Checked;
     }
     #endregion
 
@@ -845,7 +844,7 @@ namespace GALRALIX.GUI.MWF
       {
         progressSearchBar.Value = progressSearchBar.Maximum;
         timerStatus.Enabled = false;
-        labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusReady");
+        labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusReady");
       });
       EnableSearch(true);
     }
@@ -888,15 +887,15 @@ namespace GALRALIX.GUI.MWF
     #region Operations button events
     /// <summary>
     /// One button serves both start and resume. While a search is in progress the click resumes it;
-    /// otherwise settings are copied into View.SearchSettings before RunGlobalSearch reads them.
+    /// otherwise settings are copied into GALRALIX.Common.View.SearchSettings before RunGlobalSearch reads them.
     /// </summary>
     private void buttonStart_Click(object sender, System.EventArgs e)
     {
-      if (SearchManager.SearchInProgress)
+      if (GALRALIX.Common.SearchManager.SearchInProgress)
       {
         // Resume search.
         buttonStart.Enabled = false;
-        SearchManager.ResumeSearch();
+        GALRALIX.Common.SearchManager.ResumeSearch();
       }
       else
       {
@@ -907,24 +906,24 @@ namespace GALRALIX.GUI.MWF
           if (textBoxSearchText.IsExpressionValid)
           {
             UpdateSearchParameters();
-            SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
+            GALRALIX.Common.SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
           }
           else
           {
-            MessageBox.Show(ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Text"), ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Title"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(GALRALIX.Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Text"), GALRALIX.Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Title"), MessageBoxButtons.OK, MessageBoxIcon.Error);
           }
         }
         else
         {
           UpdateSearchParameters();
-          SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
+          GALRALIX.Common.SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
         }
       }
 
       // The Tag is reset so the animated dots restart from none.
       timerStatus.Enabled = true;
       timerStatus.Tag = "";
-      labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusSearching");
+      labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusSearching");
 
       buttonPause.Enabled = true;
     }
@@ -935,10 +934,10 @@ namespace GALRALIX.GUI.MWF
     /// </summary>
     private void buttonPause_Click(object sender, System.EventArgs e)
     {
-      SearchManager.PauseGlobalSearch();
+      GALRALIX.Common.SearchManager.PauseGlobalSearch();
 
       timerStatus.Enabled = false;
-      labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusPaused");
+      labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusPaused");
 
       buttonStart.Enabled = true;
       buttonPause.Enabled = false;
@@ -946,7 +945,7 @@ namespace GALRALIX.GUI.MWF
 
     private void buttonStop_Click(object sender, System.EventArgs e)
     {
-      SearchManager.StopGlobalSearch();
+      GALRALIX.Common.SearchManager.StopGlobalSearch();
     }
 
     private void buttonClear_Click(object sender, System.EventArgs e)
@@ -960,7 +959,7 @@ namespace GALRALIX.GUI.MWF
     #region Check box and radio buttons events
     private void checkBoxSaveHistory_CheckedChanged(object sender, System.EventArgs e)
     {
-        View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
+        GALRALIX.Common.View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
     }
 
     private void radioButtonSearchFiles_CheckedChanged(object sender, System.EventArgs e)
@@ -1045,12 +1044,12 @@ namespace GALRALIX.GUI.MWF
     #region Button events
     private void buttonCodePage_Click(object sender, System.EventArgs e)
     {
-      SearchManager.ShowSearchEncodings(this);
+      GALRALIX.Common.SearchManager.ShowSearchEncodings(this);
     }
 
     private void buttonLocale_Click(object sender, System.EventArgs e)
     {
-      SearchManager.ShowSearchLocales(this);
+      GALRALIX.Common.SearchManager.ShowSearchLocales(this);
     }
     #endregion
 
@@ -1110,7 +1109,7 @@ namespace GALRALIX.GUI.MWF
       }
 
       timerStatus.Tag = add;
-      labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusSearching") + add;
+      labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusSearching") + add;
     }
 
     /// <summary>
@@ -1120,10 +1119,10 @@ namespace GALRALIX.GUI.MWF
     /// </summary>
     private void SearchDialog_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
     {
-      if (SearchManager.SearchInProgress)
+      if (GALRALIX.Common.SearchManager.SearchInProgress)
       {
         e.Cancel = true;
-        SearchManager.StopGlobalSearchAsync(new AsyncCallback(SearchManager_SearchStoppedAsync));
+        GALRALIX.Common.SearchManager.StopGlobalSearchAsync(new AsyncCallback(SearchManager_SearchStoppedAsync));
       }
     }
   }

@@ -17,8 +17,6 @@ using Elegant.Ui;
 using Reports;
 
 using ReportsWrapper = Model.Data.Storage.Link2.DatabaseWrapper;
-using ServicesWrapper = Model.Data.Storage.Link2.ServicesWrapper;
-using ComponentsWrapper = Model.Data.Storage.Link2.ComponentsWrapper;
 
 using DataModel = Model.Data.Link2;
 using DataAlgorithms = Model.Algorithms.Link2;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Model;
-using Detector;
 using Model.Data;
 using Model.Data.Link2;
 using Model.Services;

@@ -1,15 +1,7 @@
 using System;
-using Model.Data.Registry;
-using Model.Data.Receivers.Iis;
-using Model.Data.Events;
-using Model.Data.Receivers;
-using Model.Data.Wireless;
-using Model.Data.Vci;
 using Model.Data;
 using Model.Data.Link2;
 
-using Model.Data.Receivers.Win;
-using Model.Data.VFSystem;
 using Link2.MVC;
 
 namespace Link2.Parsers

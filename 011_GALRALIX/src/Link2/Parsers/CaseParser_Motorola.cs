@@ -1,9 +1,7 @@
 using System;
 using Model.Data;
 using System.Windows.Forms;
-using Model.Data.Operation;
 using Microsoft.Win32;
-using DS.Search.Patterns.G;
 using GALRALIX;
 
 namespace Link2.Parsers

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Model.Data;
 using System.Windows.Forms;
-using Model.Data.Operation;
 using Microsoft.Win32;
 using GALRALIX;
-using DS.Search.Patterns.G;
 
 namespace Link2.Parsers
 {
@@ -78,7 +76,7 @@ namespace Link2.Parsers
             string colCaption;
             // The name fields are taken from header captions, not row cells, so every contact in a
             // table gets the same caption text as its name.
-            foreach (PropertyCell cell in header)
+            foreach (Column cell in header)
             {
                 colCaption = cell.ToString();
                 if (colCaption.ToUpper().Contains("FIRST NAME"))

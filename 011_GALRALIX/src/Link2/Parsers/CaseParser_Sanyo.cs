@@ -4,7 +4,6 @@ namespace Link2.Parsers
 
 	using Model.Data;
 	using Model.Data.Link2;
-	using Model.Data.Link2.Parsers;
 
 
 	public class CaseParser_Sanyo

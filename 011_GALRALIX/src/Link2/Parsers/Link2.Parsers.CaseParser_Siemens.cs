@@ -1,10 +1,8 @@
 using System;
-using System.Windows.Forms;
 using Model.Data;
 using Model.Data.Link2;
 using GALRALIX;
 using TreeItem = Model.Data.TreeItem;
-using TarpanMessageBox = Utils.Forms.TarpanMessageBox;
 
 namespace Link2.Parsers
 {

@@ -5,9 +5,8 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using RennoVia.Controls.Wizard;
-using ResourceManager;
 #endregion
-namespace SIMCloner.CloneWizard
+namespace GALRALIX.SIMCloner.CloneWizard
 {
     /// <summary>
     /// Final page of wizard. Simply says us that cloning was finished

@@ -5,7 +5,6 @@ namespace GALRALIX.SIMCloner.CloneWizard
 	using System.Data;
     using System.Windows.Forms;
     
-	using RennoVia.Controls.PopupControl;
     	
 
 	
@@ -30,12 +29,12 @@ namespace GALRALIX.SIMCloner.CloneWizard
 		
 		private void InitializeResources()
 		{
-			WatermarkImage = CloneWizard.Common.ResourceManager.GetImage("logo.bmp", CloneWizard.Common.Service);
+			WatermarkImage = Common.ResourceManager.GetImage("logo.bmp", Common.Service);
 			
 			// The resource key replaces the designer's placeholder text with the localized
 			// caption.
-			labelCaption_.Text = CloneWizard.Common.ResourceManager.GetString("SimCloningWizard.WelcomePage.labelCaption.Text");
-			labelDesc_.Text = CloneWizard.Common.ResourceManager.GetString("SimCloningWizard.WelcomePage.labelDesc.Text");
+			labelCaption_.Text = Common.ResourceManager.GetString("SimCloningWizard.WelcomePage.labelCaption.Text");
+			labelDesc_.Text = Common.ResourceManager.GetString("SimCloningWizard.WelcomePage.labelDesc.Text");
 		}
 
 		/// <summary>

@@ -34,7 +34,10 @@ namespace GALRALIX.Comparer.Logic
         {
             Expanded,
             Collapsed,
-            None
+            None,
+            Sheet = None,
+            Closed = Collapsed,
+            NotExpanded = Expanded
         };
         /// <summary>
         /// Depth levels at which a vertical connector passes through this row; duplicates are

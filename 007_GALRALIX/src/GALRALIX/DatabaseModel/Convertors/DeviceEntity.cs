@@ -13,7 +13,7 @@ namespace GALRALIX.DatabaseModel.Convertors
 		/// </summary>
 		public static IntPtr ShiftIntPtr( IntPtr ptr, int size )
 		{
-			return new IntPtr( ptr.ToInt32() + size );
+			return new IntPtr( ptr.ToInt64() + size );
 		}
 
 		/// <summary>

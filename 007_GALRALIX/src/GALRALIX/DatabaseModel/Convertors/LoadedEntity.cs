@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using GALRALIX.Utils;
-using GALRALIX.Wrappers.Sessions;
 using GALRALIX.DatabaseModel.Storage;
 
 namespace GALRALIX.DatabaseModel.Convertors

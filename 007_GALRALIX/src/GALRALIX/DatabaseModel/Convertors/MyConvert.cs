@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using GALRALIX.Utils;
-using GALRALIX.Wrappers.Sessions;
 using GALRALIX.DatabaseModel.Storage;
 
 namespace GALRALIX.DatabaseModel.Convertors

@@ -1,5 +1,4 @@
 using System.IO;
-using GALRALIX.Utils;
 
 namespace GALRALIX.DatabaseModel.Convertors
 {

@@ -6,6 +6,7 @@ using GALRALIX.DatabaseModel.Database;
 using GALRALIX.DatabaseModel.Collections;
 using GALRALIX.DatabaseModel.Disk;
 using System.IO;
+using Utils;
 
 namespace GALRALIX.DatabaseModel.Convertors
 {
@@ -74,7 +75,7 @@ namespace GALRALIX.DatabaseModel.Convertors
 			string dataExt = Model.ServiceToExt(Common.Service);
 			// A bare file name has no directory, so no separator is added; otherwise the names
 			// below would start with "\" and point at the drive root.
-			dir = (dir == null) || (dir == String.Empty) ? "" : dir + @"\";
+			dir = (dir == null) || (dir == String.Empty) ? "" : dir + Path.DirectorySeparatorChar;
 
 			IWrapper iWrapper = Factory.Instance.CreateWrapper();
 			this.dataFile = dir + fileName + dataExt;
@@ -106,7 +107,7 @@ namespace GALRALIX.DatabaseModel.Convertors
 				viewStream.Close();
 			}
 
-			iStorageWrapper = (GALRALIX.DatabaseModel.Storage.Ole2.Windows.IStorageWrapper)Factory.Instance.CreateWrapper();
+			iStorageWrapper = Factory.Instance.CreateWrapper();
 
 			iStorageWrapper.OpenStorage(backupFile);
 			storage = iStorageWrapper.Storage;
@@ -128,7 +129,7 @@ namespace GALRALIX.DatabaseModel.Convertors
 		{
 			string fileName = Path.GetFileNameWithoutExtension(dataFile);
 			string dir = Path.GetDirectoryName(dataFile);
-			string viewFileName = dir + @"\" + fileName + ".viw";
+			string viewFileName = dir + Path.DirectorySeparatorChar + fileName + ".viw";
 
 			if( Common.Model.ViewStorage != null )
 			{

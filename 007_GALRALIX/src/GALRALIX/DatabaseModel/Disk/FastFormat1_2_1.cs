@@ -7,7 +7,6 @@ using System.Collections;
 using Foundation;
 using GALRALIX.DatabaseModel.Collections;
 using GALRALIX.DatabaseModel.Database;
-using GALRALIX.DatabaseModel.Xml;
 using GALRALIX.DatabaseModel.Convertors;
 using Foundation.Diagnostics;
 using GALRALIX.DatabaseModel.Storage;
@@ -296,8 +295,8 @@ namespace GALRALIX.DatabaseModel.Disk
             byte[] bytes = new byte[chars.Length];
             for (int i = 0; i < chars.Length; i++)
                 bytes[i] = (byte)chars[i];
-            // The expected value is lowercase hex of that MD5, 32 characters. The check only
-            // passes if Hashes.BytesToString, used by SaveVersion, produces the same text.
+            // The expected value is the hex of that MD5, 32 characters. Hashes.BytesToString,
+            // used by SaveVersion, writes it in capitals, so the case of the digits is ignored.
             bytes = md5.ComputeHash(bytes);
             StringBuilder versionString = new StringBuilder("");
             foreach (byte b in bytes)
@@ -315,13 +314,13 @@ namespace GALRALIX.DatabaseModel.Disk
 
             //convert char[]to StringBuiler.
             StringBuilder readedString = new StringBuilder("");
-            // The last two chars are the line break that StreamWriter.WriteLine adds. For a
-            // 34-char file, 32 chars are compared. A file without that break loses two real digits
-            // and fails the check.
-            for (int i = 0; i < chars.Length - 2; i++)
-                readedString.Append(chars[i]);
+            // The line break that StreamWriter.WriteLine adds ("\r\n" on Windows, "\n" elsewhere)
+            // is left out, so 32 chars are compared whichever platform wrote the file.
+            for (int i = 0; i < chars.Length; i++)
+                if (chars[i] != '\r' && chars[i] != '\n')
+                    readedString.Append(chars[i]);
             //compare.
-            return versionString.Equals(readedString);
+            return string.Equals(versionString.ToString(), readedString.ToString(), StringComparison.OrdinalIgnoreCase);
         }
         #endregion
 

@@ -30,6 +30,12 @@ namespace GALRALIX.DatabaseModel.Storage
 
 		}
 
+		[System.Runtime.CompilerServices.IndexerName("At")]
+		public FileObject this[ int index ]
+		{
+			get { return (FileObject)List[index]; }
+		}
+
 		public FileObject Item( int index )
 		{
 			// The appropriate item is retrieved from the List object and

@@ -4,12 +4,11 @@ using System.Runtime.InteropServices;
 
 using Foundation;
 using Foundation.Diagnostics;
-using Foundation.Utility;
 
 using GALRALIX.DatabaseModel;
 using GALRALIX.DatabaseModel.Disk;
 using GALRALIX.DatabaseModel.Storage;
-using GALRALIX.DatabaseModel.Storage.Ole2.Windows;
+using Utils;
 
 namespace GALRALIX.DatabaseModel.Storage
 {

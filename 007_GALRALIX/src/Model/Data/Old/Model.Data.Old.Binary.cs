@@ -5,7 +5,6 @@ namespace Model.Data.Old
 	using System.Collections.Generic;
 
 	using Foundation;
-	using GALRALIX.DatabaseModel;
 	using GALRALIX.DatabaseModel.Database;
 
 	using Model.Data.Storage.Old;

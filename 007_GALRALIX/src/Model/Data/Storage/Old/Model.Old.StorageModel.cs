@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Foundation.Data;
 
 using Model.Data;
 using Model.Data.Old;
@@ -8,7 +7,6 @@ using Model.Data.Storage;
 using Model.Data.Storage.Factory;
 using Model.Data.Storage.Old.Factory;
 using Model.Data.Components.Old;
-using Model.Settings;
 
 using Foundation;
 
@@ -19,6 +17,7 @@ using GALRALIX.DatabaseModel.Storage.Ole2.Windows;
 
 using Model.Services.Old;
 using Model.Algorithms.Old;
+using Exception = System.Exception;
 
 namespace Model.Data.Storage.Old
 {
@@ -90,8 +89,9 @@ namespace Model.Data.Storage.Old
 		}
 		
 		/// <summary>
-		/// Closes the current database first. Open failures are traced and swallowed, and true is
-		/// returned either way. OnDatabaseOpened fires only after a successful open.
+		/// Closes the current database first. Open failures are traced and swallowed, and false
+		/// is returned. After a successful open the root is built over the old data tree, the case
+		/// info is read from the old view, and OnDatabaseOpened fires.
 		/// </summary>
 		public override bool Open(string name)
 		{
@@ -105,6 +105,9 @@ namespace Model.Data.Storage.Old
 				GALRALIX.DatabaseModel.Common.Model.Open(name);
 
 				databasePath_ = name;
+				model_ = new Model.Data.Old.TreeItem(this, GALRALIX.DatabaseModel.Common.Data.Root, null, string.Empty,
+				                                     Model.Data.Meaning.Root, Model.Data.DataType.None);
+				LoadCaseInfo();
 
 				// Fire DatabaseOpened Event
 				OnDatabaseOpened(name);
@@ -112,10 +115,39 @@ namespace Model.Data.Storage.Old
 			catch (Exception e)
 			{
 				Trace.WriteLine("Message", e.Message);
+				return false;
 			}
 
 			return true;
-		}	
+		}
+
+		/// <summary>
+		/// Copies the Name/Value rows of the old view's case info grid whose names are case info
+		/// fields; fields without a row are left empty.
+		/// </summary>
+		private void LoadCaseInfo()
+		{
+			Model.Data.CaseInfo info = Components.CaseInfo.GetCaseInfo();
+			foreach (string field in Model.Data.CaseInfo.FieldNames)
+			{
+				info[field] = string.Empty;
+			}
+
+			GALRALIX.DatabaseModel.View view = GALRALIX.DatabaseModel.Common.View;
+			GridValue grid = (view != null && view.CaseInfo != null) ? view.CaseInfo.GridValue : null;
+			if (grid == null || grid.Columns.Count < 2)
+				return;
+
+			foreach (GALRALIX.DatabaseModel.Database.Row row in grid.Rows)
+			{
+				Value name = row[grid.Columns[0]];
+				Value value = row[grid.Columns[1]];
+				if (name != null && Array.IndexOf(Model.Data.CaseInfo.FieldNames, name.ToString()) >= 0)
+				{
+					info[name.ToString()] = value == null ? string.Empty : value.ToString();
+				}
+			}
+		}
 		
 		/// <summary>
 		/// Both closing events fire and the path is cleared even when closing fails.

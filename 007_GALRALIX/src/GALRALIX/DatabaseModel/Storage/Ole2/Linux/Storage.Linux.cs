@@ -21,7 +21,8 @@ namespace GALRALIX.DatabaseModel.Storage.Ole2.Linux
 
 		public System.IO.Stream CreateStream(string name, uint grfMode)
 		{
-			return null;
+			IntPtr stream = Import.Storage.CreateStream( this.storage, name, grfMode );
+			return new Stream( stream );
 		}
 
 		public System.IO.Stream OpenStream(string name, uint grfMode)
@@ -32,7 +33,8 @@ namespace GALRALIX.DatabaseModel.Storage.Ole2.Linux
 
 		public IStorage CreateStorage(string name, uint grfMode)
 		{
-			return null;
+			IntPtr storage = Import.Storage.CreateStorage( this.storage, name, grfMode );
+			return new Storage( storage );
 		}
 
 		public IStorage OpenStorage(string name, uint grfMode)
@@ -43,17 +45,17 @@ namespace GALRALIX.DatabaseModel.Storage.Ole2.Linux
 
 		public void DestroyElement(string name)
 		{
+			Import.Storage.DestroyElement( this.storage, name );
 		}
 		
 		public IEnumSTATSTG EnumElements()
 		{
-			Import.Storage.EnumElements( this.storage );
-			return new EnumSTATSTG(  );
+			return new EnumSTATSTG( Import.Storage.EnumElements( this.storage ) );
 		}
 
 		public STATSTG Stat(uint grfStatFlag)
 		{
-			return new STATSTG();
+			return Import.Storage.Stat( this.storage ).STATSTG;
 		}
 
 		/// <summary>

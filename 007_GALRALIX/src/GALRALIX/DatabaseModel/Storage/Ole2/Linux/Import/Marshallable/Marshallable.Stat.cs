@@ -12,6 +12,13 @@ namespace GALRALIX.DatabaseModel.Storage.Ole2.Linux.Import.Marshallable
         private int type;
         private long cbSize;
 
+        public Stat(string name, int type, long cbSize)
+        {
+            this.name = name;
+            this.type = type;
+            this.cbSize = cbSize;
+        }
+
         public STATSTG STATSTG
         {
             get {

@@ -1,0 +1,23 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace GALRALIX.PluginManager
+{
+	/// <summary>
+	/// Callbacks of a binary node: each returns a native stream (Utils.TransferStream layout)
+	/// over the node's content, or zero on failure.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public class BinaryCallbacks : NodeCallbacks
+	{
+		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+		public delegate IntPtr GetStreamEventHandler(IntPtr This);
+
+		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+		public delegate IntPtr GetStreamWithParamEventHandler(IntPtr This, uint cashSize);
+
+		public IntPtr GetWriteStream;
+		public IntPtr GetReadStream;
+		public IntPtr GetReadStreamWithParam;
+	}
+}

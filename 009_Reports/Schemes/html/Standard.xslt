@@ -1,0 +1,149 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Plain HTML report of the report XML (WizardReportManager): case information, product
+     information, the node tree with tables, binaries as links into the report's files folder,
+     properties, bookmarks, attachments and the page navigation (HLinks) of HTMLReportDS. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform"
+                xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance">
+  <xsl:output method="html" encoding="utf-8" indent="yes"/>
+
+  <!-- Folder holding the binaries, relative to the page: "case.html Files" from the first page,
+       the folder itself from the later pages, which HTMLReportDS writes into it. -->
+  <xsl:variable name="files">
+    <xsl:choose>
+      <xsl:when test="/Node/HLinks/currentPageIndex &gt; 1">.</xsl:when>
+      <xsl:otherwise><xsl:value-of select="/Node/Link"/></xsl:otherwise>
+    </xsl:choose>
+  </xsl:variable>
+
+  <xsl:template match="/Node">
+    <html>
+      <head>
+        <meta http-equiv="Content-Type" content="text/html; charset=utf-8"/>
+        <title><xsl:value-of select="@ProductName"/> report</title>
+        <style type="text/css">
+          body { font-family: sans-serif; font-size: 10pt; }
+          table { border-collapse: collapse; margin-bottom: 12px; }
+          th, td { border: 1px solid #999999; padding: 2px 6px; text-align: left; vertical-align: top; }
+          th { background: #FFFFCC; }
+          .nav a { margin-right: 6px; }
+        </style>
+      </head>
+      <body>
+        <h1><xsl:value-of select="@ProductName"/> report</h1>
+        <xsl:apply-templates select="CaseInfos/GridValue"/>
+        <xsl:apply-templates select="Nodes/Node"/>
+        <xsl:apply-templates select="Bookmarks[Bookmark]"/>
+        <xsl:apply-templates select="Attachments[Attachment]"/>
+        <xsl:apply-templates select="ProductInfo"/>
+        <xsl:apply-templates select="HLinks"/>
+      </body>
+    </html>
+  </xsl:template>
+
+  <xsl:template match="CaseInfos/GridValue">
+    <h2>Case information</h2>
+    <table>
+      <xsl:for-each select="Rows/Row">
+        <tr>
+          <th><xsl:value-of select="Values/Value[1]/Title"/></th>
+          <td><xsl:value-of select="Values/Value[2]/Title"/></td>
+        </tr>
+      </xsl:for-each>
+    </table>
+  </xsl:template>
+
+  <xsl:template match="Node">
+    <div class="node">
+      <h3><xsl:value-of select="Title"/></h3>
+      <xsl:apply-templates select="Property"/>
+      <xsl:choose>
+        <xsl:when test="@xsi:type = 'GridValue'">
+          <xsl:if test="Rows/Row or /Node/ReportSettings/ShowEmptyTables = 'true'">
+            <table>
+              <tr>
+                <xsl:for-each select="Columns/Column">
+                  <th><xsl:value-of select="Title"/></th>
+                </xsl:for-each>
+              </tr>
+              <xsl:for-each select="Rows/Row">
+                <tr>
+                  <xsl:for-each select="Values/Value">
+                    <td><xsl:call-template name="value"/></td>
+                  </xsl:for-each>
+                </tr>
+              </xsl:for-each>
+            </table>
+          </xsl:if>
+        </xsl:when>
+        <xsl:when test="@xsi:type = 'Binary'">
+          <p>File: <a href="{$files}/{Link}"><xsl:value-of select="Link"/></a>
+            <xsl:if test="Hash/MD5 != ''"> (MD5 <xsl:value-of select="Hash/MD5"/>, SHA1 <xsl:value-of select="Hash/SHA1"/>)</xsl:if>
+          </p>
+        </xsl:when>
+      </xsl:choose>
+      <xsl:apply-templates select="Nodes/Node"/>
+    </div>
+  </xsl:template>
+
+  <!-- A cell whose data went to a file links to it; other cells show their text. -->
+  <xsl:template name="value">
+    <xsl:choose>
+      <xsl:when test="(Type = 'Binary' or Type = 'Image' or Type = 'Graphics') and Link != Title">
+        <a href="{$files}/{Link}"><xsl:value-of select="Title"/></a>
+      </xsl:when>
+      <xsl:otherwise><xsl:value-of select="Title"/></xsl:otherwise>
+    </xsl:choose>
+  </xsl:template>
+
+  <xsl:template match="Property">
+    <xsl:variable name="rows" select="Rows/Row[not(starts-with(Values/Value[1]/Title, '~~~###'))]"/>
+    <xsl:if test="$rows">
+      <table>
+        <xsl:for-each select="$rows">
+          <tr>
+            <th><xsl:value-of select="Values/Value[1]/Title"/></th>
+            <td><xsl:value-of select="Values/Value[2]/Title"/></td>
+          </tr>
+        </xsl:for-each>
+      </table>
+    </xsl:if>
+  </xsl:template>
+
+  <xsl:template match="Bookmarks">
+    <h2>Bookmarks</h2>
+    <table>
+      <xsl:for-each select="Bookmark">
+        <tr><td><xsl:value-of select="Title"/></td></tr>
+      </xsl:for-each>
+    </table>
+  </xsl:template>
+
+  <xsl:template match="Attachments">
+    <h2>Attachments</h2>
+    <table>
+      <xsl:for-each select="Attachment">
+        <tr><td><a href="{$files}/{UniqueFileName}"><xsl:value-of select="FileName"/></a></td></tr>
+      </xsl:for-each>
+    </table>
+  </xsl:template>
+
+  <xsl:template match="ProductInfo">
+    <p>Generated by <xsl:value-of select="ProductName"/><xsl:text> </xsl:text><xsl:value-of select="ProductVersion"/></p>
+  </xsl:template>
+
+  <xsl:template match="HLinks">
+    <xsl:if test="lastPageIndex != '1'">
+      <p class="nav">
+        <xsl:if test="backHLink != ''"><a href="{backHLink}">&lt;</a></xsl:if>
+        <a href="{firstPageHyp}"><xsl:value-of select="firstPageIndex"/></a>
+        <xsl:if test="backPage1Index != ''"><a href="{backPage1Hyp}"><xsl:value-of select="backPage1Index"/></a></xsl:if>
+        <xsl:if test="backPage2Index != ''"><a href="{backPage2Hyp}"><xsl:value-of select="backPage2Index"/></a></xsl:if>
+        <xsl:if test="currentPageIndex != '1' and currentPageIndex != lastPageIndex"><b><xsl:value-of select="currentPageIndex"/></b></xsl:if>
+        <xsl:if test="forwPage1Index != ''"><a href="{forwPage1Hyp}"><xsl:value-of select="forwPage1Index"/></a></xsl:if>
+        <xsl:if test="forwPage2Index != ''"><a href="{forwPage2Hyp}"><xsl:value-of select="forwPage2Index"/></a></xsl:if>
+        <a href="{lastPageHyp}"><xsl:value-of select="lastPageIndex"/></a>
+        <xsl:if test="forwHLink != ''"><a href="{forwHLink}">&gt;</a></xsl:if>
+      </p>
+    </xsl:if>
+  </xsl:template>
+</xsl:stylesheet>

@@ -1,0 +1,29 @@
+using System.Threading;
+using GALRALIX;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void LoaderRefusesTheLicenceAndReportsItsPlugins()
+		{
+			Program.Start();
+			string error = null;
+			int plugins = 0;
+			var done = new ManualResetEvent(false);
+			var loader = new GALRALIX.PluginManager.Loader();
+			loader.PluginFound += delegate { plugins++; };
+			loader.Initialized += delegate { done.Set(); };
+			loader.ErrorInitialized += delegate (string message) { error = message; done.Set(); };
+
+			loader.Initialize(Common.Service, "", new System.Version(1, 0, 0, 0));
+
+			Assert.True(done.WaitOne(30000));
+			Assert.Equal("PDAConstructor.ctor.UnableLoadCore", error);
+			Assert.False(loader.IsInitialized);
+			Assert.True(plugins > 0);
+		}
+	}
+}
