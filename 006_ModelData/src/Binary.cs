@@ -18,6 +18,14 @@ namespace Model.Data
 		{
 		}
 
+		/// <summary>
+		/// A binary that stands for more than its bytes (a map, a file).
+		/// </summary>
+		public Binary(TreeItem parent, Meaning meaning, DataType dataType)
+			: base(parent, meaning, dataType)
+		{
+		}
+
 		public abstract Stream ToStream();
 	}
 }

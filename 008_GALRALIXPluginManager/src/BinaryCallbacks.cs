@@ -8,7 +8,7 @@ namespace GALRALIX.PluginManager
 	/// over the node's content, or zero on failure.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public class BinaryCallbacks : NodeCallbacks
+	public class BinaryCallbacks : INodeCallbacks
 	{
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 		public delegate IntPtr GetStreamEventHandler(IntPtr This);
@@ -16,8 +16,15 @@ namespace GALRALIX.PluginManager
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 		public delegate IntPtr GetStreamWithParamEventHandler(IntPtr This, uint cashSize);
 
+		public IntPtr SetProperty;
 		public IntPtr GetWriteStream;
 		public IntPtr GetReadStream;
 		public IntPtr GetReadStreamWithParam;
+
+		IntPtr INodeCallbacks.SetPropertyPointer
+		{
+			get { return SetProperty; }
+			set { SetProperty = value; }
+		}
 	}
 }

@@ -9,7 +9,7 @@ namespace GALRALIX.PluginManager
 	/// through the out argument (a pointer to a pointer on the native side).
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public class FolderCallbacks : NodeCallbacks
+	public class FolderCallbacks : INodeCallbacks
 	{
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 		public delegate int CreateFolderEventHandler(IntPtr This, [MarshalAs(UnmanagedType.LPWStr)] string name, out FolderCallbacks folderCallbacks);
@@ -23,8 +23,15 @@ namespace GALRALIX.PluginManager
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 		public delegate int CreateBinaryEventHandler(IntPtr This, [MarshalAs(UnmanagedType.LPWStr)] string name, out BinaryCallbacks binaryCallbacks);
 
+		public IntPtr SetProperty;
 		public IntPtr CreateFolder;
 		public IntPtr CreateTable;
 		public IntPtr CreateBinary;
+
+		IntPtr INodeCallbacks.SetPropertyPointer
+		{
+			get { return SetProperty; }
+			set { SetProperty = value; }
+		}
 	}
 }

@@ -15,7 +15,7 @@ namespace GALRALIX.PluginManager
 		protected IStorageModel currentModel_;
 		protected TreeItem treeNode_;
 		protected FolderWrapper parent_;
-		protected NodeCallbacks callbacks_;
+		protected INodeCallbacks callbacks_;
 		protected Foundation.DelegatesPool delegatesPool_ = new Foundation.DelegatesPool();
 
 		protected INodeWrapper(IStorageModel model, TreeItem treeNode, FolderWrapper parent)
@@ -46,7 +46,7 @@ namespace GALRALIX.PluginManager
 		/// </summary>
 		protected void InitCallbacks()
 		{
-			callbacks_.SetProperty = delegatesPool_.AddDelegate(new NodeCallbacks.SetPropertyEventHandler(OnSetProperty));
+			callbacks_.SetPropertyPointer = delegatesPool_.AddDelegate(new NodeCallbacks.SetPropertyEventHandler(OnSetProperty));
 		}
 
 		private int OnSetProperty(IntPtr This, string name, string value)

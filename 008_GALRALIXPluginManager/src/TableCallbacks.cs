@@ -7,7 +7,7 @@ namespace GALRALIX.PluginManager
 	/// Callbacks of a table node.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	public class TableCallbacks : NodeCallbacks
+	public class TableCallbacks : INodeCallbacks
 	{
 		/// <summary>
 		/// values points to count UTF-16 strings, one per column in header order. Returns 1 on
@@ -16,6 +16,13 @@ namespace GALRALIX.PluginManager
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 		public delegate int AddRowEventHandler(IntPtr This, int count, IntPtr values);
 
+		public IntPtr SetProperty;
 		public IntPtr AddRow;
+
+		IntPtr INodeCallbacks.SetPropertyPointer
+		{
+			get { return SetProperty; }
+			set { SetProperty = value; }
+		}
 	}
 }

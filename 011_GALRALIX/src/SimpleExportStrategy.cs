@@ -139,6 +139,9 @@ namespace GALRALIX
 
 				targetStream = new FileStream(fullFileName, FileMode.Create, FileAccess.Write);
 				GALRALIX.DatabaseModel.Disk.Utils.Copy(cellStream, targetStream);
+				// Closed before hashing, so the hash reads the whole file and no open writer locks it.
+				targetStream.Close();
+				targetStream = Stream.Null;
 
 				if (createHashFiles_)
 				{

@@ -584,8 +584,9 @@ namespace GALRALIX
 		public static void ExportGrid(Table grid, string path, string filename)
 		{
             exportEngine_.SetStrategy(new SimpleExportStrategy(false));
+			// The grid is copied with its columns and rows; a bare node would write an empty file.
 			exportEngine_.ExportGrid(
-				new ReportTableNode(grid.GetPath().FullBaseName, grid.Icon, grid), 
+				ExportCallback.ConvertToReportGrid(grid), 
 				path, filename);
 		}
 

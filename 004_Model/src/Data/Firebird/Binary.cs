@@ -15,7 +15,12 @@ namespace Model.Data.Firebird
 		private StorageModel model_;
 
 		public Binary(StorageModel model, int id, Model.Data.TreeItem parent, string title, DataType dataType, IconType icon)
-			: base(parent, dataType)
+			: this(model, id, parent, title, Meaning.Binary, dataType, icon)
+		{
+		}
+
+		public Binary(StorageModel model, int id, Model.Data.TreeItem parent, string title, Meaning meaning, DataType dataType, IconType icon)
+			: base(parent, meaning, dataType)
 		{
 			model_ = model;
 			id_ = id;

@@ -116,7 +116,7 @@ namespace Model.Data.Storage.Firebird
 			}
 			if (kind == Schema.KindBinary)
 			{
-				Model.Data.Firebird.Binary binary = new Model.Data.Firebird.Binary(model, id, parent, title, dataType, icon);
+				Model.Data.Firebird.Binary binary = new Model.Data.Firebird.Binary(model, id, parent, title, meaning, dataType, icon);
 				binary.SetLoaded(checkState, internalInfo, hashes);
 				return binary;
 			}

@@ -20,7 +20,7 @@ namespace Model.Data.Storage.Firebird.Factory
 		}
 
 		/// <summary>
-		/// A Table meaning gives a table, a Binary meaning a binary, any other a folder; a null
+		/// A Table meaning gives a table, a Binary, Map or File meaning a binary, any other a folder; a null
 		/// parent means the root.
 		/// </summary>
 		public TreeItem CreateTreeNode(TreeItem parent, string title, Meaning meaning)
@@ -32,10 +32,10 @@ namespace Model.Data.Storage.Firebird.Factory
 				int id = FirebirdCaseWrapper.InsertItem(model_, owner, title, meaning, Schema.KindTable, DataType.None, IconType.Grid);
 				item = new Model.Data.Firebird.Table(model_, id, owner, title, meaning, IconType.Grid);
 			}
-			else if (meaning == Meaning.Binary)
+			else if (meaning == Meaning.Binary || meaning == Meaning.Map || meaning == Meaning.File)
 			{
 				int id = FirebirdCaseWrapper.InsertItem(model_, owner, title, meaning, Schema.KindBinary, DataType.Binary, IconType.Binary);
-				item = new Model.Data.Firebird.Binary(model_, id, owner, title, DataType.Binary, IconType.Binary);
+				item = new Model.Data.Firebird.Binary(model_, id, owner, title, meaning, DataType.Binary, IconType.Binary);
 			}
 			else
 			{

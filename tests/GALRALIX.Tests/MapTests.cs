@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using GALRALIX;
+using GALRALIX.MapViewer;
+using GlacialComponents.Controls.GlacialTreeList;
+using Model.Data;
+using Model.Data.Storage;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	/// <summary>
+	/// View > Map and View > Placemarks: a map node selected in the case goes through
+	/// MapViewManager (WaitingForm, OperationsManager, parse thread) into the map view (the
+	/// EARTHLib stand-in) and the placemarks tree.
+	/// </summary>
+	public class MapTests
+	{
+		private const string ThreePlacemarks =
+			"<?xml version='1.0' encoding='UTF-8'?>" +
+			"<kml xmlns='http://www.opengis.net/kml/2.2'><Document><name>Track</name>" +
+			"<Placemark><name>Home</name><TimeStamp><when>2009-05-01T10:00:00Z</when></TimeStamp><Point><coordinates>30.5234,50.4501,120</coordinates></Point></Placemark>" +
+			"<Placemark><name>Work</name><Point><coordinates>30.6100,50.4300,95</coordinates></Point></Placemark>" +
+			"<Placemark><name>Shop</name><Point><coordinates>30.4000,50.5000,150</coordinates></Point></Placemark>" +
+			"</Document></kml>";
+
+		private const string NoPlacemarks =
+			"<?xml version='1.0' encoding='UTF-8'?><kml xmlns='http://www.opengis.net/kml/2.2'><Document><name>Empty</name></Document></kml>";
+
+		[Fact]
+		public void SelectingAKmlNodeFillsThePlacemarksAndUncheckingHidesOneOnTheMap()
+		{
+			EARTHLib.ApplicationGEClass.Install();
+			Binary node = NewCaseWithMap("track.kml", Encoding.UTF8.GetBytes(ThreePlacemarks));
+			Assert.True(Common.MapViewManager.CanView(node));
+
+			using (MapViewTabPage mapPage = new MapViewTabPage())
+			using (MapTreeViewTabPage treePage = new MapTreeViewTabPage())
+			{
+				MapTreeViewControl tree = Common.MapViewManager.MapTreeView;
+				MapViewControl map = Common.MapViewManager.MapView;
+
+				Common.Manager.SelectedNode = node;
+				Pump(() => tree.Nodes.Count > 0 && map.IsReady);
+
+				GTLTreeNode root = tree.Nodes[0];
+				Assert.Equal("Track", root.Text);
+				Assert.Equal(3, root.Nodes.Count);
+				Assert.Equal("Home", root.Nodes[0].Text);
+				Assert.Equal("30.5234", root.Nodes[0].SubItems[0].Text);
+				Assert.Equal("50.4501", root.Nodes[0].SubItems[1].Text);
+				Assert.Equal("120", root.Nodes[0].SubItems[2].Text);
+				Assert.Equal("Shop", root.Nodes[2].Text);
+
+				Placemark work = (Placemark)root.Nodes[1].Tag;
+				Assert.True(map.GetVisible(work.Tag));
+				root.Nodes[1].Checked = false;
+				Assert.False(map.GetVisible(work.Tag));
+				Assert.True(map.GetVisible(((Placemark)root.Nodes[0].Tag).Tag));
+			}
+		}
+
+		[Fact]
+		public void AKmlWithoutPlacemarksShowsAnEmptyTree()
+		{
+			EARTHLib.ApplicationGEClass.Install();
+			Binary node = NewCaseWithMap("empty.kml", Encoding.UTF8.GetBytes(NoPlacemarks));
+
+			using (MapViewTabPage mapPage = new MapViewTabPage())
+			using (MapTreeViewTabPage treePage = new MapTreeViewTabPage())
+			{
+				MapTreeViewControl tree = Common.MapViewManager.MapTreeView;
+				Common.Manager.SelectedNode = node;
+				Pump(() => tree.Nodes.Count > 0);
+
+				Assert.Equal(1, tree.Nodes.Count);
+				Assert.Equal(0, tree.Nodes[0].Nodes.Count);
+			}
+		}
+
+		internal static Binary NewCaseWithMap(string name, byte[] data)
+		{
+			Program.Start();
+			Common.Manager.SelectedNode = null;
+			if (Common.Model == null)
+			{
+				Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
+			}
+			Common.Model.New(Program.TempPath("map" + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension")));
+			TreeItem folder = Common.Model.Factory.CreateTreeNode(null, "GPS", Meaning.Folder);
+			Binary node = (Binary)Common.Model.Factory.CreateTreeNode(folder, name, Meaning.Map);
+			using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(node))
+			{
+				stream.Write(data, 0, data.Length);
+			}
+			return node;
+		}
+
+		internal static void Pump(Func<bool> done)
+		{
+			DateTime end = DateTime.Now.AddSeconds(20);
+			while (!done() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+			Application.DoEvents();
+		}
+	}
+}
