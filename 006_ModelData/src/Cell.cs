@@ -190,6 +190,32 @@ namespace Model.Data
 			};
 		}
 		
+		/// <summary>
+		/// Cells are equal when they hold the same type and the same bytes, wherever they are kept
+		/// (the comparer pairs the rows of two cases' tables by this).
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			Cell aCell = obj as Cell;
+			if (aCell == null || aCell.DataType != DataType)
+				return false;
+			if (data_ == null || aCell.data_ == null)
+				return data_ == aCell.data_;
+			if (data_.Length != aCell.data_.Length)
+				return false;
+			for (int i = 0; i < data_.Length; i++)
+			{
+				if (data_[i] != aCell.data_[i])
+					return false;
+			}
+			return true;
+		}
+
+		public override int GetHashCode()
+		{
+			return (int)DataType ^ (data_ == null ? 0 : data_.Length);
+		}
+
 		#endregion
 		
 		#region IDisposable implementation

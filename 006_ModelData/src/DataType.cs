@@ -37,7 +37,8 @@ namespace Model.Data
 		Reference,
 		Member,
 		TYPE_CODE,
-		Cell,
 		Line,
+		// The RTF view's name for a rich-text cell (RTFViewTabPage shows a Cell value as RTF).
+		Cell = RtfText,
 	}
 }

@@ -19,15 +19,19 @@ namespace Model.Data
 		// export walks them as folders, so both names are the folder.
 		Subroot = Folder,
 		PhisicalFolder = Folder,
+		// The Excel report walks folders as categories (ExportCallback.GetGridNodes/GetBinaryNode).
+		Category = Folder,
 		Directory,
 		DIRECTORY = Directory,
 		CustomFolder,
 		FileSystemFolder,
 		Container,
-		ItemList,
-		GroupList,
-		Category,
-		Section,
+		// The workspace tree's names of the folder kinds it expands (MainTreeList.PopulateNode):
+		// a folder is a list of items, a device a group of lists.
+		ItemList = Folder,
+		GroupList = Device,
+		// Keeps its number (and those after it) as before the two names above were joined.
+		Section = Container + 3,
 		Bunch,
 		Bundle,
 		Table,
@@ -35,7 +39,8 @@ namespace Model.Data
 		// A grid as the report and export trees name it (ReportTableNode, ExportStrategy).
 		GridValue = Table,
 		Properties = Table,
-		ListTable,
+		// The Excel report collects tables as list tables (ExportCallback.GetGridNodes).
+		ListTable = Table,
 		ItemsTable,
 		xlsTable,
 		Column,

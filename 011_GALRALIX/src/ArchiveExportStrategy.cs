@@ -342,7 +342,8 @@ public class ArchiveExportStrategy : ExportStrategy
 			if (createHashFiles_)
 			{
 				Hashes hashes = Utils.Utils.getHashes(node.Stream, false);
-				using (MemoryStream stream = new MemoryStream())
+				// Not disposed here: the archiver reads the hash stream when the archive is written.
+				MemoryStream stream = new MemoryStream();
 				{
 					XmlSerializer serial = new XmlSerializer(typeof(Hashes));
 					serial.Serialize(stream, hashes);

@@ -264,14 +264,17 @@ namespace GALRALIX
 			// if the item is in first position, do nothing
 			if (index != 0)
 			{
+				// Both check states are read before the swap: whether replacing an item keeps the
+				// state of its position differs between list box implementations (Mono moves it).
+				bool selected = checkedListBoxColumns.GetItemChecked(index);
+				bool other = checkedListBoxColumns.GetItemChecked(index - 1);
 				// swap the item with the one above it
 				checkedListBoxColumns.Items[index] = checkedListBoxColumns.Items[index - 1];
 				checkedListBoxColumns.Items[index - 1] = type;
-				bool selected = checkedListBoxColumns.GetItemChecked(index);
 				// Check state is swapped along with the items so each column keeps its visibility.
 				// Each SetItemChecked raises ItemCheck, which applies the last-visible-column
 				// rule.
-				checkedListBoxColumns.SetItemChecked(index, checkedListBoxColumns.GetItemChecked(index - 1));
+				checkedListBoxColumns.SetItemChecked(index, other);
 				checkedListBoxColumns.SetItemChecked(index - 1, selected);
 				// Moving the selection with the item raises SelectedIndexChanged, which refreshes
 				// the Move Up and Move Down states for the new position.
@@ -290,11 +293,12 @@ namespace GALRALIX
 			// if the item is in last position, do nothing
 			if (index != checkedListBoxColumns.Items.Count - 1)
 			{
+				bool selected = checkedListBoxColumns.GetItemChecked(index);
+				bool other = checkedListBoxColumns.GetItemChecked(index + 1);
 				// swap the item with the one below it
 				checkedListBoxColumns.Items[index] = checkedListBoxColumns.Items[index + 1];
 				checkedListBoxColumns.Items[index + 1] = type;
-				bool selected = checkedListBoxColumns.GetItemChecked(index);
-				checkedListBoxColumns.SetItemChecked(index, checkedListBoxColumns.GetItemChecked(index + 1));
+				checkedListBoxColumns.SetItemChecked(index, other);
 				checkedListBoxColumns.SetItemChecked(index + 1, selected);
 				checkedListBoxColumns.SelectedIndex = index + 1;
 			}

@@ -71,6 +71,8 @@ namespace GALRALIX
             options_ = new Options();
 
             service_ = ReadService();
+            // Models take the edition at construction: the old format's encoding and extension follow it.
+            modelPool_.ServiceOfModel = service_;
 
             GALRALIX.ResourceManager.Initialize(options_.Language, service_);
 

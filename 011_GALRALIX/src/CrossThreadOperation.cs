@@ -15,6 +15,7 @@ namespace GALRALIX
 
 		public static void Invoke(Control control, Func func)
 		{
+			control = Owner(control);
 			if (control != null && control.InvokeRequired)
 			{
 				control.Invoke(func);
@@ -32,6 +33,7 @@ namespace GALRALIX
 		/// </summary>
 		public static void Invoke(Control control, FuncWithArgs func, object[] args)
 		{
+			control = Owner(control);
 			if (control != null && control.InvokeRequired)
 			{
 				control.Invoke(func, new object[] { args });
@@ -45,6 +47,21 @@ namespace GALRALIX
 		public static void Invoke(Control control, FuncWithArgs func, object arg)
 		{
 			Invoke(control, func, new object[] { arg });
+		}
+
+		/// <summary>
+		/// The control whose window runs the call, as .NET picks it: the control itself or, while
+		/// it has no handle yet, its nearest parent that has one; null when none has (the call
+		/// then runs at once). Mono's InvokeRequired would otherwise ask for a window that does
+		/// not exist yet, and its Invoke throw.
+		/// </summary>
+		private static Control Owner(Control control)
+		{
+			while (control != null && !control.IsHandleCreated)
+			{
+				control = control.Parent;
+			}
+			return control;
 		}
 	}
 }

@@ -149,13 +149,13 @@ namespace GALRALIX
 
 		#region private functions
 		/// <summary>
-		/// Requires: value != null.
+		/// A null value (a report cell made from text only) writes nothing.
 		/// </summary>
 		protected void CheckAndSaveValue(AbstractItemModel val, string path)
 		{
 			// Only binary values produce a file; other types are ignored and appear only as text
 			// in the grid.
-			if (ModelUtils.IsBinaryType(val.DataType))
+			if (val != null && ModelUtils.IsBinaryType(val.DataType))
 			{
 				// The value's text form, with characters invalid in file names corrected, becomes
 				// the file name, so two values with the same text target the same file.

@@ -63,6 +63,8 @@ namespace GALRALIX
 			this.splitContainer_.SuspendLayout();
 			this.SuspendLayout();
 			this.splitContainer_.Dock = DockStyle.Fill;
+			// The list of names keeps its width when the pane grows; the thumbnails get the rest.
+			this.splitContainer_.FixedPanel = FixedPanel.Panel1;
 			this.splitContainer_.SplitterDistance = 180;
 			this.splitContainer_.Panel1.Controls.Add(this.treeView_);
 			this.splitContainer_.Panel2.Controls.Add(this.listView_);

@@ -260,8 +260,9 @@ namespace GALRALIX
 				{
 					PopulateNode(pos.Node, 
 						item.ParentNode as MainTreeListNode);
-					return FindNode(node, 
-						item.ParentNode as MainTreeListNode);
+					// PopulateNode has removed the placeholder, so it no longer has a parent;
+					// the search restarts on pos, the node it was under.
+					return FindNode(node, pos);
 				}
 
 				MainTreeListNode result = FindNode(node, p);

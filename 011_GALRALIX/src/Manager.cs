@@ -722,8 +722,8 @@ namespace GALRALIX
 			if (Common.Manager.SelectedNode == null)
 				return;
 			
-			// Only tables and values can be exported. Other node kinds return silently.
-			if (Common.Manager.SelectedNode.Meaning != Meaning.Table && Common.Manager.SelectedNode.Meaning != Meaning.Value)
+			// Only tables and values (a binary node is its own value) can be exported. Other node kinds return silently.
+			if (Common.Manager.SelectedNode.Meaning != Meaning.Table && Common.Manager.SelectedNode.Meaning != Meaning.Value && Common.Manager.SelectedNode.Meaning != Meaning.Binary)
 				return;
 
 			if (Common.Manager.SelectedNode.Meaning == Meaning.Table)

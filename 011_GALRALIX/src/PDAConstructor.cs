@@ -1425,14 +1425,14 @@ namespace GALRALIX
         }
 
         /// <summary>
-        /// Keeps the two language items mutually exclusive by swapping their check states.
-        /// Whichever ends up checked decides the stored language.
+        /// Keeps the two language items mutually exclusive: the clicked item ends up checked and
+        /// decides the stored language, which the string tables take at the next start.
         /// </summary>
         private void menuItemLanguage_Click(object sender, EventArgs args)
         {
-            bool englishChecked = this.menuItemEnglish.Checked;
-            this.menuItemEnglish.Checked = this.menuItemRussian.Checked;
-            this.menuItemRussian.Checked = englishChecked;
+            // CheckOnClick has already turned the clicked item over: the clicked item decides.
+            this.menuItemRussian.Checked = sender == this.menuItemRussian;
+            this.menuItemEnglish.Checked = !this.menuItemRussian.Checked;
             if (this.menuItemRussian.Checked)
             {
                 Common.Options.Language = Language.RU;
@@ -2013,7 +2013,8 @@ namespace GALRALIX
                     this.menuItemTools.DropDownItems.AddRange(new ToolStripItem[] {
                                 this.menuItemAcquisitionData,
                                 this.menuItem18,
-                                this.menuItemOptions});
+                                this.menuItemOptions,
+                                this.menuItemLanguage});
                     break;
                 case ServiceEnum.Zalvetor:
                     this.menuItemTools.DropDownItems.AddRange(new ToolStripItem[] {
@@ -2031,7 +2032,8 @@ namespace GALRALIX
                                 this.menuItemPalmEmulator,
                                 this.menuItemSimCloner,
                                 this.menuItem19,
-                                this.menuItemOptions});
+                                this.menuItemOptions,
+                                this.menuItemLanguage});
                     break;
                 case ServiceEnum.Device7:
                     this.menuItemTools.DropDownItems.AddRange(new ToolStripItem[] {
@@ -2042,7 +2044,8 @@ namespace GALRALIX
                                 this.menuItem16,
                                 this.menuItemComparer,
                                 this.menuItem19,
-                                this.menuItemOptions});
+                                this.menuItemOptions,
+                                this.menuItemLanguage});
                     break;
             }
 

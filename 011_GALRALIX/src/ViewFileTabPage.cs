@@ -263,7 +263,7 @@ namespace GALRALIX
             {
                 return false;
             }
-            if (node.Meaning != Meaning.File)
+            if (node.Meaning != Meaning.File && node.Meaning != Meaning.Binary)
             {
                 return false;
             }
@@ -301,7 +301,7 @@ namespace GALRALIX
             {
                 return CategoryType.Unknown;
             }
-            if (node.Meaning != Meaning.File)
+            if (node.Meaning != Meaning.File && node.Meaning != Meaning.Binary)
             {
                 return CategoryType.Unknown;
             }
@@ -351,7 +351,7 @@ namespace GALRALIX
         {
             CrossThreadOperation.Invoke(this, new CrossThreadOperation.Func(() =>
             {
-                if (type == CategoryType.Image)
+                if (type == CategoryType.Image || type == CategoryType.All)
                 {
                     ProcessValueImage(value);
                 }

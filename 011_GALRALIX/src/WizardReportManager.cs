@@ -1209,7 +1209,7 @@ namespace GALRALIX
 		{
 			// The Internal folder is recreated empty on each PDF run, and the resources are saved
 			// into it under fixed names such as "Logo.JPEG".
-			string tempFileName = dirName + "\\" + "Internal" + "\\";
+			string tempFileName = dirName + Path.DirectorySeparatorChar + "Internal" + Path.DirectorySeparatorChar;
 			Utils.FileSystemUtils.DeleteDirectory(tempFileName);
 			Directory.CreateDirectory(tempFileName);
 
@@ -1572,8 +1572,8 @@ namespace GALRALIX
 				dirNameRowToPass.Values.Add(new ReportCell("~~~###DIRNAME###~~~"));
 				dirNameRowToPass.Values.Add(new ReportCell(dirNameToPass));
 				ReportRow htmlDirNameRowToPass = new ReportRow();
-				dirNameRowToPass.Values.Add(new ReportCell("~~~###HTMLDIRNAME###~~~"));
-				dirNameRowToPass.Values.Add(new ReportCell(xmlFileDirectoryName));
+				htmlDirNameRowToPass.Values.Add(new ReportCell("~~~###HTMLDIRNAME###~~~"));
+				htmlDirNameRowToPass.Values.Add(new ReportCell(xmlFileDirectoryName));
 				modelRootNode.Property.Rows.Add(dirNameRowToPass);
 				modelRootNode.Property.Rows.Add(htmlDirNameRowToPass);
 
@@ -1648,8 +1648,9 @@ namespace GALRALIX
 
 				OnProgressChanged(75, null);
 #endregion
-				// save userconfig xml with fonts dependencies
-				string configPath = System.Windows.Forms.Application.StartupPath + @"/fonts/userconfig.xml";
+				// save userconfig xml with fonts dependencies (shipped beside the program's assembly, which
+				// is the startup folder when the program runs itself)
+				string configPath = Path.Combine(Path.GetDirectoryName(typeof(WizardReportManager).Assembly.Location), "fonts", "userconfig.xml");
 				// The font paths are written into userconfig.xml before generation so the report
 				// library can embed the Unicode font.
 				TuneUserConfig(configPath);

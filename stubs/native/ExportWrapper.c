@@ -119,11 +119,16 @@ static char *EntryName(unsigned int index)
     return name;
 }
 
-/* Reads the whole stream into a new buffer. */
+/* Reads the whole stream, from its start, into a new buffer. */
 static int ReadAll(TransferStream *stream, unsigned char **data, zip_uint64_t *length)
 {
     size_t capacity = CHUNK, used = 0;
-    unsigned char *buffer = malloc(capacity);
+    int64_t position = 0;
+    unsigned char *buffer;
+    /* An item's stream may have been read before (e.g. hashed), so it is rewound first. */
+    if (stream->Seek(stream, 0, 0, &position) != 0)
+        return ERROR_ITEM;
+    buffer = malloc(capacity);
     if (buffer == NULL)
         return ERROR_MEMORY;
     for (;;)

@@ -16,6 +16,7 @@ const LdrHostedPlugin ldr_hosted_plugins[] =
 {
     { "FilePhone.plg", "File phone", "Reads a phone dump file of the stand-in format", "Stand-in", 1, LDR_PLUGIN_ACQUISITION },
     { "BackupImport.plg", "Backup import", "Imports a phone backup file of the stand-in format", "Stand-in", 2, LDR_PLUGIN_IMAGE },
+    { "TowerImport.plg", "TowerImport", "Imports tower and call files", "Stand-in towers", 5, LDR_PLUGIN_IMAGE },
     { "Stick.plg", "Stand-in stick", "Reads the stick bases of a stand-in stick folder or .stk file", "Stand-in", 3, LDR_PLUGIN_CSI },
     { "SimCloner.plg", "Stand-in SIM cloner", "Clones a SIM card image of the stand-in format", "Stand-in", 4, LDR_PLUGIN_SIMCLONER },
 };

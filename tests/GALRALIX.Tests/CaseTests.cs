@@ -1,9 +1,13 @@
+using System.Collections;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using GALRALIX;
+using GALRALIX.GUI.MWF;
 using Model.Data;
 using Model.Data.Storage;
+using Model.Services;
+using Model.Utils;
 using Xunit;
 
 namespace GALRALIX.Tests
@@ -15,6 +19,35 @@ namespace GALRALIX.Tests
 			return Program.TempPath(name + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"));
 		}
 
+		/// <summary>
+		/// File > New after its dialog: the open model leaves the pool and a new one takes the path.
+		/// </summary>
+		private static void NewCase(string path)
+		{
+			if (Common.Model != null)
+			{
+				Common.Model.Close();
+				Common.ModelPool.Remove(Common.Model);
+			}
+			Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
+			Common.Model.New(path);
+		}
+
+		/// <summary>
+		/// File > Save As after its dialog: SaveAs queued on the model's worker, run by the waiting form.
+		/// </summary>
+		private static void SaveAs(string path)
+		{
+			Common.Model.Services.OperationsManager.ThreadFunc = new OperationsManager.ParametrizedThreadStart(delegate (object file) { Common.Model.SaveAs(file as string); });
+			Common.Model.Services.OperationsManager.Parameter = path;
+			new WaitingForm().ShowDialog();
+		}
+
+		private static string[] Titles(TreeItem item)
+		{
+			return item.Cast<TreeItem>().Select(c => c.GetPath().FullBaseName).ToArray();
+		}
+
 		[Fact]
 		public void NewSaveCloseOpenGiveTheSameTree()
 		{
@@ -22,12 +55,7 @@ namespace GALRALIX.Tests
 			MainTreeList tree = new MainTreeList(new Container());
 			string path = CasePath("case");
 
-			// File > New after its dialog: a model from the pool, New on the chosen path.
-			if (Common.Model == null)
-			{
-				Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
-			}
-			Common.Model.New(path);
+			NewCase(path);
 			Assert.True(File.Exists(path));
 
 			var factory = Common.Model.Factory;
@@ -49,21 +77,91 @@ namespace GALRALIX.Tests
 
 			Common.MainLogic.FileCommands.Close(true);
 			Assert.Equal(string.Empty, Common.Model.GetPath());
+			Assert.Empty(tree.Nodes);
 
 			Common.MainLogic.FileCommands.OpenFile(path);
 			Assert.Equal(path, Common.Model.GetPath());
 			Assert.Single(tree.Nodes);
 			TreeItem phone = Common.Model.Root.Cast<TreeItem>().Single();
-			TreeItem[] children = phone.Cast<TreeItem>().ToArray();
-			Assert.Equal(new[] { "Contacts", "photo.jpg" }, children.Select(c => c.GetPath().FullBaseName).ToArray());
-			Table contacts = (Table)children[0];
+			Assert.Equal(new[] { "Contacts", "photo.jpg" }, Titles(phone));
+			Table contacts = (Table)phone.Cast<TreeItem>().First();
 			Assert.Equal("Name", contacts.Header.ItemAt(0).Cell.ToString());
 			Assert.Equal("Alice", contacts.ItemAt(0).ItemAt(0).ToString());
-			using (Stream stream = ((Binary)children[1]).ToStream())
+			using (Stream stream = ((Binary)phone.Cast<TreeItem>().Last()).ToStream())
 			{
 				byte[] data = new byte[4];
 				Assert.Equal(3, stream.Read(data, 0, 4));
 			}
+		}
+
+		[Fact]
+		public void SaveAsMovesTheCaseAndCloseDropsWhatIsNotSaved()
+		{
+			Program.Start();
+			string first = CasePath("first");
+			string second = CasePath("second");
+			NewCase(first);
+
+			Common.Model.Factory.CreateTreeNode(null, "Saved", Meaning.Folder);
+			SaveAs(second);
+			Assert.Equal(second, Common.Model.GetPath());
+			Assert.False(Common.Model.IsDirty);
+
+			Common.Model.Factory.CreateTreeNode(null, "Unsaved", Meaning.Folder);
+			Common.MainLogic.FileCommands.Close(true);
+
+			Common.MainLogic.FileCommands.OpenFile(second);
+			Assert.Equal(new[] { "Saved" }, Titles(Common.Model.Root));
+			Common.MainLogic.FileCommands.OpenFile(first);
+			Assert.Empty(Titles(Common.Model.Root));
+		}
+
+		[Fact]
+		public void RecentFilesListTheOpenedCasesOnceAndReopenThem()
+		{
+			Program.Start();
+			string first = CasePath("first");
+			string second = CasePath("second");
+			NewCase(second);
+			Common.Model.Factory.CreateTreeNode(null, "Second", Meaning.Folder);
+			Common.MainLogic.FileCommands.Save();
+			NewCase(first);
+
+			Common.MainLogic.FileCommands.OpenFile(second);
+			Common.MainLogic.FileCommands.OpenFile(first);
+			Common.MainLogic.FileCommands.OpenFile(second);
+
+			// The File > Recent files menu lists these, the newest first.
+			string[] recent = Common.Settings.RecentFilesList.Cast<Add>().Select(a => a.value).ToArray();
+			Assert.True(recent.Length <= 4);
+			Assert.Equal(new[] { first, second }, recent.Skip(recent.Length - 2).ToArray());
+			Assert.Single(recent, second);
+
+			Common.MainLogic.FileCommands.Close(true);
+			Common.MainLogic.FileCommands.OpenFile(recent.Last());
+			Assert.Equal(new[] { "Second" }, Titles(Common.Model.Root));
+		}
+
+		[Fact]
+		public void OpenRefusesAMissingOrForeignFileAndLeavesNoCaseOpen()
+		{
+			Program.Start();
+			NewCase(CasePath("case"));
+			string missing = CasePath("missing");
+			string foreign = CasePath("foreign");
+			File.WriteAllText(foreign, "not a case");
+
+			foreach (string path in new[] { missing, foreign })
+			{
+				ModelException error = Assert.Throws<ModelException>(() => Common.Model.Open(path));
+				Assert.Equal("Model.Error.CannotOpen", error.FormattedMessage);
+				Assert.Equal(path, error.Param);
+				Assert.Equal(string.Empty, Common.Model.GetPath());
+				Assert.Empty(Titles(Common.Model.Root));
+			}
+
+			// Nothing unsaved: Exit and the other commands go on without asking.
+			Assert.False(Common.MainLogic.FileCommands.ConditionalSave());
 		}
 	}
 }

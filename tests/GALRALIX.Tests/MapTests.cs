@@ -36,8 +36,7 @@ namespace GALRALIX.Tests
 			Binary node = NewCaseWithMap("track.kml", Encoding.UTF8.GetBytes(ThreePlacemarks));
 			Assert.True(Common.MapViewManager.CanView(node));
 
-			using (MapViewTabPage mapPage = new MapViewTabPage())
-			using (MapTreeViewTabPage treePage = new MapTreeViewTabPage())
+			CreatePages();
 			{
 				MapTreeViewControl tree = Common.MapViewManager.MapTreeView;
 				MapViewControl map = Common.MapViewManager.MapView;
@@ -49,9 +48,9 @@ namespace GALRALIX.Tests
 				Assert.Equal("Track", root.Text);
 				Assert.Equal(3, root.Nodes.Count);
 				Assert.Equal("Home", root.Nodes[0].Text);
-				Assert.Equal("30.5234", root.Nodes[0].SubItems[0].Text);
-				Assert.Equal("50.4501", root.Nodes[0].SubItems[1].Text);
-				Assert.Equal("120", root.Nodes[0].SubItems[2].Text);
+				Assert.Equal("30.5234", root.Nodes[0].SubItems[1].Text);
+				Assert.Equal("50.4501", root.Nodes[0].SubItems[2].Text);
+				Assert.Equal("120", root.Nodes[0].SubItems[3].Text);
 				Assert.Equal("Shop", root.Nodes[2].Text);
 
 				Placemark work = (Placemark)root.Nodes[1].Tag;
@@ -68,21 +67,78 @@ namespace GALRALIX.Tests
 			EARTHLib.ApplicationGEClass.Install();
 			Binary node = NewCaseWithMap("empty.kml", Encoding.UTF8.GetBytes(NoPlacemarks));
 
-			using (MapViewTabPage mapPage = new MapViewTabPage())
-			using (MapTreeViewTabPage treePage = new MapTreeViewTabPage())
+			CreatePages();
 			{
 				MapTreeViewControl tree = Common.MapViewManager.MapTreeView;
 				Common.Manager.SelectedNode = node;
 				Pump(() => tree.Nodes.Count > 0);
 
 				Assert.Equal(1, tree.Nodes.Count);
+				Assert.Equal("Empty", tree.Nodes[0].Text);
 				Assert.Equal(0, tree.Nodes[0].Nodes.Count);
+			}
+		}
+
+		/// <summary>
+		/// A .gps map is the KML encrypted with Blowfish (ECB, the key GPSWrapper holds), padded to
+		/// whole blocks with the padding count in every added byte. Written compact (no white
+		/// space between elements), which the KML parser must read as well.
+		/// </summary>
+		[Fact]
+		public void AGpsNodeIsDecryptedAndItsPlacemarksListed()
+		{
+			EARTHLib.ApplicationGEClass.Install();
+			byte[] plain = Encoding.UTF8.GetBytes(ThreePlacemarks);
+			int padding = 8 - plain.Length % 8;
+			byte[] data = new byte[plain.Length + padding];
+			Array.Copy(plain, data, plain.Length);
+			for (int i = plain.Length; i < data.Length; i++)
+			{
+				data[i] = (byte)padding;
+			}
+			var engine = new Org.BouncyCastle.Crypto.Engines.BlowfishEngine();
+			engine.Init(true, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(new byte[16]));
+			for (int i = 0; i < data.Length; i += 8)
+			{
+				engine.ProcessBlock(data, i, data, i);
+			}
+			Binary node = NewCaseWithMap("track.gps", data);
+
+			CreatePages();
+			MapTreeViewControl tree = Common.MapViewManager.MapTreeView;
+			Common.Manager.SelectedNode = node;
+			Pump(() => tree.Nodes.Count > 0);
+
+			Assert.Equal("Track", tree.Nodes[0].Text);
+			Assert.Equal(3, tree.Nodes[0].Nodes.Count);
+			Assert.Equal("Work", tree.Nodes[0].Nodes[1].Text);
+			Assert.Equal("2009-05-01T10:00:00Z", tree.Nodes[0].Nodes[0].SubItems[4].Text);
+		}
+
+		private static MapViewTabPage mapPage_;
+		private static MapTreeViewTabPage treePage_;
+
+		/// <summary>
+		/// The main window creates the two pages once and keeps them for the whole run (they hook
+		/// to the map manager and never unhook), so the tests do the same.
+		/// </summary>
+		private static void CreatePages()
+		{
+			if (mapPage_ == null)
+			{
+				mapPage_ = new MapViewTabPage();
+				treePage_ = new MapTreeViewTabPage();
 			}
 		}
 
 		internal static Binary NewCaseWithMap(string name, byte[] data)
 		{
 			Program.Start();
+			if (Common.HexTextViewManager == null)
+			{
+				// The main window's constructor makes it from its text and hex viewers.
+				Common.HexTextViewManager = new DSTarpanViewManager(new StreamTextViewTabPage().StreamTextView, new StreamHexViewTabPage().StreamHexView);
+			}
 			Common.Manager.SelectedNode = null;
 			if (Common.Model == null)
 			{

@@ -493,7 +493,7 @@ namespace ExportLibrary
 					caseInfoSheet.Cells[row + count, col + 1] = caseInfo.COMPANY;
 					count++;
 					caseInfoSheet.Cells[row + count, col] = resourceManager_.GetString("WizardCaseInfo.CaseInfo.Examiner");
-					caseInfoSheet.Cells[row + count, col + 1] = caseInfo.COMPANY;
+					caseInfoSheet.Cells[row + count, col + 1] = caseInfo.EXAMINER;
 					count++;
 					caseInfoSheet.Cells[row + count, col] = resourceManager_.GetString("WizardCaseInfo.CaseInfo.Address1");
 					caseInfoSheet.Cells[row + count, col + 1] = caseInfo.ADDRESS1;

@@ -20,7 +20,10 @@ namespace GALRALIX.Help
 			// Process.Start can return null when no new process is started, for example when an
 			// existing one is reused; then no exit handler is attached and help can be launched
 			// again.
-			helpProcess_ = Process.Start(helpFullPath);
+			// Mono's shell start runs only programs: elsewhere the desktop's opener shows the document.
+			helpProcess_ = Environment.OSVersion.Platform == PlatformID.Win32NT
+				? Process.Start(helpFullPath)
+				: Process.Start("xdg-open", "\"" + helpFullPath + "\"");
 			if (helpProcess_ != null)
 				helpProcess_.Exited += new EventHandler(OnHelpClosed);
 		}

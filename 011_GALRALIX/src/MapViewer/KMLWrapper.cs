@@ -147,9 +147,13 @@ namespace GALRALIX.MapViewer
 			treePath.Add(0);
 
 			bool needsSkip = true;
+			// ReadElementContentAsString and Skip leave the reader on the node after the element
+			// (a sibling or the parent's end tag), which must be looked at before reading on.
+			bool advanced = false;
 
-			while ( reader.Read() )
+			while ( advanced || reader.Read() )
 			{
+				advanced = false;
 				switch ( reader.NodeType )
 				{
 					case XmlNodeType.Element:
@@ -175,20 +179,24 @@ namespace GALRALIX.MapViewer
 							{
 								// fetch the name
 								node.Name = reader.ReadElementContentAsString();
+								advanced = true;
 							}
 							else if ( name.Equals("Description", StringComparison.CurrentCultureIgnoreCase) )
 							{
 								// fetch the description
 								node.Description = reader.ReadElementContentAsString();
+								advanced = true;
 							}
 							else if ( name.Equals("When", StringComparison.CurrentCultureIgnoreCase) )
 							{
 								// fetch timestamp
 								node.Timestamp = reader.ReadElementContentAsString();
+								advanced = true;
 							}
 							else if ( name.Equals("Visibility", StringComparison.CurrentCultureIgnoreCase) )
 							{
 								string str = reader.ReadElementContentAsString();
+								advanced = true;
 								node.IsVisible = (!string.IsNullOrEmpty(str) && "1".Equals(str.Trim()));
 								node.IsVisibleDefault = node.IsVisible;
 							}
@@ -196,6 +204,7 @@ namespace GALRALIX.MapViewer
 							{
 								// fetch coords
 								node.Coordinates = ParseCoordinates(reader.ReadElementContentAsString());
+								advanced = true;
 								if ( node.Coordinates.Count == 0 )
 								{
 									// A coordinates element with no complete, parsable triple
@@ -217,6 +226,7 @@ namespace GALRALIX.MapViewer
 							{
 								// unknown element, skip
 								reader.Skip();
+								advanced = true;
 							}
 							break;
 						}

@@ -212,6 +212,9 @@ namespace GALRALIX.OptionsComponents
 			// Only the search colour is pushed to the global options before the configuration file
 			// is written.
 			Common.Options.SearchColor = _searchColor;
+			// The section still holds the values of the copy's creation: write this copy's ones.
+			AppSettings settings = null;
+			AddSettings(out settings);
 			Common.Configuration.SaveConfiguration();
 		}
 
@@ -247,8 +250,8 @@ namespace GALRALIX.OptionsComponents
 		/// first used.
 		/// </summary>
 		internal static string DefaultPluginsPath	= System.IO.Path.Combine(Application.StartupPath, "Plugins");
-		internal static string DefaultReportsPath	= Application.StartupPath + @"\Schemes";		
-		internal static string DefaultCasesPath		= Application.StartupPath + @"\Cases";
+		internal static string DefaultReportsPath	= System.IO.Path.Combine(Application.StartupPath, "Schemes");		
+		internal static string DefaultCasesPath		= System.IO.Path.Combine(Application.StartupPath, "Cases");
 	}
 
 	public class Plugins {

@@ -138,7 +138,7 @@ namespace GALRALIX.SIMCloner
 
 		#region Session
 
-		private void InitSession()
+		public void InitSession()
 		{
 			PluginInfo[] plugins = Common.Loader.SimClonerPlugins;
 			session_ = new SimClonerSession(Common.Model, plugins[0], Common.Options.PluginLog, Common.Options.SerialLog);
@@ -152,7 +152,7 @@ namespace GALRALIX.SIMCloner
 			session_.RequestPin += new SourceSession.RequestPinEventHandler(session__RequestPin);
 		}
 
-		private void DoneSession()
+		public void DoneSession()
 		{
 			if (session_ != null)
 			{

@@ -73,7 +73,7 @@ namespace GALRALIX.WizardAcquisition
 			// arriving from any other page steps Back.
 			if (Common.AcquisitionManager.CurrentSession.Plugin.IsHelpPresent)
 			{
-				textBox.Text = Common.ResourceManager.GetString(
+				textBox.Text = Common.ResourceManager.GetPluginString(
 					Common.AcquisitionManager.CurrentSession.Plugin.HelpMessage);
 				textBox.Refresh();
 			}

@@ -299,6 +299,8 @@ namespace GALRALIX.Comparer
             // 
             // dockPanel
             // 
+            // DockPanelSuite 3 ships no usable theme; the plain stand-in theme draws the panes.
+            this.dockPanel.Theme = new WeifenLuo.WinFormsUI.Docking.PlainTheme();
             this.dockPanel.ActiveAutoHideContent = null;
             this.dockPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dockPanel.DocumentStyle = WeifenLuo.WinFormsUI.Docking.DocumentStyle.DockingWindow;

@@ -108,6 +108,11 @@ namespace GALRALIX.GUI.MWF
 
 					GALRALIX.Common.HexTextViewManager.TextView.SelectText(start, end);
 				}
+				else if(cell_ != null)
+				{
+					// A bookmark on a grid cell takes the cell's text as its excerpt.
+					textBoxText.Text = cell_.ToString();
+				}
 				else if(GALRALIX.Common.Manager.SelectedProperty != null)
 				{
 					textBoxText.Text = GALRALIX.Common.Manager.SelectedProperty.ToString();

@@ -95,7 +95,7 @@ namespace GALRALIX.Comparer.Logic
 			{
 				// Only Tree, Workbook and Worksheet nodes are descended into. Tables and binaries
 				// are leaves for pairing purposes.
-				if (right.Meaning == Meaning.Tree || right.Meaning == Meaning.Workbook || right.Meaning == Meaning.Worksheet)
+				if (IsTree(right.Meaning))
 				{
 					foreach (Model.Data.TreeItem rightChildNode in right)
 					{
@@ -121,7 +121,7 @@ namespace GALRALIX.Comparer.Logic
 			// The left pass runs after all right children are handled, so left-only lines for this
 			// level always come after the right-side lines in the result.
 			if (left != null)
-				if (left.Meaning == Meaning.Tree || left.Meaning == Meaning.Workbook || left.Meaning == Meaning.Worksheet)
+				if (IsTree(left.Meaning))
 					foreach (Model.Data.TreeItem itemLeft in left)
 						if (!processedNodes.Contains(itemLeft))
 						{
@@ -134,6 +134,28 @@ namespace GALRALIX.Comparer.Logic
 		/// <param name="right">Ветви из правого дерева</param>
 		/// <param name="left">Ветви из левого дерева</param>
 		/// <param name="level">Уровень иерархии</param>
+		/// <summary>
+		/// Nodes whose children are paired: Tree, Workbook and Worksheet, and the case's own
+		/// containers (root, device, folders), which hold their children the same way.
+		/// </summary>
+		private static bool IsTree(Meaning meaning)
+		{
+			switch (meaning)
+			{
+				case Meaning.Tree:
+				case Meaning.Workbook:
+				case Meaning.Worksheet:
+				case Meaning.Root:
+				case Meaning.Device:
+				case Meaning.Folder:
+				case Meaning.Directory:
+				case Meaning.CustomFolder:
+				case Meaning.FileSystemFolder:
+					return true;
+			}
+			return false;
+		}
+
 		private void AddBoth(Model.Data.TreeItem right, Model.Data.TreeItem left, int level)
 		{
 			/*

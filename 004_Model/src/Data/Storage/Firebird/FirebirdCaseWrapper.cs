@@ -454,6 +454,11 @@ namespace Model.Data.Storage.Firebird
 				bookmark.ID, bookmark.Node.ID, cell == null ? (object)null : cell.RowID, cell == null ? (object)null : cell.Position,
 				bookmark.Title, bookmark.Description, Selection(bookmark).Start, Selection(bookmark).End,
 				bookmark.CreationTime, bookmark.LastEditedTime);
+			// The properties were stored when they were created, before the dialog filled them in.
+			if (bookmark.Properties != null)
+			{
+				UpdateBookmarkProperty(model, bookmark.ID, bookmark.Properties);
+			}
 			model.Changed(false);
 		}
 

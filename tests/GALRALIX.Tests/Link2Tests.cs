@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using GALRALIX;
+using Link2.MVC;
+using Model.Data;
+using Model.Data.Storage;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	public class Link2Tests
+	{
+		/// <summary>
+		/// File > Export to Link2 after its save dialog: the worker's own function on a thread of
+		/// its own. Without Link2 installed it ends on a "not installed" box, which is closed here
+		/// as the user would; returns the boxes' texts.
+		/// </summary>
+		private static List<string> ExportToLink2(string workspace)
+		{
+			List<string> boxes = new List<string>();
+			Thread worker = new Thread(delegate ()
+			{
+				new WizardExportManager().ExportToLink2TheadFunction(new List<object> { Common.Model.Root, workspace });
+			});
+			worker.IsBackground = true;
+			worker.Start();
+			DateTime end = DateTime.Now.AddMinutes(1);
+			while (!worker.Join(50) && DateTime.Now < end)
+			{
+				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToArray())
+				{
+					// The box's caption and the texts it holds.
+					boxes.Add(string.Join("|", new[] { box.Text }.Concat(box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+						.Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box))).Where(t => !string.IsNullOrEmpty(t))));
+					box.Invoke(new MethodInvoker(box.Close));
+				}
+			}
+			Assert.False(worker.IsAlive);
+			return boxes;
+		}
+
+		private static MVC_Model Open(string workspace)
+		{
+			MVC_Model link2 = new MVC_Model(new MVC_IModelStub());
+			Assert.True(link2.OpenWorkspace(workspace));
+			return link2;
+		}
+
+		[Fact]
+		public void ExportToLink2WritesAWorkspaceWithThePhonesContactsCallsAndMessages()
+		{
+			ExportCase.New("link2");
+			var factory = Common.Model.Factory;
+			// The layout the Nokia parser reads (the device's name picks the parser).
+			TreeItem phone = factory.CreateTreeNode(null, "Nokia 6230", Meaning.Device);
+			ExportCase.AddTable(factory.CreateTreeNode(phone, "Phonebook", Meaning.Folder), "Contacts",
+				new[] { "Name", "Number" }, new[] { "Alice", "+1 555 0100" }, new[] { "Bob", "+1 555 0199" });
+			ExportCase.AddTable(factory.CreateTreeNode(phone, "Call logs", Meaning.Folder), "Outgoing",
+				new[] { "Number", "Date" }, new[] { "+15550100", "2026-01-01 10:00" });
+			ExportCase.AddTable(factory.CreateTreeNode(phone, "SMS", Meaning.Folder), "Inbox",
+				new[] { "Message type", "Sender number", "Date", "Text" }, new[] { "Deliver", "+15550199", "2026-01-02", "Hello" });
+			string workspace = Program.TempPath("work.ws");
+
+			List<string> boxes = ExportToLink2(workspace);
+			Assert.Equal(Common.ResourceManager.GetString("Application.Name.Full") + "|" + Common.ResourceManager.GetString("WizardExport.Link2NotInstalled.Text"), boxes.Single());
+
+			MVC_Model link2 = Open(workspace);
+			try
+			{
+				Model.Data.Link2.DSCase dsCase = link2.GetCases(true).Single();
+				Assert.Equal(Common.Model.GetPath(), dsCase.FilePath);
+				Model.Data.Link2.AcquisitionSession session = dsCase.Sessions.Single();
+				Assert.Equal("Nokia 6230", session.RootNodeName);
+				Assert.Equal(Model.Data.Link2.PluginIdEnum.Nokia, session.PluginId);
+				Assert.Equal(new[] { "Alice:+1 555 0100", "Bob:+1 555 0199" },
+					session.Contacts.SelectMany(c => c.Numbers.Select(n => c.NameFirst + ":" + n.RawNumber)).OrderBy(s => s).ToArray());
+				Assert.Equal("+15550100", session.CallHistory.Single().RawNumber);
+				Model.Data.Link2.Message message = session.Messages.Single();
+				Assert.Equal("Hello", message.Text);
+				Assert.Equal("+15550199", message.Numbers.Single().RawNumber);
+			}
+			finally
+			{
+				link2.CloseWorkspace();
+			}
+		}
+
+		[Fact]
+		public void ExportToLink2OfACaseWithoutDevicesWritesAnEmptyWorkspace()
+		{
+			ExportCase.New("empty");
+			string workspace = Program.TempPath("empty.ws");
+
+			Assert.Single(ExportToLink2(workspace));
+
+			MVC_Model link2 = Open(workspace);
+			try
+			{
+				Assert.Empty(link2.GetCases(true).SelectMany(c => c.Sessions));
+			}
+			finally
+			{
+				link2.CloseWorkspace();
+			}
+		}
+	}
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using GALRALIX;
+using GALRALIX.GUI.Interfaces;
+using GALRALIX.GUI.MWF;
+using GALRALIX.OptionsComponents;
+using GALRALIX.PluginManager;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	/// <summary>
+	/// Tools > Options and Language, Help > How-to and context help, Registration and About.
+	/// </summary>
+	public class OptionsTests
+	{
+		private static T Find<T>(Control form, string name) where T : Control
+		{
+			return form.Controls.Find(name, true).OfType<T>().Single();
+		}
+
+		[Fact]
+		public void OptionsOkKeepsTheReportsPathAndColourForTheNextStart()
+		{
+			Program.Start();
+			Options before = new Options(Common.Options);
+			try
+			{
+				// Tools > Options: the form edits the copy that its ShowDialog(parent) gives it.
+				OptionForm form = (OptionForm)Manager.GUIFactory.CreateOptionsForm();
+				Options edited = new Options(Common.Options);
+				typeof(OptionForm).GetField("options", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, edited);
+				form.Show();
+				string reports = Path.GetDirectoryName(Program.TempPath("schemes"));
+				Color colour = Color.FromArgb(255, 10, 120, 30);
+				edited.Reports.Path = reports;    // the folder dialog's OK
+				edited.SearchColor = colour;      // the colour dialog's OK
+				Find<Button>(form, "buttonOk").PerformClick();
+				Assert.Equal(DialogResult.OK, form.DialogResult);
+				Common.Options = new Options(edited);
+				Assert.Equal(colour.ToArgb(), Common.Options.SearchColor.ToArgb());
+
+				// The next start reads the .csconfig written by OK.
+				Common.Configuration.LoadConfiguration();
+				Options restarted = new Options();
+				Assert.Equal(reports, restarted.Reports.Path);
+				Assert.Equal(colour.ToArgb(), restarted.SearchColor.ToArgb());
+			}
+			finally
+			{
+				Common.Options = new Options(before);
+				Common.Options.Save();
+			}
+		}
+
+		[Fact]
+		public void RussianChosenComesBackAtTheNextStartAndFallsBackToEnglishTexts()
+		{
+			Program.Start();
+			Options before = new Options(Common.Options);
+			try
+			{
+				// Tools > Language > Russian stores the choice; the exit saves the configuration.
+				Common.Options.Language = Language.RU;
+				Common.Options = new Options(Common.Options);
+				Common.Configuration.SaveConfiguration();
+
+				Common.Configuration.LoadConfiguration();
+				Options restarted = new Options();
+				Assert.Equal(Language.RU, restarted.Language);
+
+				// The next start loads the Russian tables; a text they lack comes from English.
+				GALRALIX.ResourceManager.Initialize(restarted.Language, Common.Service);
+				Assert.Equal(Language.RU, Common.ResourceManager.CurrentLanguage);
+				Assert.Equal("Help", Common.ResourceManager.GetString("Menu.Help"));
+				Assert.Equal("", Common.ResourceManager.GetString("No.Such.Key"));
+			}
+			finally
+			{
+				GALRALIX.ResourceManager.Initialize(before.Language, Common.Service);
+				Common.Options = new Options(before);
+				Common.Options.Save();
+			}
+		}
+
+		[Fact]
+		public void RegistrationRefusesAnyKeyAndInstallsNothing()
+		{
+			Program.Start();
+			KeyLicenseInfo current = Common.KeyLicenseManager.KeyLicenseInfo;
+			using (Form form = Manager.GUIFactory.CreateRegistartionForm())
+			{
+				Assert.EndsWith(Common.ResourceManager.GetString("RegistartionForm.Label.TrialState.InvalidKey"), Find<Label>(form, "labelRegStatus").Text);
+
+				// What Register checks with the typed name, company and key.
+				foreach (string key in new[] { "AAAA-BBBB-CCCC-DDDD", "0", new string('9', 64) })
+				{
+					KeyLicenseInfo typed = new KeyLicenseInfo(current.HardwareID, current.Days, current.Executes, "John Smith", "Example Agency", key, current.IsRegistered, current.LicenseStatus);
+					Assert.False(Common.Loader.CheckKeyLicense(typed));
+				}
+			}
+			Assert.Same(current, Common.KeyLicenseManager.KeyLicenseInfo);
+			Assert.False(Common.KeyLicenseManager.KeyLicenseInfo.IsRegistered);
+			Assert.False(Common.Loader.IsInitialized);
+		}
+
+		[Fact]
+		public void AboutShowsTheVersionAndTheLoadersLicenceLine()
+		{
+			Program.Start();
+			GALRALIX.Logic.AboutForm about = new GALRALIX.Logic.AboutForm();
+			IAboutForm box = (IAboutForm)typeof(GALRALIX.Logic.AboutForm).GetField("aboutForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(about);
+			Assert.IsType<AboutFormDS>(box);
+			using (Form form = (Form)box)
+			{
+				Assert.Equal(Common.Loader.Registration.LicenseInfo, box.License);
+				Assert.NotEqual("", box.License);
+				Version version = typeof(Common).Assembly.GetName().Version;
+				Assert.Contains(string.Format("{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision), Find<Label>(form, "labelVersion").Text);
+			}
+		}
+
+		[Fact]
+		public void HelpAndHowToOfTheEditionAreShippedDocuments()
+		{
+			Program.Start();
+			Type helpUtils = typeof(Common).Assembly.GetType("GALRALIX.Help.HelpUtils");
+			foreach (string method in new[] { "GetHelpFullPath", "GetHowToFullPath" })
+			{
+				// Help/<edition>.html beside the running program (here the test host): look beside the exe.
+				string path = (string)helpUtils.GetMethod(method).Invoke(null, null);
+				Assert.StartsWith(Path.GetDirectoryName(Application.ExecutablePath), path);
+				string shipped = Path.Combine(Path.GetDirectoryName(typeof(Common).Assembly.Location), "Help", Path.GetFileName(path));
+				Assert.Contains("<html", File.ReadAllText(shipped));
+			}
+		}
+	}
+}

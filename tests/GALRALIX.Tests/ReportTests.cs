@@ -1,0 +1,206 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using GALRALIX;
+using GALRALIX.WizardReport;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using RennoVia.Controls.Wizard;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	public class ReportTests
+	{
+		/// <summary>
+		/// File > Report through the wizard's own pages: the scheme of the type (null: preset, as
+		/// Export to XML does), the whole case, the target, summary, then the process page makes
+		/// the report; returns the page it ends on.
+		/// </summary>
+		private static int Report(string type, string target)
+		{
+			// The schemes shipped beside the program (Tools > Options > Reports path).
+			string path = Common.Options.Reports.Path;
+			Common.Options.Reports.Path = Path.Combine(Path.GetDirectoryName(typeof(WizardReportManager).Assembly.Location), "Schemes");
+			try
+			{
+				return Run(type, target);
+			}
+			finally
+			{
+				Common.Options.Reports.Path = path;
+			}
+		}
+
+		private static int Run(string type, string target)
+		{
+			using (Form form = Manager.GUIFactory.CreateReportForm())
+			{
+				form.Show();
+				WizardControl wizard = form.Controls.OfType<WizardControl>().Single();
+				wizard.NextClick();
+				if (type != null)
+				{
+					Assert.Equal(ReportsForm.scheme, wizard.SelectedPage);
+					TreeView schemes = ExportCase.Control<TreeView>(form, "SchemesTreeView");
+					schemes.SelectedNode = schemes.Nodes.Cast<TreeNode>().Single(n => n.Text == type).Nodes[0];
+					Assert.True(ExportCase.Control<Button>(form, "buttonNext").Enabled);
+					wizard.NextClick();
+				}
+				Assert.Equal(ReportsForm.mode, wizard.SelectedPage);
+				wizard.NextClick();
+				Assert.Equal(ReportsForm.target, wizard.SelectedPage);
+				ExportCase.Control<TextBox>(form, "targetTextBox_").Text = target;
+				wizard.NextClick();
+				Assert.Equal(ReportsForm.preprocess, wizard.SelectedPage);
+				wizard.NextClick();
+				ExportCase.WaitWhileOn(wizard, ReportsForm.process);
+				return wizard.SelectedPage;
+			}
+		}
+
+		/// <summary>
+		/// FileCommands.Report: a new manager, then the wizard.
+		/// </summary>
+		private static string ReportOf(string type, string name)
+		{
+			Common.WizardReportManager = new WizardReportManager();
+			string target = Program.TempPath(name);
+			Assert.Equal(ReportsForm.finish, Report(type, target));
+			return Common.WizardReportManager.Target;
+		}
+
+		[Fact]
+		public void HtmlReportWritesTheCaseInfoTheRowsAndALinkToTheBinarysFile()
+		{
+			ExportCase.Build("html");
+			string report = ReportOf("html", "report");
+			Assert.EndsWith("report.html", report);
+
+			string html = File.ReadAllText(report);
+			Assert.Contains("CASE-42", html);
+			Assert.Contains("Examiner Joe", html);
+			Assert.Contains("<td>Alice</td>", html);
+			Assert.Contains("<td>+1 555 0199</td>", html);
+			Assert.Contains("href=\"report.html Files/photo.bin\"", html);
+			Assert.Equal(ExportCase.Photo, File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(report), "report.html Files", "photo.bin")));
+			// The intermediate report XML is not left behind.
+			Assert.False(File.Exists(Path.ChangeExtension(report, ".xml")));
+		}
+
+		[Fact]
+		public void PdfReportWritesAPdfWhoseTextHoldsTheCase()
+		{
+			ExportCase.Build("pdf");
+			string report = ReportOf("PDF", "report");
+
+			Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "\"" + report + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+			string text = pdftotext.StandardOutput.ReadToEnd();
+			pdftotext.WaitForExit();
+			Assert.Contains("CASE-42", text);
+			Assert.Contains("Examiner Joe", text);
+			Assert.Contains("Alice", text);
+			Assert.Contains("+1 555 0100", text);
+			Assert.Contains("photo.bin", text);
+		}
+
+		[Fact]
+		public void XlsReportWritesTheCaseInformationAndTheTablesSheets()
+		{
+			ExportCase.Build("xls");
+			string report = ReportOf("XLS", "report");
+			Assert.EndsWith("report.xls", report);
+
+			using (FileStream stream = File.OpenRead(report))
+			{
+				HSSFWorkbook book = new HSSFWorkbook(stream);
+				Assert.Contains("CASE-42", Texts(book.GetSheet("Case Information")));
+				Assert.Contains("Examiner Joe", Texts(book.GetSheet("Case Information")));
+				string[] contacts = Texts(book.GetSheet("Contacts"));
+				Assert.Contains("Alice", contacts);
+				Assert.Contains("+1 555 0199", contacts);
+			}
+		}
+
+		[Fact]
+		public void TextAndCsvReportsWriteTheirFiles()
+		{
+			ExportCase.Build("text");
+			string text = File.ReadAllText(ReportOf("TEXT", "report"));
+			Assert.Contains("Examiner Joe", text);
+			Assert.Contains("Alice | +1 555 0100", text);
+
+			string csv = File.ReadAllText(ReportOf("CSV", "report"));
+			Assert.Contains("\"Case Number\",\"CASE-42\"", csv);
+			Assert.Contains("\"Bob\",\"+1 555 0199\"", csv);
+		}
+
+		[Fact]
+		public void ExportToXmlWritesTheReportXmlWithTheBinarysFolder()
+		{
+			ExportCase.Build("xml");
+			// File > Export to XML: the report wizard preset to the XML scheme skips the scheme page.
+			Common.WizardReportManager = new WizardReportManager();
+			Common.WizardReportManager.SelectedScheme = new Scheme("XML", "", new FileInfo("any_file"), new string[0], true, false, false);
+			Common.WizardReportManager.SelectedType = "XML";
+			string target = Program.TempPath("case");
+			Assert.Equal(ReportsForm.finish, Report(null, target));
+			Assert.Equal(target + ".xml", Common.WizardReportManager.Target);
+
+			XElement root = XElement.Load(target + ".xml");
+			Assert.Equal("Node", root.Name.LocalName);
+			Assert.Equal("case.XML Files", root.Element("Link").Value);
+			Assert.Contains(root.Descendants("CaseInfos").Descendants("Title"), t => t.Value == "CASE-42");
+			Assert.Contains(root.Descendants("Title"), t => t.Value == "Alice");
+			// The root's property rows pair each marker with its folder.
+			string[][] rows = root.Element("Property").Element("Rows").Elements("Row")
+				.Select(r => r.Descendants("Value").Select(v => v.Element("Title").Value).ToArray()).ToArray();
+			Assert.Contains(new[] { "~~~###HTMLDIRNAME###~~~", "case.XML Files" }, rows);
+			// The preset scheme saves no binary nodes; the folder holds the attachments.
+			Assert.Equal("examiner note", File.ReadAllText(Path.Combine(Path.GetDirectoryName(target), "case.XML Files", "note.txt")));
+			Assert.Equal("note.txt", root.Element("Attachments").Element("Attachment").Element("UniqueFileName").Value);
+		}
+
+		[Fact]
+		public void SchemesFolderWithoutADescribedSchemeListsNoneAndNextStaysOff()
+		{
+			ExportCase.Build("noscheme");
+			string schemes = Path.GetDirectoryName(Program.TempPath("x"));
+			// A sheet without its .dio description is no scheme.
+			Directory.CreateDirectory(Path.Combine(schemes, "PDF"));
+			File.WriteAllText(Path.Combine(schemes, "PDF", "Bare.xslt"), "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"/>");
+			string path = Common.Options.Reports.Path;
+			Common.Options.Reports.Path = schemes;
+			try
+			{
+				Common.WizardReportManager = new WizardReportManager();
+				using (Form form = Manager.GUIFactory.CreateReportForm())
+				{
+					form.Show();
+					WizardControl wizard = form.Controls.OfType<WizardControl>().Single();
+					wizard.NextClick();
+					Assert.Equal(ReportsForm.scheme, wizard.SelectedPage);
+					TreeView tree = ExportCase.Control<TreeView>(form, "SchemesTreeView");
+					Assert.Equal(new[] { "(None)" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+					Assert.False(tree.Enabled);
+					Assert.False(ExportCase.Control<Button>(form, "buttonNext").Enabled);
+					Assert.Null(Common.WizardReportManager.SelectedScheme);
+				}
+			}
+			finally
+			{
+				Common.Options.Reports.Path = path;
+			}
+		}
+
+		private static string[] Texts(ISheet sheet)
+		{
+			Assert.NotNull(sheet);
+			return Enumerable.Range(sheet.FirstRowNum, sheet.LastRowNum - sheet.FirstRowNum + 1)
+				.Select(sheet.GetRow).Where(r => r != null)
+				.SelectMany(r => r.Cells).Select(c => c.ToString()).ToArray();
+		}
+	}
+}

@@ -1,0 +1,173 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using GALRALIX;
+using GALRALIX.WizardCleanStick;
+using GALRALIX.WizardImportStick;
+using Model.Data;
+using RennoVia.Controls;
+using RennoVia.Controls.Wizard;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	public class StickTests
+	{
+		/// <summary>A stand-in stick: a folder of stick-base files, named by LDR_STANDIN_STICK.</summary>
+		private static string Stick()
+		{
+			string folder = Path.GetDirectoryName(Program.TempPath("x"));
+			PluginJobs.Write(Path.Combine(folder, "first.base"), "DEVICE|Stick phone one", "TABLE|Phonebook|Contacts|Name", "ROW|Dave");
+			PluginJobs.Write(Path.Combine(folder, "second.base"), "DEVICE|Stick phone two", "TABLE|Phonebook|Contacts|Name", "ROW|Erin");
+			System.Environment.SetEnvironmentVariable("LDR_STANDIN_STICK", folder);
+			return folder;
+		}
+
+		/// <summary>Stick > Import up to its type page (FileCommands.ImportStick without ShowDialog).</summary>
+		private static ImportStickForm StartImport(bool fromFile)
+		{
+			Common.WizardImportStickManager = new WizardImportStickManager();
+			ImportStickForm form = new ImportStickForm();
+			form.Show();
+			WizardControl wizard = PluginJobs.WizardOf(form);
+			wizard.NextClick();
+			Assert.Equal(TypePage.Id, wizard.SelectedPage);
+			PluginJobs.Find<RadioButton>(form, fromFile ? "radioFile" : "radioDevice").Checked = true;
+			wizard.NextClick();
+			return form;
+		}
+
+		/// <summary>Preprocess, then process until the run ends.</summary>
+		private static void Run(Form form, int preprocess, params int[] ends)
+		{
+			WizardControl wizard = PluginJobs.WizardOf(form);
+			Assert.Equal(preprocess, wizard.SelectedPage);
+			wizard.NextClick();
+			PluginJobs.Pump(() => ends.Contains(wizard.SelectedPage), () => wizard.SelectedPage);
+		}
+
+		private static void ChooseFile(Form form, string path)
+		{
+			// What the source page's browse button does once its dialog returns the file.
+			PluginJobs.Find<TextBox>(form, "sourceTextBox_").Text = path;
+			Common.WizardImportStickManager.SetImportStickFile(path);
+			PluginJobs.WizardOf(form).NextClick();
+		}
+
+		private static string[] Devices()
+		{
+			return Common.Model.Root.Cast<TreeItem>().Select(i => i.GetPath().FullBaseName).ToArray();
+		}
+
+		[Fact]
+		public void ImportFromAStickFileAddsBothBases()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.NewCase("stickfile");
+				string stk = PluginJobs.Write(Program.TempPath("two.stk"),
+					"BASE|one", "DEVICE|Stick phone one", "TABLE|Phonebook|Contacts|Name", "ROW|Dave",
+					"BASE|two", "DEVICE|Stick phone two", "TABLE|Call Logs|Missed|Number", "ROW|+400100");
+
+				ImportStickForm form = StartImport(true);
+				Assert.Equal(GALRALIX.WizardImportStick.SourcePage.Id, PluginJobs.WizardOf(form).SelectedPage);
+				ChooseFile(form, stk);
+				Run(form, GALRALIX.WizardImportStick.PreprocessPage.Id, ImportStickForm.FinishPagetId, GALRALIX.WizardImportStick.AcqResultPage.Id, ImportStickForm.FailedPagetId);
+				Assert.NotEqual(ImportStickForm.FailedPagetId, PluginJobs.WizardOf(form).SelectedPage);
+				form.Close();
+
+				Assert.Equal(new[] { "Stick phone one", "Stick phone two" }, Devices());
+				Table missed = (Table)PluginJobs.Child(PluginJobs.Child(PluginJobs.Child(Common.Model.Root, "Stick phone two"), "Call Logs"), "Missed");
+				Assert.Equal(new[] { "+400100" }, PluginJobs.Column(missed, 0));
+			});
+		}
+
+		[Fact]
+		public void ImportFromTheStickListsItsBasesAndImportsTheChosenOne()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.NewCase("stickdevice");
+				string folder = Stick();
+
+				ImportStickForm form = StartImport(false);
+				Assert.Equal(GALRALIX.WizardImportStick.EntriesPage.Id, PluginJobs.WizardOf(form).SelectedPage);
+				CheckedListBoxEx bases = PluginJobs.Find<CheckedListBoxEx>(form, "checkedlistboxOptions");
+				Assert.Equal(new[] { "first", "second" }, bases.Items.Select(i => i.Text).ToArray());
+				bases.SetItemChecked(1, true);
+				PluginJobs.WizardOf(form).NextClick();
+				Run(form, GALRALIX.WizardImportStick.PreprocessPage.Id, ImportStickForm.FinishPagetId, GALRALIX.WizardImportStick.AcqResultPage.Id, ImportStickForm.FailedPagetId);
+				Assert.NotEqual(ImportStickForm.FailedPagetId, PluginJobs.WizardOf(form).SelectedPage);
+				form.Close();
+
+				Assert.Equal(new[] { "Stick phone two" }, Devices());
+				Assert.True(File.Exists(Path.Combine(folder, "second.base")));
+			});
+		}
+
+		[Fact]
+		public void CleanErasesTheChosenBaseFromTheStick()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.NewCase("clean");
+				string folder = Stick();
+
+				// Stick > Clean (FileCommands.CleanStick without ShowDialog).
+				Common.WizardImportStickManager = new WizardImportStickManager();
+				Common.WizardImportStickManager.ImportType = ImportStickType.Device;
+				CleanStickForm form = new CleanStickForm();
+				form.Show();
+				WizardControl wizard = PluginJobs.WizardOf(form);
+				wizard.NextClick();
+				CheckedListBox bases = PluginJobs.Find<CheckedListBox>(form, "checkedListBoxBases");
+				Assert.Equal(new[] { "first", "second" }, bases.Items.Cast<string>().ToArray());
+				bases.SetItemChecked(0, true);
+				wizard.NextClick();
+				Run(form, 2, CleanStickForm.FinishPagetId, CleanStickForm.FailedPagetId);
+				Assert.Equal(CleanStickForm.FinishPagetId, wizard.SelectedPage);
+				wizard.NextClick();
+				Assert.True(form.IsDisposed);
+
+				Assert.False(File.Exists(Path.Combine(folder, "first.base")));
+				Assert.True(File.Exists(Path.Combine(folder, "second.base")));
+				Assert.Empty(Devices());
+			});
+		}
+
+		[Fact]
+		public void AStickFileWithNoBasesEndsOnTheFailedPage()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.NewCase("emptystick");
+				string stk = PluginJobs.Write(Program.TempPath("empty.stk"), "# no bases");
+
+				ImportStickForm form = StartImport(true);
+				ChooseFile(form, stk);
+				Run(form, GALRALIX.WizardImportStick.PreprocessPage.Id, ImportStickForm.FinishPagetId, ImportStickForm.FailedPagetId);
+				Assert.Equal(ImportStickForm.FailedPagetId, PluginJobs.WizardOf(form).SelectedPage);
+				form.Close();
+				Assert.Empty(Devices());
+			});
+		}
+
+		[Fact]
+		public void UpdateStickOpensItsForm()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.LoadPlugins();
+				// Stick > Update (FileCommands.UpdateStick without ShowDialog): what its buttons reach.
+				using (Form form = Manager.GUIFactory.CreateUpdateStickForm())
+				{
+					form.Show();
+					// It offers the hardware id file and a key to install (both through file dialogs), and closes.
+					Assert.True(PluginJobs.Find<Button>(form, "buttonHardwareId_").Enabled);
+					Assert.True(PluginJobs.Find<Button>(form, "buttonInstallKey_").Enabled);
+					Assert.Same(PluginJobs.Find<Button>(form, "buttonClose_"), form.CancelButton);
+				}
+			});
+		}
+	}
+}

@@ -1,0 +1,355 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using GALRALIX;
+using GALRALIX.GUI.MWF;
+using Model.Data;
+using Xunit;
+
+namespace GALRALIX.Tests
+{
+	/// <summary>
+	/// The main window as MainApp.Run makes it, once for the view and search tests, and a case
+	/// holding a folder, a table, a text binary, an image file, an HTML file and an RTF cell.
+	/// </summary>
+	internal static class Views
+	{
+		public const string Sms = "Hello from the phone: secret word is falcon. Again: falcon.";
+
+		private static MainForm form_;
+
+		public static MainForm Form
+		{
+			get
+			{
+				Program.Start();
+				if (form_ == null)
+				{
+					GUIFactory.Instance.MainForm = new MainForm();
+					form_ = GUIFactory.Instance.MainForm;
+					form_.Show();
+					Application.DoEvents();
+					// The window hides itself when first activated until the start is done; the
+					// panes are placed by View > Default layout, whatever layout a former run saved.
+					form_.Visible = true;
+					Call(Get(form_, "constructor"), "menuItemDefaultLayout_Click", null, EventArgs.Empty);
+					Application.DoEvents();
+				}
+				return form_;
+			}
+		}
+
+		/// <summary>A pane of the main window (a private field of its PDAConstructor).</summary>
+		public static T Pane<T>(string field)
+		{
+			object constructor = Get(Form, "constructor");
+			return (T)Get(constructor, field);
+		}
+
+		public static object Get(object target, string field)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+				if (info != null)
+				{
+					return info.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		public static void Call(object target, string method, params object[] args)
+		{
+			target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+		}
+
+		public class Case
+		{
+			public TreeItem Folder;
+			public Table Table;
+			public Table Notes;
+			public Table Empty;
+			public Binary Text;
+			public Binary Image;
+			public Binary Html;
+		}
+
+		public static Case NewCase()
+		{
+			MainForm form = Form;
+			Common.Manager.SelectedNode = null;
+			string path = Program.TempPath("case" + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"));
+			if (Common.Model == null)
+			{
+				Common.ModelPool.New(Model.Data.Storage.ModelPool.ModelTypes.SQLite);
+			}
+			Common.Model.New(path);
+			var factory = Common.Model.Factory;
+			Case c = new Case();
+			c.Folder = factory.CreateTreeNode(null, "Phone", Meaning.Folder);
+			c.Table = factory.CreateTreeNode(c.Folder, "Contacts", Meaning.Table) as Table;
+			c.Table.Properties.Add(factory.CreatePropertyCell("Source"), factory.CreatePropertyCell("SIM card"));
+			Column name = factory.CreateColumn(c.Table, factory.CreatePropertyCell("Name"), ColumnType.Normal);
+			Column number = factory.CreateColumn(c.Table, factory.CreatePropertyCell("Number"), ColumnType.Normal);
+			string[,] rows = { { "Alice", "555-0101" }, { "Falcon Ltd", "555-0102" }, { "Carol", "555-0103" } };
+			for (int i = 0; i < rows.GetLength(0); i++)
+			{
+				Row row = factory.CreateRow(c.Table);
+				factory.CreateCell(row, name, factory.CreatePropertyCell(rows[i, 0]));
+				factory.CreateCell(row, number, factory.CreatePropertyCell(rows[i, 1]));
+			}
+			c.Notes = factory.CreateTreeNode(c.Folder, "Notes", Meaning.Table) as Table;
+			Column note = factory.CreateColumn(c.Notes, factory.CreatePropertyCell("Note"), ColumnType.Normal);
+			factory.CreateCell(factory.CreateRow(c.Notes), note,
+				new PropertyCell(DataType.RtfText, Encoding.Unicode.GetBytes(@"{\rtf1\ansi {\b Meeting} at noon\par}")));
+			c.Empty = factory.CreateTreeNode(c.Folder, "Calls", Meaning.Table) as Table;
+			c.Text = factory.CreateTreeNode(c.Folder, "sms.txt", Meaning.Binary) as Binary;
+			Write(factory, c.Text, Encoding.ASCII.GetBytes(Sms));
+			c.Image = factory.CreateTreeNode(c.Folder, "photo.png", Meaning.File) as Binary;
+			using (Bitmap bitmap = new Bitmap(40, 30))
+			using (MemoryStream png = new MemoryStream())
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+				{
+					g.Clear(Color.Red);
+				}
+				bitmap.Save(png, ImageFormat.Png);
+				Write(factory, c.Image, png.ToArray());
+			}
+			c.Html = factory.CreateTreeNode(c.Folder, "page.html", Meaning.File) as Binary;
+			Write(factory, c.Html, Encoding.ASCII.GetBytes("<html><body><p>Hello</p></body></html>"));
+			Common.MainLogic.FileCommands.Save();
+			Application.DoEvents();
+			return c;
+		}
+
+		private static void Write(Model.Data.Storage.Factory.IComponentFactory factory, Binary binary, byte[] data)
+		{
+			using (Stream stream = factory.CreateBinaryWriteStream(binary))
+			{
+				stream.Write(data, 0, data.Length);
+			}
+		}
+
+		/// <summary>Clicks the node in the workspace tree (its parents are expanded first).</summary>
+		public static void SelectInTree(TreeItem node)
+		{
+			MainTreeList tree = (MainTreeList)Get(Pane<MainTreeTabPage>("workspaceTabPage"), "treeListView");
+			var nodes = tree.Nodes;
+			MainTreeListNode found = null;
+			var steps = new System.Collections.Generic.List<TreeItem>();
+			for (TreeItem item = node; item != null && item != Common.Model.Root; item = item.Parent as TreeItem)
+			{
+				steps.Insert(0, item);
+			}
+			foreach (TreeItem step in steps)
+			{
+				found = nodes.Cast<MainTreeListNode>().First(n => n.Node == step);
+				found.Expand();
+				Application.DoEvents();
+				nodes = found.Nodes;
+			}
+			tree.FocusedNode = found;
+			Application.DoEvents();
+		}
+
+		/// <summary>Selects the node as the workspace tree does and lets the panes redraw.</summary>
+		public static void Select(TreeItem node)
+		{
+			Common.Manager.SelectedNode = node;
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Activates the pane as a click on it does. The docking library marks the active pane from
+		/// a Win32 focus hook that Mono lacks, so the mark is set here as that hook would.
+		/// </summary>
+		public static void Activate(WeifenLuo.WinFormsUI.Docking.DockContent pane)
+		{
+			pane.Activate();
+			PropertyInfo activated = typeof(WeifenLuo.WinFormsUI.Docking.DockContentHandler).GetProperty("IsActivated");
+			foreach (WeifenLuo.WinFormsUI.Docking.IDockContent content in pane.DockPanel.Contents)
+			{
+				activated.SetValue(content.DockHandler, content == pane, null);
+			}
+			Application.DoEvents();
+		}
+
+		/// <summary>Pumps messages until the condition holds (at most 20 s).</summary>
+		public static bool WaitFor(Func<bool> condition)
+		{
+			DateTime end = DateTime.Now.AddSeconds(20);
+			while (!condition() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			Application.DoEvents();
+			return condition();
+		}
+	}
+
+	public class ViewTests
+	{
+		[Fact]
+		public void SelectingNodesFillsTheViewers()
+		{
+			Views.Case c = Views.NewCase();
+			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+			StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
+			RTFViewTabPage rtf = Views.Pane<RTFViewTabPage>("rtfViewTabPage");
+			ViewFileTabPage file = Views.Pane<ViewFileTabPage>("viewFileTabPage");
+			DockContentProperties properties = Views.Pane<DockContentProperties>("dockContentProperties");
+
+			Views.SelectInTree(c.Table);
+			Assert.Same(c.Table, Common.Manager.SelectedNode);
+			Assert.False(grid.IsHidden);
+			Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
+			var rows = (System.Data.DataTable)bound.DataSource;
+			Assert.Equal(new[] { "Alice", "Falcon Ltd", "Carol" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r[1].ToString()).ToArray());
+			var props = (System.Data.DataTable)((Elegant.Grid.BoundGridControl)Views.Get(properties, "propertyGrid")).DataSource;
+			Assert.Contains(props.Rows.Cast<System.Data.DataRow>(), r => r["Name"].ToString() == "Source" && r["Value"].ToString() == "SIM card");
+
+			Views.Select(c.Text);
+			Assert.True(grid.IsHidden);
+			Assert.Equal(Views.Sms.Length, text.StreamTextView.Length);
+			Assert.Equal(Views.Sms.Length, hex.StreamHexView.Length);
+			text.StreamTextView.SelectText(0, 4);
+			Assert.Equal("Hello", text.StreamTextView.GetSelectedText());
+			Assert.Equal("Hello", hex.StreamHexView.GetSelectedText());
+
+			Views.Select(c.Notes);
+			Assert.False(rtf.IsHidden);
+			Assert.Equal("Meeting at noon", ((RichTextBox)Views.Get(rtf, "richTextBox")).Text.Trim());
+
+			Views.Select(c.Image);
+			Assert.False(file.IsHidden);
+			Image image = ((ImageViewControl)Views.Get(file, "imageViewControl_")).Image;
+			Assert.Equal(new Size(40, 30), image.Size);
+
+			// An HTML file goes to the HTML control (detected as HTML through MagicDetect).
+			Views.Select(c.Html);
+			Assert.False(file.IsHidden);
+			Assert.True(((Control)Views.Get(file, "htmlControl_")).Visible);
+			Assert.False(((Control)Views.Get(file, "imageViewControl_")).Visible);
+
+			Views.Select(c.Folder);
+			Assert.True(file.IsHidden);
+			Assert.True(grid.IsHidden);
+			Assert.True(rtf.IsHidden);
+		}
+
+		[Fact]
+		public void EditSelectAllAndCopyTakeTheViewersData()
+		{
+			Views.Case c = Views.NewCase();
+			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+			StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
+			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+
+			Views.Select(c.Text);
+			Views.Activate(text);
+			Common.Manager.OnSelectAll();
+			Assert.Equal(0, hex.StreamHexView.FirstSelectedByte);
+			Assert.Equal(Views.Sms.Length - 1, hex.StreamHexView.LastSelectedByte);
+			Common.Manager.OnCopy();
+			Assert.Equal(Views.Sms, Clipboard.GetText());
+
+			Views.Activate(hex);
+			hex.StreamHexView.SelectText(0, 1);
+			Common.Manager.OnCopy();
+			Assert.Equal("48 65", Clipboard.GetText().Trim());
+
+			Views.Select(c.Table);
+			Views.Activate(grid);
+			grid.dataGrid.Select(c.Table.ItemAt(1).ItemAt(1));
+			Common.Manager.OnCopy();
+			Assert.Equal("555-0102", Clipboard.GetText());
+		}
+	
+		[Fact]
+		public void ColumnEditorHidesAndReordersGridColumns()
+		{
+			Views.Case c = Views.NewCase();
+			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+			Views.Select(c.Table);
+			Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
+
+			// Grid menu "Columns...": the dialog gets the grid's columns but the check box column.
+			var columns = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
+			using (ColumnEditorDialog dialog = new ColumnEditorDialog(columns))
+			{
+				dialog.ColumnsChanged += (ColumnEditorDialog.ColumnsChangedEventHandler)Delegate.CreateDelegate(
+					typeof(ColumnEditorDialog.ColumnsChangedEventHandler), grid.dataGrid, "columnEditorDialog_ColumnsChanged");
+				dialog.Show();
+				CheckedListBox list = (CheckedListBox)Views.Get(dialog, "checkedListBoxColumns");
+				list.SelectedIndex = 1;
+				Views.Call(dialog, "buttonHide_Click", null, EventArgs.Empty);
+				Views.Call(dialog, "buttonMoveUp_Click", null, EventArgs.Empty);
+				// The last visible column can't be hidden.
+				list.SelectedIndex = 1;
+				Views.Call(dialog, "buttonHide_Click", null, EventArgs.Empty);
+				Views.Call(dialog, "buttonOK_Click", null, EventArgs.Empty);
+			}
+
+			var shown = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
+			Assert.Equal(new[] { "Number", "Name" }, shown.Select(col => col.HeaderText).ToArray());
+			Assert.Equal(new[] { false, true }, shown.Select(col => col.Visible).ToArray());
+		}
+
+		[Fact]
+		public void OpenWithWritesTheSelectedBinaryToATempFile()
+		{
+			Views.Case c = Views.NewCase();
+			string name = "evidence-" + Guid.NewGuid().ToString("N") + ".bin";
+			Binary binary = Common.Model.Factory.CreateTreeNode(c.Folder, name, Meaning.Binary) as Binary;
+			using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(binary))
+			{
+				stream.Write(new byte[] { 7, 8, 9 }, 0, 3);
+			}
+			Views.Select(binary);
+
+			Assert.True(Common.MainLogic.FileCommands.OpenSelectedNodeFile());
+
+			string written = Path.Combine(Path.GetTempPath(), name);
+			Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(written));
+			File.Delete(written);
+		}
+
+		[Fact]
+		public void NodesWithNothingToShowLeaveTheViewersEmpty()
+		{
+			Views.Case c = Views.NewCase();
+			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+			RTFViewTabPage rtf = Views.Pane<RTFViewTabPage>("rtfViewTabPage");
+			ViewFileTabPage file = Views.Pane<ViewFileTabPage>("viewFileTabPage");
+			Binary empty = Common.Model.Factory.CreateTreeNode(c.Folder, "empty.png", Meaning.File) as Binary;
+
+			Views.Select(c.Text);
+			Assert.Equal(Views.Sms.Length, text.StreamTextView.Length);
+
+			// A table without rows: the grid shows it empty, the value and the text view are cleared.
+			Views.Select(c.Empty);
+			Assert.Null(Common.Manager.SelectedValue);
+			Assert.Equal(0, text.StreamTextView.Length);
+			Assert.Equal(0, ((System.Data.DataTable)((Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid")).DataSource).Rows.Count);
+
+			// An empty file: nothing to show in the file view.
+			Views.Select(empty);
+			Assert.True(file.IsHidden);
+			Assert.True(rtf.IsHidden);
+
+			Views.Select(null);
+			Assert.True(grid.IsHidden);
+			Assert.True(file.IsHidden);
+		}
+	}
+}
