@@ -125,11 +125,12 @@ namespace GALRALIX
 		}
 
 		/// <summary>
-		/// Unhooks from the model, the manager and its own events.
+		/// Unhooks from the model (when a case is still open), the manager and its own events.
 		/// </summary>
 		~MainTreeList()
 		{
-			UnHookFromModel();
+			if (Common.Model != null)
+				UnHookFromModel();
 			UnHookFromEvents();
 			UnhookFromManager();
 		}

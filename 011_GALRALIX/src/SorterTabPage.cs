@@ -73,8 +73,9 @@ namespace GALRALIX
 		{
             if (Common.Service != ServiceEnum.Remote)
             {
-                // Unhook from global events
-                UnhookFromModel();
+                // Unhook from global events (the model's only while a case is open)
+                if (Common.Model != null)
+                    UnhookFromModel();
 
                 UnhookFromManager();
                 UnhookFromSorterManager();

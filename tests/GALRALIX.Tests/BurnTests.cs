@@ -114,10 +114,12 @@ namespace GALRALIX.Tests
 		private static string NewSavedCase(string name)
 		{
 			Common.Manager.SelectedNode = null;
-			if (Common.Model == null)
+			if (Common.Model != null)
 			{
-				Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
+				Common.Model.Close();
+				Common.ModelPool.Remove(Common.Model);
 			}
+			Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
 			string path = Program.TempPath(name + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"));
 			Common.Model.New(path);
 			Common.Model.Factory.CreateTreeNode(null, "Calls", Meaning.Folder);

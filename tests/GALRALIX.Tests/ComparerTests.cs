@@ -22,19 +22,23 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void TwoCasesShowTheChangedCellTheChangedBinaryAndTheLeftOnlyFolder()
 		{
-			string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4 }, false);
-			// The first case is the open one.
-			MakeCase("first", "Alice", new byte[] { 1, 2, 9, 4 }, true);
-
-			using (ComparerForm form = Open(second))
+			MainWindow.Run(delegate
 			{
-				Dictionary<string, TreeLine.Comparing> lines = Lines(form);
-				Assert.Equal(TreeLine.Comparing.Different, lines["Log"]);
-				Assert.Equal(TreeLine.Comparing.Different, lines["photo.bin"]);
-				Assert.Equal(TreeLine.Comparing.LeftOne, lines["OnlyLeft"]);
-				Assert.Equal(TreeLine.Comparing.Equal, lines["Calls"]);
-				Assert.Equal(TreeLine.Comparing.Equal, lines["same.bin"]);
-			}
+				string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4 }, false);
+				// The first case is the open one.
+				MakeCase("first", "Alice", new byte[] { 1, 2, 9, 4 }, true);
+
+				using (ComparerForm form = Open(second))
+				{
+					Dictionary<string, TreeLine.Comparing> lines = Lines(form);
+					Assert.Equal(TreeLine.Comparing.Different, lines["Log"]);
+					Assert.Equal(TreeLine.Comparing.Different, lines["photo.bin"]);
+					Assert.Equal(TreeLine.Comparing.LeftOne, lines["OnlyLeft"]);
+					Assert.Equal(TreeLine.Comparing.Equal, lines["Calls"]);
+					Assert.Equal(TreeLine.Comparing.Equal, lines["same.bin"]);
+					form.Close();
+				}
+			});
 		}
 
 		/// <summary>
@@ -44,51 +48,59 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void TheGridAndHexComparesMarkTheChangedCellAndBytes()
 		{
-			string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4, 5 }, false);
-			MakeCase("first", "Alice", new byte[] { 1, 2, 9, 9, 5 }, true);
-
-			using (ComparerForm form = Open(second))
+			MainWindow.Run(delegate
 			{
-				TreeLine log = Line(form, "Log");
-				using (GALRALIX.Comparer.GridsComparer grids = new GALRALIX.Comparer.GridsComparer(
-					log.LeftItem.Tag as Table, log.RightItem.Tag as Table, Common.View))
-				{
-					grids.Show();
-					Application.DoEvents();
-					Control left = Field<Control>(grids, "leftGridView");
-					System.Collections.ArrayList changed = (System.Collections.ArrayList)left.Tag;
-					Assert.Equal(new[] { "Alice" }, changed.Cast<Cell>().Select(c => c.ToString()).ToArray());
-					Assert.True(PinkPixels(left) > 0);
-					Assert.True(PinkPixels(Field<Control>(grids, "rightGridView")) > 0);
-				}
+				string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4, 5 }, false);
+				MakeCase("first", "Alice", new byte[] { 1, 2, 9, 9, 5 }, true);
 
-				TreeLine photo = Line(form, "photo.bin");
-				using (Stream l = ((Binary)photo.LeftItem.Tag).ToStream())
-				using (Stream r = ((Binary)photo.RightItem.Tag).ToStream())
-				using (GALRALIX.Comparer.FilesComparer files = new GALRALIX.Comparer.FilesComparer(l, r))
+				using (ComparerForm form = Open(second))
 				{
-					var differences = Field<GALRALIX.Comparer.ComparerHexView>(files, "leftHexView").differences;
-					Assert.Equal(1, differences.Count);
-					var difference = (GALRALIX.Comparer.Logic.Difference)differences.GetByIndex(0);
-					Assert.Equal(2, difference.Start);
-					Assert.Equal(3, difference.End);
-					Assert.False(differences.Has(1));
-					Assert.True(differences.Has(3));
-					Assert.False(differences.Has(4));
+					TreeLine log = Line(form, "Log");
+					using (GALRALIX.Comparer.GridsComparer grids = new GALRALIX.Comparer.GridsComparer(
+						log.LeftItem.Tag as Table, log.RightItem.Tag as Table, Common.View))
+					{
+						grids.Show();
+						Application.DoEvents();
+						Control left = Field<Control>(grids, "leftGridView");
+						System.Collections.ArrayList changed = (System.Collections.ArrayList)left.Tag;
+						Assert.Equal(new[] { "Alice" }, changed.Cast<Cell>().Select(c => c.ToString()).ToArray());
+						Assert.True(PinkPixels(left) > 0);
+						Assert.True(PinkPixels(Field<Control>(grids, "rightGridView")) > 0);
+					}
+
+					TreeLine photo = Line(form, "photo.bin");
+					using (Stream l = ((Binary)photo.LeftItem.Tag).ToStream())
+					using (Stream r = ((Binary)photo.RightItem.Tag).ToStream())
+					using (GALRALIX.Comparer.FilesComparer files = new GALRALIX.Comparer.FilesComparer(l, r))
+					{
+						var differences = Field<GALRALIX.Comparer.ComparerHexView>(files, "leftHexView").differences;
+						Assert.Equal(1, differences.Count);
+						var difference = (GALRALIX.Comparer.Logic.Difference)differences.GetByIndex(0);
+						Assert.Equal(2, difference.Start);
+						Assert.Equal(3, difference.End);
+						Assert.False(differences.Has(1));
+						Assert.True(differences.Has(3));
+						Assert.False(differences.Has(4));
+					}
+					form.Close();
 				}
-			}
+			});
 		}
 
 		[Fact]
 		public void ACaseComparedWithItselfIsEqualEverywhere()
 		{
-			string path = MakeCase("self", "Bob", new byte[] { 1, 2, 3 }, true);
-			using (ComparerForm form = Open(path))
+			MainWindow.Run(delegate
 			{
-				Dictionary<string, TreeLine.Comparing> lines = Lines(form);
-				Assert.True(lines.Count >= 6);
-				Assert.All(lines.Values, c => Assert.Equal(TreeLine.Comparing.Equal, c));
-			}
+				string path = MakeCase("self", "Bob", new byte[] { 1, 2, 3 }, true);
+				using (ComparerForm form = Open(path))
+				{
+					Dictionary<string, TreeLine.Comparing> lines = Lines(form);
+					Assert.True(lines.Count >= 6);
+					Assert.All(lines.Values, c => Assert.Equal(TreeLine.Comparing.Equal, c));
+					form.Close();
+				}
+			});
 		}
 
 		/// <summary>
@@ -100,10 +112,12 @@ namespace GALRALIX.Tests
 		{
 			Program.Start();
 			Common.Manager.SelectedNode = null;
-			if (Common.Model == null)
+			if (Common.Model != null)
 			{
-				Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
+				Common.Model.Close();
+				Common.ModelPool.Remove(Common.Model);
 			}
+			Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
 			string path = Program.TempPath(name + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"));
 			Common.Model.New(path);
 			var factory = Common.Model.Factory;

@@ -140,10 +140,12 @@ namespace GALRALIX.Tests
 				Common.HexTextViewManager = new DSTarpanViewManager(new StreamTextViewTabPage().StreamTextView, new StreamHexViewTabPage().StreamHexView);
 			}
 			Common.Manager.SelectedNode = null;
-			if (Common.Model == null)
+			if (Common.Model != null)
 			{
-				Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
+				Common.Model.Close();
+				Common.ModelPool.Remove(Common.Model);
 			}
+			Common.ModelPool.New(ModelPool.ModelTypes.SQLite);
 			Common.Model.New(Program.TempPath("map" + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension")));
 			TreeItem folder = Common.Model.Factory.CreateTreeNode(null, "GPS", Meaning.Folder);
 			Binary node = (Binary)Common.Model.Factory.CreateTreeNode(folder, name, Meaning.Map);

@@ -83,49 +83,53 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void FileOpenOfAnOldCaseShowsItsTreeReadOnly()
 		{
-			Program.Start();
-			MainTreeList tree = new MainTreeList(new Container());
-			string path = WriteOldCase();
+			MainWindow.Run(delegate
+			{
+				MainTreeList tree = new MainTreeList(new Container());
+				string path = WriteOldCase();
 
-			// File > Open of a file without the main extension, answered "open as it is".
-			IStorageModel model = Common.Model;
-			Assert.True(Common.ModelPool.Open(ref model, path));
+				// File > Open of a file without the main extension, answered "open as it is".
+				IStorageModel model = Common.Model;
+				Assert.True(Common.ModelPool.Open(ref model, path));
 
-			Assert.Same(model, Common.Model);
-			Assert.True(model.ReadOnlyMode);
-			Assert.Equal(new[] { "Phone" }, tree.Nodes.Cast<MainTreeListNode>().Select(n => n.Node.GetPath().FullBaseName).ToArray());
-			AssertOldCase(model);
-			model.Close();
+				Assert.Same(model, Common.Model);
+				Assert.True(model.ReadOnlyMode);
+				Assert.Equal(new[] { "Phone" }, tree.Nodes.Cast<MainTreeListNode>().Select(n => n.Node.GetPath().FullBaseName).ToArray());
+				AssertOldCase(model);
+				model.Close();
+			});
 		}
 
 		[Fact]
 		public void ConverterTurnsAnOldCaseIntoAMainCaseBesideIt()
 		{
-			Program.Start();
-			string path = WriteOldCase();
-			string bogus = Program.TempPath("bogus.pda");
-			File.WriteAllText(bogus, "not a case");
-
-			// Tools > Converter: the dialog sets up the manager, its Convert button runs Convert.
-			using (var form = new GALRALIX.Converter.MainForm(Common.Service, Common.Model, Common.ModelPool))
+			MainWindow.Run(delegate
 			{
-				var manager = GALRALIX.Converter.Common.ConverterManager;
-				manager.Convert(path);
+				string path = WriteOldCase();
+				string bogus = Program.TempPath("bogus.pda");
+				File.WriteAllText(bogus, "not a case");
 
-				Assert.Equal(Path.GetDirectoryName(path), Path.GetDirectoryName(manager.FileName));
-				Assert.EndsWith(Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"), manager.FileName);
+				// Tools > Converter: the dialog sets up the manager, its Convert button runs Convert.
+				using (var form = new GALRALIX.Converter.MainForm(Common.Service, Common.Model, Common.ModelPool))
+				{
+					var manager = GALRALIX.Converter.Common.ConverterManager;
+					manager.Convert(path);
 
-				// The program offers to open the result; opening it gives the same case.
-				IStorageModel model = Common.Model;
-				Assert.True(Common.ModelPool.Open(ref model, manager.FileName));
-				AssertOldCase(model);
-				Assert.True(model.Services.HashManager.ValidateDatabase());
-				Assert.False(model.ReadOnlyMode);
+					Assert.Equal(Path.GetDirectoryName(path), Path.GetDirectoryName(manager.FileName));
+					Assert.EndsWith(Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"), manager.FileName);
 
-				var refused = Assert.ThrowsAny<System.Exception>(() => manager.Convert(bogus));
-				Assert.Equal(Common.ResourceManager.GetString("Application.CaseOpeningError"), refused.Message);
-				model.Close();
-			}
+					// The program offers to open the result; opening it gives the same case.
+					IStorageModel model = Common.Model;
+					Assert.True(Common.ModelPool.Open(ref model, manager.FileName));
+					AssertOldCase(model);
+					Assert.True(model.Services.HashManager.ValidateDatabase());
+					Assert.False(model.ReadOnlyMode);
+
+					var refused = Assert.ThrowsAny<System.Exception>(() => manager.Convert(bogus));
+					Assert.Equal(Common.ResourceManager.GetString("Application.CaseOpeningError"), refused.Message);
+					model.Close();
+				}
+			});
 		}
 	}
 }

@@ -53,76 +53,85 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void TextSearchListsHitsAndChoosingOneHighlightsIt()
 		{
-			Views.Case c = Views.NewCase();
-			SearchTabPage pane = Views.Pane<SearchTabPage>("searchTabPage");
-			// Edit > Find shows the results pane beside the bookmarks.
-			pane.Show(Views.Pane<BookmarkTabPage>("bookmarkTabPage").Pane, null);
-
-			FindResult result = Find(dialog =>
+			MainWindow.Run(delegate
 			{
-				Check(dialog, "radioButtonSearchText");
-				Type(dialog, "textBoxSearchText", "falcon");
+				Views.Case c = Views.NewCase();
+				SearchTabPage pane = Views.Pane<SearchTabPage>("searchTabPage");
+				// Edit > Find shows the results pane beside the bookmarks.
+				pane.Show(Views.Pane<BookmarkTabPage>("bookmarkTabPage").Pane, null);
+
+				FindResult result = Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchText");
+					Type(dialog, "textBoxSearchText", "falcon");
+				});
+
+				// (Nodes are compared by reference: a tree item is also a collection of its children.)
+				Assert.Equal(2, result.Nodes.Count);
+				Assert.Contains(result.Nodes, n => n == c.Table);
+				Assert.Contains(result.Nodes, n => n == c.Text);
+
+				// A hit in a binary: the node is selected and the first hit is selected in the text
+				// view; Find next (F7) moves to the next one.
+				StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+				Choose(pane, result, c.Text);
+				Assert.Same(c.Text, Common.Manager.SelectedNode);
+				int first = Views.Sms.IndexOf("falcon");
+				Assert.Equal(first, text.StreamTextView.FirstSelectedByte);
+				Views.Call(text, "menuItemSearchNext_Click", null, EventArgs.Empty);
+				Assert.Equal(Views.Sms.IndexOf("falcon", first + 1), text.StreamTextView.FirstSelectedByte);
+
+				// A hit in a table: the grid focuses the cell.
+				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+				Choose(pane, result, c.Table);
+				Assert.Same(c.Table, Common.Manager.SelectedNode);
+				Assert.Equal("Falcon Ltd", grid.dataGrid.FocusedCell.DataValue.ToString());
 			});
-
-			// (Nodes are compared by reference: a tree item is also a collection of its children.)
-			Assert.Equal(2, result.Nodes.Count);
-			Assert.Contains(result.Nodes, n => n == c.Table);
-			Assert.Contains(result.Nodes, n => n == c.Text);
-
-			// A hit in a binary: the node is selected and the first hit is selected in the text
-			// view; Find next (F7) moves to the next one.
-			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
-			Choose(pane, result, c.Text);
-			Assert.Same(c.Text, Common.Manager.SelectedNode);
-			int first = Views.Sms.IndexOf("falcon");
-			Assert.Equal(first, text.StreamTextView.FirstSelectedByte);
-			Views.Call(text, "menuItemSearchNext_Click", null, EventArgs.Empty);
-			Assert.Equal(Views.Sms.IndexOf("falcon", first + 1), text.StreamTextView.FirstSelectedByte);
-
-			// A hit in a table: the grid focuses the cell.
-			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
-			Choose(pane, result, c.Table);
-			Assert.Same(c.Table, Common.Manager.SelectedNode);
-			Assert.Equal("Falcon Ltd", grid.dataGrid.FocusedCell.DataValue.ToString());
 		}
 
 		[Fact]
 		public void HexAndFileMaskSearchesFindTheirNodes()
 		{
-			Views.Case c = Views.NewCase();
-
-			// "secret" as bytes.
-			FindResult hex = Find(dialog =>
+			MainWindow.Run(delegate
 			{
-				Check(dialog, "radioButtonSearchHex");
-				Type(dialog, "textBoxSearchHex", "73 65 63 72 65 74");
-			});
-			Assert.Same(c.Text, Assert.Single(hex.Nodes));
+				Views.Case c = Views.NewCase();
 
-			FindResult mask = Find(dialog =>
-			{
-				Check(dialog, "radioButtonSearchFiles");
-				Check(dialog, "radioButtonFileMask");
-				Type(dialog, "textBoxFileMask", "*.png");
+				// "secret" as bytes.
+				FindResult hex = Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchHex");
+					Type(dialog, "textBoxSearchHex", "73 65 63 72 65 74");
+				});
+				Assert.Same(c.Text, Assert.Single(hex.Nodes));
+
+				FindResult mask = Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchFiles");
+					Check(dialog, "radioButtonFileMask");
+					Type(dialog, "textBoxFileMask", "*.png");
+				});
+				Assert.Same(c.Image, Assert.Single(mask.Nodes));
 			});
-			Assert.Same(c.Image, Assert.Single(mask.Nodes));
 		}
 
 		[Fact]
 		public void TheDialogRefusesAnInvalidExpression()
 		{
-			Views.Case c = Views.NewCase();
-			using (SearchDialog dialog = new SearchDialog(false))
+			MainWindow.Run(delegate
 			{
-				dialog.Show();
-				Check(dialog, "radioButtonSearchText");
-				var box = (RennoVia.Controls.Search.BooleanSearchTextBox)Views.Get(dialog, "textBoxSearchText");
-				box.Text = "falcon AND (phone";
-				Assert.False(box.IsExpressionValid);
-				box.Text = "falcon AND (phone OR \"secret word\")";
-				Assert.True(box.IsExpressionValid);
-				dialog.Close();
-			}
+				Views.Case c = Views.NewCase();
+				using (SearchDialog dialog = new SearchDialog(false))
+				{
+					dialog.Show();
+					Check(dialog, "radioButtonSearchText");
+					var box = (RennoVia.Controls.Search.BooleanSearchTextBox)Views.Get(dialog, "textBoxSearchText");
+					box.Text = "falcon AND (phone";
+					Assert.False(box.IsExpressionValid);
+					box.Text = "falcon AND (phone OR \"secret word\")";
+					Assert.True(box.IsExpressionValid);
+					dialog.Close();
+				}
+			});
 		}
 	}
 }

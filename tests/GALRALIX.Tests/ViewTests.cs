@@ -27,11 +27,9 @@ namespace GALRALIX.Tests
 		{
 			get
 			{
-				Program.Start();
 				if (form_ == null)
 				{
-					GUIFactory.Instance.MainForm = new MainForm();
-					form_ = GUIFactory.Instance.MainForm;
+					form_ = MainWindow.Form;
 					form_.Show();
 					Application.DoEvents();
 					// The window hides itself when first activated until the start is done; the
@@ -85,10 +83,12 @@ namespace GALRALIX.Tests
 			MainForm form = Form;
 			Common.Manager.SelectedNode = null;
 			string path = Program.TempPath("case" + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension"));
-			if (Common.Model == null)
+			if (Common.Model != null)
 			{
-				Common.ModelPool.New(Model.Data.Storage.ModelPool.ModelTypes.SQLite);
+				Common.Model.Close();
+				Common.ModelPool.Remove(Common.Model);
 			}
+			Common.ModelPool.New(Model.Data.Storage.ModelPool.ModelTypes.SQLite);
 			Common.Model.New(path);
 			var factory = Common.Model.Factory;
 			Case c = new Case();
@@ -200,156 +200,171 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void SelectingNodesFillsTheViewers()
 		{
-			Views.Case c = Views.NewCase();
-			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
-			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
-			StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
-			RTFViewTabPage rtf = Views.Pane<RTFViewTabPage>("rtfViewTabPage");
-			ViewFileTabPage file = Views.Pane<ViewFileTabPage>("viewFileTabPage");
-			DockContentProperties properties = Views.Pane<DockContentProperties>("dockContentProperties");
+			MainWindow.Run(delegate
+			{
+				Views.Case c = Views.NewCase();
+				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+				StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+				StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
+				RTFViewTabPage rtf = Views.Pane<RTFViewTabPage>("rtfViewTabPage");
+				ViewFileTabPage file = Views.Pane<ViewFileTabPage>("viewFileTabPage");
+				DockContentProperties properties = Views.Pane<DockContentProperties>("dockContentProperties");
 
-			Views.SelectInTree(c.Table);
-			Assert.Same(c.Table, Common.Manager.SelectedNode);
-			Assert.False(grid.IsHidden);
-			Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
-			var rows = (System.Data.DataTable)bound.DataSource;
-			Assert.Equal(new[] { "Alice", "Falcon Ltd", "Carol" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r[1].ToString()).ToArray());
-			var props = (System.Data.DataTable)((Elegant.Grid.BoundGridControl)Views.Get(properties, "propertyGrid")).DataSource;
-			Assert.Contains(props.Rows.Cast<System.Data.DataRow>(), r => r["Name"].ToString() == "Source" && r["Value"].ToString() == "SIM card");
+				Views.SelectInTree(c.Table);
+				Assert.Same(c.Table, Common.Manager.SelectedNode);
+				Assert.False(grid.IsHidden);
+				Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
+				var rows = (System.Data.DataTable)bound.DataSource;
+				Assert.Equal(new[] { "Alice", "Falcon Ltd", "Carol" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => r[1].ToString()).ToArray());
+				var props = (System.Data.DataTable)((Elegant.Grid.BoundGridControl)Views.Get(properties, "propertyGrid")).DataSource;
+				Assert.Contains(props.Rows.Cast<System.Data.DataRow>(), r => r["Name"].ToString() == "Source" && r["Value"].ToString() == "SIM card");
 
-			Views.Select(c.Text);
-			Assert.True(grid.IsHidden);
-			Assert.Equal(Views.Sms.Length, text.StreamTextView.Length);
-			Assert.Equal(Views.Sms.Length, hex.StreamHexView.Length);
-			text.StreamTextView.SelectText(0, 4);
-			Assert.Equal("Hello", text.StreamTextView.GetSelectedText());
-			Assert.Equal("Hello", hex.StreamHexView.GetSelectedText());
+				Views.Select(c.Text);
+				Assert.True(grid.IsHidden);
+				Assert.Equal(Views.Sms.Length, text.StreamTextView.Length);
+				Assert.Equal(Views.Sms.Length, hex.StreamHexView.Length);
+				text.StreamTextView.SelectText(0, 4);
+				Assert.Equal("Hello", text.StreamTextView.GetSelectedText());
+				Assert.Equal("Hello", hex.StreamHexView.GetSelectedText());
 
-			Views.Select(c.Notes);
-			Assert.False(rtf.IsHidden);
-			Assert.Equal("Meeting at noon", ((RichTextBox)Views.Get(rtf, "richTextBox")).Text.Trim());
+				Views.Select(c.Notes);
+				Assert.False(rtf.IsHidden);
+				Assert.Equal("Meeting at noon", ((RichTextBox)Views.Get(rtf, "richTextBox")).Text.Trim());
 
-			Views.Select(c.Image);
-			Assert.False(file.IsHidden);
-			Image image = ((ImageViewControl)Views.Get(file, "imageViewControl_")).Image;
-			Assert.Equal(new Size(40, 30), image.Size);
+				Views.Select(c.Image);
+				Assert.False(file.IsHidden);
+				Image image = ((ImageViewControl)Views.Get(file, "imageViewControl_")).Image;
+				Assert.Equal(new Size(40, 30), image.Size);
 
-			// An HTML file goes to the HTML control (detected as HTML through MagicDetect).
-			Views.Select(c.Html);
-			Assert.False(file.IsHidden);
-			Assert.True(((Control)Views.Get(file, "htmlControl_")).Visible);
-			Assert.False(((Control)Views.Get(file, "imageViewControl_")).Visible);
+				// An HTML file goes to the HTML control (detected as HTML through MagicDetect).
+				Views.Select(c.Html);
+				Assert.False(file.IsHidden);
+				Assert.True(((Control)Views.Get(file, "htmlControl_")).Visible);
+				Assert.False(((Control)Views.Get(file, "imageViewControl_")).Visible);
 
-			Views.Select(c.Folder);
-			Assert.True(file.IsHidden);
-			Assert.True(grid.IsHidden);
-			Assert.True(rtf.IsHidden);
+				Views.Select(c.Folder);
+				Assert.True(file.IsHidden);
+				Assert.True(grid.IsHidden);
+				Assert.True(rtf.IsHidden);
+			});
 		}
 
 		[Fact]
 		public void EditSelectAllAndCopyTakeTheViewersData()
 		{
-			Views.Case c = Views.NewCase();
-			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
-			StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
-			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+			MainWindow.Run(delegate
+			{
+				Views.Case c = Views.NewCase();
+				StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+				StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
+				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
 
-			Views.Select(c.Text);
-			Views.Activate(text);
-			Common.Manager.OnSelectAll();
-			Assert.Equal(0, hex.StreamHexView.FirstSelectedByte);
-			Assert.Equal(Views.Sms.Length - 1, hex.StreamHexView.LastSelectedByte);
-			Common.Manager.OnCopy();
-			Assert.Equal(Views.Sms, Clipboard.GetText());
+				Views.Select(c.Text);
+				Views.Activate(text);
+				Common.Manager.OnSelectAll();
+				Assert.Equal(0, hex.StreamHexView.FirstSelectedByte);
+				Assert.Equal(Views.Sms.Length - 1, hex.StreamHexView.LastSelectedByte);
+				Common.Manager.OnCopy();
+				Assert.Equal(Views.Sms, Clipboard.GetText());
 
-			Views.Activate(hex);
-			hex.StreamHexView.SelectText(0, 1);
-			Common.Manager.OnCopy();
-			Assert.Equal("48 65", Clipboard.GetText().Trim());
+				Views.Activate(hex);
+				hex.StreamHexView.SelectText(0, 1);
+				Common.Manager.OnCopy();
+				Assert.Equal("48 65", Clipboard.GetText().Trim());
 
-			Views.Select(c.Table);
-			Views.Activate(grid);
-			grid.dataGrid.Select(c.Table.ItemAt(1).ItemAt(1));
-			Common.Manager.OnCopy();
-			Assert.Equal("555-0102", Clipboard.GetText());
+				Views.Select(c.Table);
+				Views.Activate(grid);
+				grid.dataGrid.Select(c.Table.ItemAt(1).ItemAt(1));
+				Common.Manager.OnCopy();
+				Assert.Equal("555-0102", Clipboard.GetText());
+			});
 		}
 	
 		[Fact]
 		public void ColumnEditorHidesAndReordersGridColumns()
 		{
-			Views.Case c = Views.NewCase();
-			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
-			Views.Select(c.Table);
-			Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
-
-			// Grid menu "Columns...": the dialog gets the grid's columns but the check box column.
-			var columns = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
-			using (ColumnEditorDialog dialog = new ColumnEditorDialog(columns))
+			MainWindow.Run(delegate
 			{
-				dialog.ColumnsChanged += (ColumnEditorDialog.ColumnsChangedEventHandler)Delegate.CreateDelegate(
-					typeof(ColumnEditorDialog.ColumnsChangedEventHandler), grid.dataGrid, "columnEditorDialog_ColumnsChanged");
-				dialog.Show();
-				CheckedListBox list = (CheckedListBox)Views.Get(dialog, "checkedListBoxColumns");
-				list.SelectedIndex = 1;
-				Views.Call(dialog, "buttonHide_Click", null, EventArgs.Empty);
-				Views.Call(dialog, "buttonMoveUp_Click", null, EventArgs.Empty);
-				// The last visible column can't be hidden.
-				list.SelectedIndex = 1;
-				Views.Call(dialog, "buttonHide_Click", null, EventArgs.Empty);
-				Views.Call(dialog, "buttonOK_Click", null, EventArgs.Empty);
-			}
+				Views.Case c = Views.NewCase();
+				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+				Views.Select(c.Table);
+				Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
 
-			var shown = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
-			Assert.Equal(new[] { "Number", "Name" }, shown.Select(col => col.HeaderText).ToArray());
-			Assert.Equal(new[] { false, true }, shown.Select(col => col.Visible).ToArray());
+				// Grid menu "Columns...": the dialog gets the grid's columns but the check box column.
+				var columns = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
+				using (ColumnEditorDialog dialog = new ColumnEditorDialog(columns))
+				{
+					dialog.ColumnsChanged += (ColumnEditorDialog.ColumnsChangedEventHandler)Delegate.CreateDelegate(
+						typeof(ColumnEditorDialog.ColumnsChangedEventHandler), grid.dataGrid, "columnEditorDialog_ColumnsChanged");
+					dialog.Show();
+					CheckedListBox list = (CheckedListBox)Views.Get(dialog, "checkedListBoxColumns");
+					list.SelectedIndex = 1;
+					Views.Call(dialog, "buttonHide_Click", null, EventArgs.Empty);
+					Views.Call(dialog, "buttonMoveUp_Click", null, EventArgs.Empty);
+					// The last visible column can't be hidden.
+					list.SelectedIndex = 1;
+					Views.Call(dialog, "buttonHide_Click", null, EventArgs.Empty);
+					Views.Call(dialog, "buttonOK_Click", null, EventArgs.Empty);
+				}
+
+				var shown = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
+				Assert.Equal(new[] { "Number", "Name" }, shown.Select(col => col.HeaderText).ToArray());
+				Assert.Equal(new[] { false, true }, shown.Select(col => col.Visible).ToArray());
+			});
 		}
 
 		[Fact]
 		public void OpenWithWritesTheSelectedBinaryToATempFile()
 		{
-			Views.Case c = Views.NewCase();
-			string name = "evidence-" + Guid.NewGuid().ToString("N") + ".bin";
-			Binary binary = Common.Model.Factory.CreateTreeNode(c.Folder, name, Meaning.Binary) as Binary;
-			using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(binary))
+			MainWindow.Run(delegate
 			{
-				stream.Write(new byte[] { 7, 8, 9 }, 0, 3);
-			}
-			Views.Select(binary);
+				Views.Case c = Views.NewCase();
+				string name = "evidence-" + Guid.NewGuid().ToString("N") + ".bin";
+				Binary binary = Common.Model.Factory.CreateTreeNode(c.Folder, name, Meaning.Binary) as Binary;
+				using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(binary))
+				{
+					stream.Write(new byte[] { 7, 8, 9 }, 0, 3);
+				}
+				Views.Select(binary);
 
-			Assert.True(Common.MainLogic.FileCommands.OpenSelectedNodeFile());
+				Assert.True(Common.MainLogic.FileCommands.OpenSelectedNodeFile());
 
-			string written = Path.Combine(Path.GetTempPath(), name);
-			Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(written));
-			File.Delete(written);
+				string written = Path.Combine(Path.GetTempPath(), name);
+				Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(written));
+				File.Delete(written);
+			});
 		}
 
 		[Fact]
 		public void NodesWithNothingToShowLeaveTheViewersEmpty()
 		{
-			Views.Case c = Views.NewCase();
-			GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
-			StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
-			RTFViewTabPage rtf = Views.Pane<RTFViewTabPage>("rtfViewTabPage");
-			ViewFileTabPage file = Views.Pane<ViewFileTabPage>("viewFileTabPage");
-			Binary empty = Common.Model.Factory.CreateTreeNode(c.Folder, "empty.png", Meaning.File) as Binary;
+			MainWindow.Run(delegate
+			{
+				Views.Case c = Views.NewCase();
+				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+				StreamTextViewTabPage text = Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage");
+				RTFViewTabPage rtf = Views.Pane<RTFViewTabPage>("rtfViewTabPage");
+				ViewFileTabPage file = Views.Pane<ViewFileTabPage>("viewFileTabPage");
+				Binary empty = Common.Model.Factory.CreateTreeNode(c.Folder, "empty.png", Meaning.File) as Binary;
 
-			Views.Select(c.Text);
-			Assert.Equal(Views.Sms.Length, text.StreamTextView.Length);
+				Views.Select(c.Text);
+				Assert.Equal(Views.Sms.Length, text.StreamTextView.Length);
 
-			// A table without rows: the grid shows it empty, the value and the text view are cleared.
-			Views.Select(c.Empty);
-			Assert.Null(Common.Manager.SelectedValue);
-			Assert.Equal(0, text.StreamTextView.Length);
-			Assert.Equal(0, ((System.Data.DataTable)((Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid")).DataSource).Rows.Count);
+				// A table without rows: the grid shows it empty, the value and the text view are cleared.
+				Views.Select(c.Empty);
+				Assert.Null(Common.Manager.SelectedValue);
+				Assert.Equal(0, text.StreamTextView.Length);
+				Assert.Equal(0, ((System.Data.DataTable)((Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid")).DataSource).Rows.Count);
 
-			// An empty file: nothing to show in the file view.
-			Views.Select(empty);
-			Assert.True(file.IsHidden);
-			Assert.True(rtf.IsHidden);
+				// An empty file: nothing to show in the file view.
+				Views.Select(empty);
+				Assert.True(file.IsHidden);
+				Assert.True(rtf.IsHidden);
 
-			Views.Select(null);
-			Assert.True(grid.IsHidden);
-			Assert.True(file.IsHidden);
+				Views.Select(null);
+				Assert.True(grid.IsHidden);
+				Assert.True(file.IsHidden);
+			});
 		}
 	}
 }

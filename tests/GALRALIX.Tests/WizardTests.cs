@@ -14,10 +14,12 @@ namespace GALRALIX.Tests
 		private static void NewCase(string name)
 		{
 			Program.Start();
-			if (Common.Model == null)
+			if (Common.Model != null)
 			{
-				Common.ModelPool.New(Model.Data.Storage.ModelPool.ModelTypes.SQLite);
+				Common.Model.Close();
+				Common.ModelPool.Remove(Common.Model);
 			}
+			Common.ModelPool.New(Model.Data.Storage.ModelPool.ModelTypes.SQLite);
 			Common.Model.New(Program.TempPath(name + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension")));
 		}
 
