@@ -293,5 +293,37 @@ namespace GALRALIX.Tests
 				Assert.Equal("0", video.Properties["[internal]PartialAcquisition"]);
 			});
 		}
+
+		[Fact]
+		public void ValidateHashesFindsABinaryChangedOnDisk()
+		{
+			MainWindow.Run(delegate
+			{
+				string path = PluginJobs.NewCase("hashes");
+				var factory = Common.Model.Factory;
+				Binary photo = (Binary)factory.CreateTreeNode(factory.CreateTreeNode(null, "Files", Meaning.Folder), "photo.jpg", Meaning.Binary);
+				using (Stream stream = factory.CreateBinaryWriteStream(photo))
+				{
+					stream.Write(new byte[] { 1, 2, 3 }, 0, 3);
+				}
+				Common.MainLogic.FileCommands.Save();
+				Assert.True(Common.Model.Services.HashManager.ValidateDatabase());
+				Common.MainLogic.FileCommands.Close(true);
+
+				// The bytes changed in the saved case file itself, as the program's storage opens it.
+				var builder = new FirebirdSql.Data.FirebirdClient.FbConnectionStringBuilder { Database = path, UserID = "SYSDBA", Charset = "UTF8",
+					ServerType = FirebirdSql.Data.FirebirdClient.FbServerType.Embedded, Pooling = false, ClientLibrary = "libfbclient.so.2" };
+				using (var connection = new FirebirdSql.Data.FirebirdClient.FbConnection(builder.ToString()))
+				using (var command = new FirebirdSql.Data.FirebirdClient.FbCommand("UPDATE ITEMS SET DATA = @data WHERE ID = @id", connection))
+				{
+					connection.Open();
+					command.Parameters.AddWithValue("@data", new byte[] { 1, 2, 4 });
+					command.Parameters.AddWithValue("@id", photo.ID);
+					Assert.Equal(1, command.ExecuteNonQuery());
+				}
+				Common.MainLogic.FileCommands.OpenFile(path);
+				Assert.False(Common.Model.Services.HashManager.ValidateDatabase());
+			});
+		}
 	}
 }
