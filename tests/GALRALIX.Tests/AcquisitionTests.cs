@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using GALRALIX;
@@ -99,17 +101,18 @@ namespace GALRALIX.Tests
 
 		/// <summary>
 		/// Answers the message boxes of the job's path as the user would (the acquisition asks
-		/// whether to sort): a UI timer closes each one with the given answer.
+		/// whether to sort): a UI timer closes each one with the given answer, keeping its text.
 		/// </summary>
-		public static System.Windows.Forms.Timer AnswerMessageBoxes(DialogResult answer)
+		public static System.Windows.Forms.Timer AnswerMessageBoxes(DialogResult answer, List<string> texts = null)
 		{
 			var timer = new System.Windows.Forms.Timer { Interval = 100 };
 			timer.Tick += delegate
 			{
 				foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
 				{
-					if (open.GetType().Name == "MessageBoxForm")
+					if (open.GetType().Name == "MessageBoxForm" && open.DialogResult == DialogResult.None)
 					{
+						texts?.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open));
 						open.DialogResult = answer;
 					}
 				}

@@ -9,6 +9,7 @@ using GALRALIX.GUI.Interfaces;
 using GALRALIX.GUI.MWF;
 using GALRALIX.OptionsComponents;
 using GALRALIX.PluginManager;
+using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
 namespace GALRALIX.Tests
@@ -58,33 +59,101 @@ namespace GALRALIX.Tests
 		}
 
 		[Fact]
-		public void RussianChosenComesBackAtTheNextStartAndFallsBackToEnglishTexts()
+		public void LanguageMenuSwitchesTheMenuTextsAtTheNextStart()
 		{
-			Program.Start();
-			Options before = new Options(Common.Options);
-			try
+			MainWindow.Run(delegate
 			{
-				// Tools > Language > Russian stores the choice; the exit saves the configuration.
-				Common.Options.Language = Language.RU;
-				Common.Options = new Options(Common.Options);
-				Common.Configuration.SaveConfiguration();
+				Options before = new Options(Common.Options);
+				var answer = PluginJobs.AnswerMessageBoxes(DialogResult.OK);
+				try
+				{
+					foreach (var step in new[] { Tuple.Create("menuItemRussian", Language.RU, "Справка"), Tuple.Create("menuItemEnglish", Language.EN, "Help") })
+					{
+						// Tools > Language stores the choice; the exit saves the configuration.
+						MainWindow.Pane<ToolStripMenuItem>(step.Item1).PerformClick();
+						Common.Configuration.SaveConfiguration();
 
-				Common.Configuration.LoadConfiguration();
-				Options restarted = new Options();
-				Assert.Equal(Language.RU, restarted.Language);
+						// The next start reads it and builds the menus from that language's tables.
+						Common.Configuration.LoadConfiguration();
+						Options restarted = new Options();
+						Assert.Equal(step.Item2, restarted.Language);
+						GALRALIX.ResourceManager.Initialize(restarted.Language, Common.Service);
+						Assert.Equal(step.Item3, Common.ResourceManager.GetString("Menu.Help"));
+						// A text the Russian table lacks comes from English.
+						Assert.Equal("The file was not found.", Common.ResourceManager.GetString("DBConverter.MainForm.Convert.FileNotFound"));
+					}
+				}
+				finally
+				{
+					answer.Dispose();
+					GALRALIX.ResourceManager.Initialize(before.Language, Common.Service);
+					Common.Options = new Options(before);
+					Common.Options.Save();
+				}
+			});
+		}
 
-				// The next start loads the Russian tables; a text they lack comes from English.
-				GALRALIX.ResourceManager.Initialize(restarted.Language, Common.Service);
-				Assert.Equal(Language.RU, Common.ResourceManager.CurrentLanguage);
-				Assert.Equal("Help", Common.ResourceManager.GetString("Menu.Help"));
-				Assert.Equal("", Common.ResourceManager.GetString("No.Such.Key"));
-			}
-			finally
+		[Fact]
+		public void RestoreLayoutPutsHiddenAndMovedPanesBack()
+		{
+			MainWindow.Run(delegate
 			{
-				GALRALIX.ResourceManager.Initialize(before.Language, Common.Service);
-				Common.Options = new Options(before);
-				Common.Options.Save();
-			}
+				Form form = Views.Form;
+				DockContent properties = MainWindow.Pane<DockContent>("dockContentProperties");
+				DockContent bookmarks = MainWindow.Pane<DockContent>("bookmarkTabPage");
+				ToolStrip toolbar = MainWindow.Pane<ToolStrip>("toolBarMain");
+				// View > Windows > Properties and View > Toolbar hide them; the bookmarks are dragged right.
+				MainWindow.Pane<ToolStripMenuItem>("menuItemDockContentProperties").PerformClick();
+				MainWindow.Pane<ToolStripMenuItem>("menuItemToollbar").PerformClick();
+				bookmarks.DockState = DockState.DockRight;
+				Application.DoEvents();
+				Assert.True(properties.IsHidden);
+				Assert.False(toolbar.Visible);
+
+				// View > Restore layout.
+				MainWindow.Pane<ToolStripMenuItem>("menuItemDefaultLayout").PerformClick();
+				Application.DoEvents();
+				Assert.Equal(DockState.DockLeft, properties.DockState);
+				Assert.Equal(DockState.DockBottom, bookmarks.DockState);
+				Assert.True(toolbar.Visible);
+				Assert.True(MainWindow.Pane<ToolStripMenuItem>("menuItemDockContentProperties").Checked);
+			});
+		}
+
+		[Fact]
+		public void PalmEmulatorStartsTheEmulatorBesideTheProgram()
+		{
+			MainWindow.Run(delegate
+			{
+				// The emulator ships beside the exe; the running program here is the test host.
+				string folder = Application.StartupPath + Common.ResourceManager.GetString("Application.PalmEmulatorDirectory");
+				string emulator = Application.StartupPath + Common.ResourceManager.GetString("Application.PalmEmulatorPath");
+				bool placed = !Directory.Exists(folder);
+				if (placed)
+				{
+					Directory.CreateDirectory(folder);
+					File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Common).Assembly.Location), "PalmEmulator", "PalmEmulator"), emulator);
+				}
+				string log = Path.Combine(folder, "PalmEmulator.log");
+				File.Delete(log);
+				try
+				{
+					// The item is enabled once a case is open and the emulator is found.
+					PluginJobs.NewCase("palm");
+					ToolStripMenuItem item = MainWindow.Pane<ToolStripMenuItem>("menuItemPalmEmulator");
+					PluginJobs.Pump(() => item.Enabled);
+					item.PerformClick();
+					PluginJobs.Pump(() => File.Exists(log));
+					Assert.StartsWith("Palm emulator stand-in started", File.ReadAllText(log));
+				}
+				finally
+				{
+					if (placed)
+					{
+						Directory.Delete(folder, true);
+					}
+				}
+			});
 		}
 
 		[Fact]

@@ -94,9 +94,6 @@ namespace GALRALIX.Tests
 		}
 
 		/// <summary>
-		/// A pane of the main window (a field of PDAConstructor); only inside Run.
-		/// </summary>
-		/// <summary>
 		/// The main window; only inside Run.
 		/// </summary>
 		public static GALRALIX.GUI.MWF.MainForm Form
@@ -104,6 +101,9 @@ namespace GALRALIX.Tests
 			get { return form_; }
 		}
 
+		/// <summary>
+		/// A pane of the main window (a field of PDAConstructor); only inside Run.
+		/// </summary>
 		public static T Pane<T>(string field)
 		{
 			object constructor = form_.GetType().GetField("constructor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form_);

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using GALRALIX;
 using GALRALIX.SIMCloner.CloneWizard;
@@ -89,6 +91,41 @@ namespace GALRALIX.Tests
 				// The source card counts its tries; the target is untouched.
 				Assert.Contains("TRIES\t0", File.ReadAllLines(source));
 				Assert.Equal(new[] { "PIN\t0000" }, File.ReadAllLines(target));
+			});
+		}
+
+		[Fact]
+		public void WithNoSimClonerPluginTheMenuSaysSo()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.LoadPlugins();
+				// The loader as it is when its plug-in folder holds no SIM cloner, and no manager made yet.
+				var plugins = (System.Collections.ArrayList)typeof(GALRALIX.PluginManager.Loader).GetField("pluginsInfos_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Common.Loader);
+				var cloners = Common.Loader.SimClonerPlugins;
+				FieldInfo manager = typeof(Common).GetField("simCloningManager_", BindingFlags.NonPublic | BindingFlags.Static);
+				object made = manager.GetValue(null);
+				foreach (var cloner in cloners)
+				{
+					plugins.Remove(cloner);
+				}
+				manager.SetValue(null, null);
+				var texts = new List<string>();
+				try
+				{
+					using (PluginJobs.AnswerMessageBoxes(DialogResult.OK, texts))
+					{
+						// Tools > SIM cloner.
+						Common.MainLogic.FileCommands.StartSimCloner(MainWindow.Form);
+					}
+					Assert.Equal(new[] { Common.ResourceManager.GetString("SimCloner.PluginNotFound.Message") }, texts);
+					Assert.Null(Common.SimCloningManager);
+				}
+				finally
+				{
+					plugins.AddRange(cloners);
+					manager.SetValue(null, made);
+				}
 			});
 		}
 	}

@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using GALRALIX;
 using GALRALIX.WizardCleanStick;
@@ -152,19 +155,54 @@ namespace GALRALIX.Tests
 			});
 		}
 
+		/// <summary>
+		/// Answers the file dialog that the form opens with the given path, as the user typing it
+		/// and pressing its Open or Save button.
+		/// </summary>
+		private static System.Windows.Forms.Timer AnswerFileDialog(FileDialog dialog, string path)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 100 };
+			timer.Tick += delegate
+			{
+				Form open = (Form)typeof(FileDialog).GetField("form", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+				if (open != null && open.Visible)
+				{
+					timer.Stop();
+					((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text = path;
+					((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+				}
+			};
+			timer.Start();
+			return timer;
+		}
+
 		[Fact]
-		public void UpdateStickOpensItsForm()
+		public void UpdateStickSavesNoHardwareIdAndRefusesTheKey()
 		{
 			MainWindow.Run(delegate
 			{
 				PluginJobs.LoadPlugins();
-				// Stick > Update (FileCommands.UpdateStick without ShowDialog): what its buttons reach.
+				// Stick > Update (FileCommands.UpdateStick without ShowDialog), then each of its buttons.
 				using (Form form = Manager.GUIFactory.CreateUpdateStickForm())
 				{
 					form.Show();
-					// It offers the hardware id file and a key to install (both through file dialogs), and closes.
-					Assert.True(PluginJobs.Find<Button>(form, "buttonHardwareId_").Enabled);
-					Assert.True(PluginJobs.Find<Button>(form, "buttonInstallKey_").Enabled);
+					var texts = new List<string>();
+					var answer = PluginJobs.AnswerMessageBoxes(DialogResult.OK, texts);
+					string hardwareId = Program.TempPath("stick.hid");
+					string key = PluginJobs.Write(Program.TempPath("stick.key"), "KEY|0123456789ABCDEF");
+					foreach (var action in new[] { Tuple.Create("buttonHardwareId_", "saveFileDialog_", hardwareId), Tuple.Create("buttonInstallKey_", "openFileDialog_", key) })
+					{
+						FileDialog dialog = (FileDialog)form.GetType().GetField(action.Item2, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+						using (AnswerFileDialog(dialog, action.Item3))
+						{
+							PluginJobs.Find<Button>(form, action.Item1).PerformClick();
+						}
+					}
+					answer.Dispose();
+
+					// The licence stand-in binds no hardware and accepts no key.
+					Assert.Equal(new[] { Common.ResourceManager.GetString("UpdateStickForm.HardwareIdFailed.Message"), Common.ResourceManager.GetString("UpdateStickForm.KeyInvalid.Message") }, texts);
+					Assert.False(File.Exists(hardwareId));
 					Assert.Same(PluginJobs.Find<Button>(form, "buttonClose_"), form.CancelButton);
 				}
 			});

@@ -51,7 +51,7 @@ namespace GALRALIX.OptionsComponents
 
 			string langStr = settings["language"];
 			// Only "RU" and "EN" are recognized; anything else leaves the language at its default
-			// enum value. AddSettings writes Language.ToString(), which this does not match.
+			// enum value.
 			if ("RU" == langStr)
 				_language = Language.RU;
 			if ("EN" == langStr)
