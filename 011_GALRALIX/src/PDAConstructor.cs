@@ -1987,6 +1987,9 @@ namespace GALRALIX
                                 this.menuItemContinueAcquire});
             }
             this.menuItemAcquisition.Text = "Acquisition";
+            // .NET moves an item added to another collection out of its first one; Mono leaves it in
+            // both and then draws it in neither. The Tools menu below takes these items over.
+            this.menuItemAcquisition.DropDownItems.Clear();
 
             this.menuItemMainStick.MergeIndex = 7;
             switch (Common.Service)
