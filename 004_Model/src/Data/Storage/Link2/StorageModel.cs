@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -17,51 +16,17 @@ namespace Model.Data.Storage.Link2
 	/// saved. The workspace has no case tree, so Root stays empty; its records are read and
 	/// written through DatabaseWrapper.
 	/// </summary>
-	public class StorageModel : IStorageModel
+	public class StorageModel : Model.Data.Storage.Firebird.DatabaseStorageModel
 	{
-		#region Private data members
-		private Model.Data.ServiceEnum service_;
-		private string databasePath_ = string.Empty;
-		private FbConnection connection_ = null;
-		private FbTransaction transaction_ = null;
-		private readonly object sync_ = new object();
-		#endregion
-
 		public StorageModel(Factory.ComponentFactory factory, Model.Data.Components.Link2.Components components,
 							Model.Algorithms.Link2.AlgorithmsCollection algorithmsCollection, Model.Data.ServiceEnum appService,
 							Model.Services.Link2.Services services)
-			: base(factory, components, algorithmsCollection, services)
+			: base(factory, components, algorithmsCollection, appService, services)
 		{
-			service_ = appService;
 			services.SetModel(this);
 		}
 
 		#region Properties
-
-		public override TreeItem Root
-		{
-			get { return model_; }
-			set { model_ = value; }
-		}
-
-		public override bool ReadOnlyMode
-		{
-			get { return readOnlyMode_; }
-			set { readOnlyMode_ = value; }
-		}
-
-		public override bool IsDirty
-		{
-			get { return isDirty_; }
-			set
-			{
-				if (isDirty_ != value)
-				{
-					isDirty_ = value;
-					OnIsDirtyChanged(value);
-				}
-			}
-		}
 
 		public override Model.Data.Storage.Factory.IComponentFactory Factory
 		{
@@ -83,16 +48,6 @@ namespace Model.Data.Storage.Link2
 			get { return algorithmsCollection_; }
 		}
 
-		public Model.Data.ServiceEnum Service
-		{
-			get { return service_; }
-		}
-
-		public bool IsOpen
-		{
-			get { return connection_ != null; }
-		}
-
 		#endregion
 
 		#region File operations
@@ -103,39 +58,7 @@ namespace Model.Data.Storage.Link2
 		public override bool New(string name)
 		{
 			Close();
-
-			if (File.Exists(name))
-			{
-				File.Delete(name);
-			}
-
-			string connectionString = Model.Data.Storage.Firebird.StorageModel.ConnectionString(name);
-			FbConnection.CreateDatabase(connectionString, 8192, true, true);
-			using (FbConnection connection = new FbConnection(connectionString))
-			{
-				connection.Open();
-				foreach (string statement in Template.Statements)
-				{
-					using (FbTransaction transaction = connection.BeginTransaction())
-					{
-						using (FbCommand command = new FbCommand(statement, connection, transaction))
-						{
-							command.ExecuteNonQuery();
-						}
-						transaction.Commit();
-					}
-				}
-				using (FbTransaction transaction = connection.BeginTransaction())
-				{
-					using (FbCommand command = new FbCommand("INSERT INTO DB_INFO (DB_VERSION) VALUES (@p0)", connection, transaction))
-					{
-						command.Parameters.AddWithValue("@p0", Template.Version);
-						command.ExecuteNonQuery();
-					}
-					transaction.Commit();
-				}
-			}
-			FbConnection.ClearAllPools();
+			CreateDatabase(name, Template.Statements, Template.Version, null);
 
 			Open(name);
 
@@ -156,13 +79,8 @@ namespace Model.Data.Storage.Link2
 
 			try
 			{
-				lock (sync_)
-				{
-					connection_ = new FbConnection(Model.Data.Storage.Firebird.StorageModel.ConnectionString(name));
-					connection_.Open();
-					transaction_ = connection_.BeginTransaction();
-					databasePath_ = name;
-				}
+				Connect(name);
+				databasePath_ = name;
 			}
 			catch (Exception e)
 			{
@@ -206,11 +124,10 @@ namespace Model.Data.Storage.Link2
 			}
 
 			OnDatabaseSaving(databasePath_);
-			lock (sync_)
+			lock (SyncRoot)
 			{
-				transaction_.Commit();
-				transaction_.Dispose();
-				transaction_ = connection_.BeginTransaction();
+				CommitAndClose();
+				Connect(databasePath_);
 			}
 			IsDirty = false;
 			OnDatabaseSaved(databasePath_);
@@ -235,20 +152,6 @@ namespace Model.Data.Storage.Link2
 			return true;
 		}
 
-		public override bool Delete(string name)
-		{
-			if (File.Exists(name))
-			{
-				File.Delete(name);
-			}
-			return true;
-		}
-
-		public override string GetPath()
-		{
-			return databasePath_;
-		}
-
 		public override void Clear()
 		{
 			OnDatabaseClearing();
@@ -261,102 +164,14 @@ namespace Model.Data.Storage.Link2
 
 		#region Database access
 
-		private void Disconnect()
-		{
-			lock (sync_)
-			{
-				if (transaction_ != null)
-				{
-					transaction_.Rollback();
-					transaction_.Dispose();
-					transaction_ = null;
-				}
-				if (connection_ != null)
-				{
-					connection_.Close();
-					connection_.Dispose();
-					connection_ = null;
-				}
-			}
-		}
-
 		/// <summary>
-		/// Command on the open workspace with values bound as @p0, @p1, ... in order.
+		/// Every write marks the workspace as changed.
 		/// </summary>
-		internal FbCommand Command(string sql, params object[] values)
+		internal override int Execute(string sql, params object[] values)
 		{
-			if (connection_ == null)
-			{
-				throw new ModelException("Model.Error.NotOpened");
-			}
-			FbCommand command = new FbCommand(sql, connection_, transaction_);
-			for (int i = 0; i < values.Length; i++)
-			{
-				command.Parameters.AddWithValue("@p" + i, values[i] == null ? DBNull.Value : values[i]);
-			}
-			return command;
-		}
-
-		internal int Execute(string sql, params object[] values)
-		{
-			lock (sync_)
-			{
-				using (FbCommand command = Command(sql, values))
-				{
-					isDirty_ = true;
-					return command.ExecuteNonQuery();
-				}
-			}
-		}
-
-		internal object Scalar(string sql, params object[] values)
-		{
-			lock (sync_)
-			{
-				using (FbCommand command = Command(sql, values))
-				{
-					return command.ExecuteScalar();
-				}
-			}
-		}
-
-		/// <summary>
-		/// Reads every result row as an array of column values (DBNull becomes null).
-		/// </summary>
-		internal List<object[]> Query(string sql, params object[] values)
-		{
-			List<object[]> result = new List<object[]>();
-			lock (sync_)
-			{
-				using (FbCommand command = Command(sql, values))
-				{
-					using (FbDataReader reader = command.ExecuteReader())
-					{
-						while (reader.Read())
-						{
-							object[] row = new object[reader.FieldCount];
-							reader.GetValues(row);
-							for (int i = 0; i < row.Length; i++)
-							{
-								if (row[i] is DBNull)
-								{
-									row[i] = null;
-								}
-							}
-							result.Add(row);
-						}
-					}
-				}
-			}
-			return result;
-		}
-
-		/// <summary>
-		/// A new key from the workspace's sequence.
-		/// </summary>
-		internal int NextId()
-		{
-			return Convert.ToInt32(Scalar("SELECT NEXT VALUE FOR GEN_MAIN FROM RDB$DATABASE"));
+			int count = base.Execute(sql, values);
+			isDirty_ = true;
+			return count;
 		}
 
 		/// <summary>
@@ -367,7 +182,7 @@ namespace Model.Data.Storage.Link2
 		{
 			try
 			{
-				using (FbConnection connection = new FbConnection(Model.Data.Storage.Firebird.StorageModel.ConnectionString(path)))
+				using (FbConnection connection = new FbConnection(ConnectionString(path)))
 				{
 					connection.Open();
 					using (FbTransaction transaction = connection.BeginTransaction())
