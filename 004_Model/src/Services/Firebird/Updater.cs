@@ -11,13 +11,13 @@ namespace Model.Services.Firebird
 	{
 		public override bool CanUpdate(string path)
 		{
-			int version = FirebirdCaseWrapper.ReadVersion(path);
+			int version = StorageModel.ReadVersion(path);
 			return version > 0 && version <= LatestDBVersion;
 		}
 
 		public override bool NeedToUpdate(string path)
 		{
-			return FirebirdCaseWrapper.ReadVersion(path) < LatestDBVersion;
+			return StorageModel.ReadVersion(path) < LatestDBVersion;
 		}
 
 		public override void Run(string path)

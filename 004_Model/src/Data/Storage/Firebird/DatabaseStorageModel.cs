@@ -161,6 +161,34 @@ namespace Model.Data.Storage.Firebird
 		}
 
 		/// <summary>
+		/// The schema version written in the database file at path, or -1 when it is not such
+		/// a database.
+		/// </summary>
+		internal static int ReadVersion(string path)
+		{
+			try
+			{
+				using (FbConnection connection = new FbConnection(ConnectionString(path)))
+				{
+					connection.Open();
+					using (FbTransaction transaction = connection.BeginTransaction())
+					{
+						using (FbCommand command = new FbCommand("SELECT MAX(DB_VERSION) FROM DB_INFO", connection, transaction))
+						{
+							object value = command.ExecuteScalar();
+							transaction.Commit();
+							return value == null || value is DBNull ? -1 : Convert.ToInt32(value);
+						}
+					}
+				}
+			}
+			catch (FbException)
+			{
+				return -1;
+			}
+		}
+
+		/// <summary>
 		/// Opens the file at path and begins the transaction that Save commits.
 		/// </summary>
 		protected void Connect(string path)

@@ -619,36 +619,5 @@ namespace Model.Data.Storage.Firebird
 		}
 
 		#endregion
-
-		#region Version
-
-		/// <summary>
-		/// Version of the case file at path, or -1 when it is not a case database.
-		/// </summary>
-		internal static int ReadVersion(string path)
-		{
-			try
-			{
-				using (FbConnection connection = new FbConnection(StorageModel.ConnectionString(path)))
-				{
-					connection.Open();
-					using (FbTransaction transaction = connection.BeginTransaction())
-					{
-						using (FbCommand command = new FbCommand("SELECT MAX(DB_VERSION) FROM DB_INFO", connection, transaction))
-						{
-							object value = command.ExecuteScalar();
-							transaction.Commit();
-							return value == null || value is DBNull ? -1 : Convert.ToInt32(value);
-						}
-					}
-				}
-			}
-			catch (FbException)
-			{
-				return -1;
-			}
-		}
-
-		#endregion
 	}
 }

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-using FirebirdSql.Data.FirebirdClient;
-
 using Model.Data;
 using Model.Utils;
 using Model.Data.Storage.Link2.DBTemplate;
@@ -172,34 +170,6 @@ namespace Model.Data.Storage.Link2
 			int count = base.Execute(sql, values);
 			isDirty_ = true;
 			return count;
-		}
-
-		/// <summary>
-		/// The schema version written in the workspace file at path, or -1 when it is not a
-		/// workspace.
-		/// </summary>
-		internal static int ReadVersion(string path)
-		{
-			try
-			{
-				using (FbConnection connection = new FbConnection(ConnectionString(path)))
-				{
-					connection.Open();
-					using (FbTransaction transaction = connection.BeginTransaction())
-					{
-						using (FbCommand command = new FbCommand("SELECT MAX(DB_VERSION) FROM DB_INFO", connection, transaction))
-						{
-							object value = command.ExecuteScalar();
-							transaction.Commit();
-							return value == null || value is DBNull ? -1 : Convert.ToInt32(value);
-						}
-					}
-				}
-			}
-			catch (FbException)
-			{
-				return -1;
-			}
 		}
 
 		#endregion
