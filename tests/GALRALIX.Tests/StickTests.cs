@@ -150,6 +150,9 @@ namespace GALRALIX.Tests
 				ChooseFile(form, stk);
 				Run(form, GALRALIX.WizardImportStick.PreprocessPage.Id, ImportStickForm.FinishPagetId, ImportStickForm.FailedPagetId);
 				Assert.Equal(ImportStickForm.FailedPagetId, PluginJobs.WizardOf(form).SelectedPage);
+				// The failed page says why in words, not in the string table's keys.
+				string[] messages = PluginJobs.Find<MessageListBox>(form, "listboxMessage_").Items.Cast<ParseMessageEventArgs>().Select(m => m.Text).ToArray();
+				Assert.Contains("No stick bases were found to import.", messages);
 				form.Close();
 				Assert.Empty(Devices());
 			});
