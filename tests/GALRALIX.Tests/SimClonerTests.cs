@@ -38,8 +38,11 @@ namespace GALRALIX.Tests
 		{
 			WizardControl wizard = PluginJobs.WizardOf(form);
 			PluginJobs.Pump(() => wizard.SelectedPage == CloneWizardForm.PinPageCode, () => wizard.SelectedPage);
+			// Typed into the box (TextChanged as on each keystroke), then the Next button pressed as it stands.
 			PluginJobs.Find<TextBox>(form, "editPin_").Text = pin;
-			wizard.NextClick();
+			Button next = PluginJobs.Find<Button>(form, "buttonNext");
+			Assert.True(next.Enabled);
+			next.PerformClick();
 		}
 
 		private static string Tries(CloneWizardForm form)

@@ -60,9 +60,10 @@ namespace GALRALIX.SIMCloner.CloneWizard
 		private void editPin__TextChanged(object sender, System.EventArgs e)
 		{
 		  // Runs on each keystroke; MaxLength already caps input at 8 characters.
-		  DSUtils.ValidatePinInput(editPin_, errorProviderPinPuk_,
+		  bool pinValid = DSUtils.ValidatePinInput(editPin_, errorProviderPinPuk_,
        Common.ResourceManager.GetString ("SimCloningWizard.PinPukPage.ErrorLength"), 
        Common.ResourceManager.GetString ("SimCloningWizard.PinPukPage.ErrorFormat"));
+		  Wizard.EnableButton(WizardButtons.Next, pinValid);
 		}
 		/// <summary>
 		/// Clean up any resources being used.
