@@ -191,6 +191,43 @@ namespace GALRALIX.Tests
 			return form;
 		}
 
+		/// <summary>
+		/// Tools > Continue acquisition up to the progress page: the device with the cut binary, all
+		/// of it, the same connection.
+		/// </summary>
+		private static WizardForm ContinueWizard()
+		{
+			Common.AcquisitionManager.AcquisitionType = AcquisitionTypes.ContinueAcquire;
+			Common.AcquisitionManager.ContinueAcquireSelection = SpecifySelectionPage.Selection.All;
+			WizardForm form = (WizardForm)Manager.GUIFactory.CreateWizardAcquisition();
+			form.Show();
+			WizardControl wizard = PluginJobs.WizardOf(form);
+			wizard.NextClick();
+			Assert.Equal(new[] { "Nokia Alice" }, PluginJobs.Find<ComboBox>(form, "comboBoxDevices").Items.Cast<object>().Select(o => o.ToString()).ToArray());
+			wizard.NextClick();
+			wizard.NextClick();
+			PluginJobs.Find<GALRALIX.Controls.RadioButtonsList>(form, "radioButtonsListConnections").CheckedIndex = 0;
+			wizard.NextClick();
+			wizard.NextClick();
+			return form;
+		}
+
+		/// <summary>The PIN page (of either mode): the PIN typed into the box, then the enabled Next pressed.</summary>
+		private static void EnterPin(WizardForm form, int page, string pin)
+		{
+			WizardControl wizard = PluginJobs.WizardOf(form);
+			PluginJobs.Pump(() => wizard.SelectedPage == page, () => wizard.SelectedPage);
+			PluginJobs.Find<TextBox>(form, "editPin").Text = pin;
+			Button next = PluginJobs.Find<Button>(form, "buttonNext");
+			Assert.True(next.Enabled);
+			next.PerformClick();
+		}
+
+		private static Binary Video()
+		{
+			return (Binary)PluginJobs.Child(PluginJobs.Child(PluginJobs.Child(Common.Model.Root, "Nokia Alice"), "Files"), "video.mp4");
+		}
+
 		[Fact]
 		public void AcquisitionWithPinAddsTheDumpToTheCaseWhichReopens()
 		{
@@ -271,19 +308,8 @@ namespace GALRALIX.Tests
 				Assert.Equal("0123", System.Text.Encoding.ASCII.GetString(PluginJobs.Bytes(video)));
 				Assert.Equal("1", video.Properties["[internal]PartialAcquisition"]);
 
-				// Tools > Continue acquisition: the device with the cut binary, all of it, the same connection.
-				Common.AcquisitionManager.AcquisitionType = AcquisitionTypes.ContinueAcquire;
-				Common.AcquisitionManager.ContinueAcquireSelection = SpecifySelectionPage.Selection.All;
-				form = (WizardForm)Manager.GUIFactory.CreateWizardAcquisition();
-				form.Show();
+				form = ContinueWizard();
 				wizard = PluginJobs.WizardOf(form);
-				wizard.NextClick();
-				Assert.Equal(new[] { "Nokia Alice" }, PluginJobs.Find<ComboBox>(form, "comboBoxDevices").Items.Cast<object>().Select(o => o.ToString()).ToArray());
-				wizard.NextClick();
-				wizard.NextClick();
-				PluginJobs.Find<GALRALIX.Controls.RadioButtonsList>(form, "radioButtonsListConnections").CheckedIndex = 0;
-				wizard.NextClick();
-				wizard.NextClick();
 				// The continue mode's finish page.
 				PluginJobs.Pump(() => wizard.SelectedPage == 32792, () => wizard.SelectedPage);
 				answer.Stop();
@@ -294,6 +320,35 @@ namespace GALRALIX.Tests
 				video = (Binary)PluginJobs.Child(PluginJobs.Child(device, "Files"), "video.mp4");
 				Assert.Equal("0123456789", System.Text.Encoding.ASCII.GetString(PluginJobs.Bytes(video)));
 				Assert.Equal("0", video.Properties["[internal]PartialAcquisition"]);
+			});
+		}
+
+		[Fact]
+		public void ContinueAcquisitionOfAPhoneThatAsksForItsPinShowsThePinPage()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.NewCase("continuedpin");
+				PluginJobs.Write(Path.Combine(Phones(), "alice.phone"), "DEVICE|Nokia Alice", "MODEL|6230", "PIN|4321|3", "FEATURE|Files", "BINARY|Files|video.mp4|text:0123456789|partial=6");
+				WizardForm form = StartWizard(AcquisitionTypes.Acquisition, "6230", "alice.phone", "Files");
+				var answer = PluginJobs.AnswerMessageBoxes(DialogResult.No);
+				EnterPin(form, PinPageCode, "4321");
+				WizardControl wizard = PluginJobs.WizardOf(form);
+				PluginJobs.Pump(() => wizard.SelectedPage == AcqResultPageCode, () => wizard.SelectedPage);
+				wizard.NextClick();
+				wizard.NextClick();
+				Assert.Equal("012345", System.Text.Encoding.ASCII.GetString(PluginJobs.Bytes(Video())));
+
+				form = ContinueWizard();
+				// The continue mode's PIN page, then its finish page.
+				EnterPin(form, 32794, "4321");
+				wizard = PluginJobs.WizardOf(form);
+				PluginJobs.Pump(() => wizard.SelectedPage == 32792, () => wizard.SelectedPage);
+				answer.Stop();
+				wizard.NextClick();
+				Assert.True(form.IsDisposed);
+				Assert.Equal("0123456789", System.Text.Encoding.ASCII.GetString(PluginJobs.Bytes(Video())));
+				Assert.Equal("0", Video().Properties["[internal]PartialAcquisition"]);
 			});
 		}
 

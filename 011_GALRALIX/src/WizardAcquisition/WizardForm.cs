@@ -91,7 +91,7 @@ namespace GALRALIX.WizardAcquisition {
 		/// </summary>
 		private void AcquisitionManager_PinRequested(int tries, ref string pin) {
 			CrossThreadOperation.Invoke(this, delegate {
-				wizardControl.ChangeWizardPage(PinPageCode);
+				wizardControl.ChangeWizardPage(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePinPageCode : PinPageCode);
 				pagePin.RequestPinPuk(tries, PageCodes.Pin);
 			} );
 			// The event is manual-reset, so it must be reset after each release. Otherwise the
@@ -103,7 +103,7 @@ namespace GALRALIX.WizardAcquisition {
 
 		private void AcquisitionManager_PukRequested(int tries, ref string pin, ref string puk) {
 			CrossThreadOperation.Invoke(this, delegate {
-				wizardControl.ChangeWizardPage(PinPageCode);
+				wizardControl.ChangeWizardPage(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePinPageCode : PinPageCode);
 				pagePin.RequestPinPuk(tries, PageCodes.Puk);
 			} );
 			eventResume.WaitOne();
@@ -146,7 +146,7 @@ namespace GALRALIX.WizardAcquisition {
 
 		private void AcquisitionManager_PasswordRequested(string info, ref string password) {
 			CrossThreadOperation.Invoke(this, delegate {
-				wizardControl.ChangeWizardPage(PasswordPageCode);
+				wizardControl.ChangeWizardPage(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePasswordPageCode : PasswordPageCode);
 				pagePassword.UpdatePage(info);
 			} );
 			eventResume.WaitOne();
