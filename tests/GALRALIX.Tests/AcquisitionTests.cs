@@ -337,8 +337,23 @@ namespace GALRALIX.Tests
 				PluginJobs.Pump(() => wizard.SelectedPage == AcqResultPageCode, () => wizard.SelectedPage);
 				wizard.NextClick();
 				wizard.NextClick();
+				answer.Stop();
 				Assert.Equal("012345", System.Text.Encoding.ASCII.GetString(PluginJobs.Bytes(Video())));
 
+				// Cancel on the continue mode's PIN page aborts the session: its failed page, which Cancel closes.
+				form = ContinueWizard();
+				wizard = PluginJobs.WizardOf(form);
+				PluginJobs.Pump(() => wizard.SelectedPage == 32794, () => wizard.SelectedPage);
+				using (PluginJobs.AnswerMessageBoxes(DialogResult.Yes))
+				{
+					PluginJobs.Find<Button>(form, "buttonCancel").PerformClick();
+				}
+				PluginJobs.Pump(() => wizard.SelectedPage == 32793, () => wizard.SelectedPage);
+				Assert.Contains("The session was aborted by the user.", PluginJobs.Find<MessageListBox>(form, "listboxMessage_").Items.Cast<ParseMessageEventArgs>().Select(m => m.Text));
+				PluginJobs.Find<Button>(form, "buttonCancel").PerformClick();
+				Assert.True(form.IsDisposed);
+
+				answer = PluginJobs.AnswerMessageBoxes(DialogResult.No);
 				form = ContinueWizard();
 				// The continue mode's PIN page, then its finish page.
 				EnterPin(form, 32794, "4321");

@@ -694,7 +694,7 @@ namespace GALRALIX.WizardAcquisition {
 					else {
 						// On the wait page the plugin is disconnected and the wizard closes
 						// directly instead of aborting the session.
-						if (wizardControl.SelectedPage.Equals(WaitProgressPageCode)) {
+						if (wizardControl.SelectedPage.Equals(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinueWaitProgressPageCode : WaitProgressPageCode)) {
 							wizardControl.EnableButton(WizardButtons.Back, false);
 							Common.AcquisitionManager.CurrentSession.Plugin.Disconnect();
 							CloseWisard();
@@ -703,14 +703,14 @@ namespace GALRALIX.WizardAcquisition {
 							// Cancelling on the PIN or password page aborts the session first and
 							// then sets Resume. This frees the acquisition thread blocked in its
 							// request handler, which then reads whatever the page holds.
-							if (wizardControl.SelectedPage.Equals(PinPageCode)) {
+							if (wizardControl.SelectedPage.Equals(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePinPageCode : PinPageCode)) {
 								Common.AcquisitionManager.CurrentSession.Abort();
 								wizardControl.EnableButton(WizardButtons.Back, false);
 								wizardControl.EnableButton(WizardButtons.Next, false);
 								Resume.Set();
 							}
 							else {
-								if (wizardControl.SelectedPage.Equals(PasswordPageCode)) {
+								if (wizardControl.SelectedPage.Equals(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePasswordPageCode : PasswordPageCode)) {
 									Common.AcquisitionManager.CurrentSession.Abort();
 									wizardControl.EnableButton(WizardButtons.Back, false);
 									Resume.Set();
