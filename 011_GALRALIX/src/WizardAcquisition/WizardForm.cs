@@ -91,7 +91,7 @@ namespace GALRALIX.WizardAcquisition {
 		/// </summary>
 		private void AcquisitionManager_PinRequested(int tries, ref string pin) {
 			CrossThreadOperation.Invoke(this, delegate {
-				wizardControl.ChangeWizardPage(PinPageCode);
+				wizardControl.ChangeWizardPage(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePinPageCode : PinPageCode);
 				pagePin.RequestPinPuk(tries, PageCodes.Pin);
 			} );
 			// The event is manual-reset, so it must be reset after each release. Otherwise the
@@ -103,7 +103,7 @@ namespace GALRALIX.WizardAcquisition {
 
 		private void AcquisitionManager_PukRequested(int tries, ref string pin, ref string puk) {
 			CrossThreadOperation.Invoke(this, delegate {
-				wizardControl.ChangeWizardPage(PinPageCode);
+				wizardControl.ChangeWizardPage(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePinPageCode : PinPageCode);
 				pagePin.RequestPinPuk(tries, PageCodes.Puk);
 			} );
 			eventResume.WaitOne();
@@ -146,7 +146,7 @@ namespace GALRALIX.WizardAcquisition {
 
 		private void AcquisitionManager_PasswordRequested(string info, ref string password) {
 			CrossThreadOperation.Invoke(this, delegate {
-				wizardControl.ChangeWizardPage(PasswordPageCode);
+				wizardControl.ChangeWizardPage(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePasswordPageCode : PasswordPageCode);
 				pagePassword.UpdatePage(info);
 			} );
 			eventResume.WaitOne();
@@ -694,7 +694,7 @@ namespace GALRALIX.WizardAcquisition {
 					else {
 						// On the wait page the plugin is disconnected and the wizard closes
 						// directly instead of aborting the session.
-						if (wizardControl.SelectedPage.Equals(WaitProgressPageCode)) {
+						if (wizardControl.SelectedPage.Equals(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinueWaitProgressPageCode : WaitProgressPageCode)) {
 							wizardControl.EnableButton(WizardButtons.Back, false);
 							Common.AcquisitionManager.CurrentSession.Plugin.Disconnect();
 							CloseWisard();
@@ -703,14 +703,14 @@ namespace GALRALIX.WizardAcquisition {
 							// Cancelling on the PIN or password page aborts the session first and
 							// then sets Resume. This frees the acquisition thread blocked in its
 							// request handler, which then reads whatever the page holds.
-							if (wizardControl.SelectedPage.Equals(PinPageCode)) {
+							if (wizardControl.SelectedPage.Equals(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePinPageCode : PinPageCode)) {
 								Common.AcquisitionManager.CurrentSession.Abort();
 								wizardControl.EnableButton(WizardButtons.Back, false);
 								wizardControl.EnableButton(WizardButtons.Next, false);
 								Resume.Set();
 							}
 							else {
-								if (wizardControl.SelectedPage.Equals(PasswordPageCode)) {
+								if (wizardControl.SelectedPage.Equals(Common.AcquisitionManager.AcquisitionType == AcquisitionTypes.ContinueAcquire ? ContinuePasswordPageCode : PasswordPageCode)) {
 									Common.AcquisitionManager.CurrentSession.Abort();
 									wizardControl.EnableButton(WizardButtons.Back, false);
 									Resume.Set();
