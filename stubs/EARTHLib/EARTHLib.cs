@@ -1,8 +1,9 @@
 // Stand-in for EARTHLib, the COM interface of Google Earth (a host renderer this platform lacks).
 // It renders nothing: it keeps what the map view gives it (the KML files and data it loads as a
-// tree of features under "Temporary Places", their visibility and highlight, the camera), so the
-// map view's own logic runs and its state can be read back. Its two window handles are plain
-// numbers for the User32 stand-in.
+// tree of features under "Temporary Places", a file loaded again replacing what it gave before,
+// their visibility, the camera), so the map view's own logic runs and its state can be read back.
+// Its two window handles are plain numbers for the User32 stand-in. install.sh beside this file
+// stands for the host's installer.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +11,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Xml;
-using Microsoft.Win32;
 
 namespace EARTHLib
 {
@@ -86,14 +86,6 @@ namespace EARTHLib
 			get { return name_; }
 		}
 
-		/// <summary>
-		/// The KML element the feature came from: Document, Folder, Placemark, or Root.
-		/// </summary>
-		public string Kind
-		{
-			get { return kind_; }
-		}
-
 		public int Visibility
 		{
 			get { return visibility_; }
@@ -103,26 +95,6 @@ namespace EARTHLib
 		public int HasView
 		{
 			get { return kind_ == "Placemark" ? 1 : 0; }
-		}
-
-		/// <summary>
-		/// The feature highlighted last in its application (set by Highlight).
-		/// </summary>
-		public bool IsHighlighted
-		{
-			get { return Root().highlighted_ == this; }
-		}
-
-		private FeatureGEClass highlighted_;
-
-		private FeatureGEClass Root()
-		{
-			FeatureGEClass feature = this;
-			while (feature.parent_ != null)
-			{
-				feature = feature.parent_;
-			}
-			return feature;
 		}
 
 		public FeatureGE GetParent()
@@ -135,9 +107,11 @@ namespace EARTHLib
 			return children_;
 		}
 
+		/// <summary>
+		/// Nothing is drawn, so there is nothing to highlight.
+		/// </summary>
 		public void Highlight()
 		{
-			Root().highlighted_ = this;
 		}
 
 		internal void RemoveChild(FeatureGEClass child)
@@ -199,7 +173,7 @@ namespace EARTHLib
 		private readonly int renderHandle_;
 		private readonly FeatureGEClass places_ = new FeatureGEClass("Temporary Places", "Root", null);
 		private CameraInfoGE camera_ = new CameraInfoGEClass();
-		private bool balloonsHidden_;
+		private readonly Dictionary<string, FeatureGEClass> files_ = new Dictionary<string, FeatureGEClass>();
 
 		public ApplicationGEClass()
 		{
@@ -207,22 +181,6 @@ namespace EARTHLib
 			{
 				mainHandle_ = nextHandle_++;
 				renderHandle_ = nextHandle_++;
-			}
-		}
-
-		/// <summary>
-		/// What Google Earth's installer leaves for the map view: the settings key with its left
-		/// panel setting (MapViewControl reads and restores "shown_LeftPanel" before it starts
-		/// the application). Run once where the stand-in is "installed".
-		/// </summary>
-		public static void Install()
-		{
-			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Google\Google Earth Plus"))
-			{
-				if (key.GetValue("shown_LeftPanel") == null)
-				{
-					key.SetValue("shown_LeftPanel", "false", RegistryValueKind.String);
-				}
 			}
 		}
 
@@ -257,19 +215,6 @@ namespace EARTHLib
 		}
 
 		/// <summary>
-		/// The last camera given by SetCamera.
-		/// </summary>
-		public CameraInfoGE Camera
-		{
-			get { return camera_; }
-		}
-
-		public bool DescriptionBalloonsHidden
-		{
-			get { return balloonsHidden_; }
-		}
-
-		/// <summary>
 		/// Writes a blank picture of the view (nothing is rendered).
 		/// </summary>
 		public void SaveScreenShot(string fileName, int quality)
@@ -284,16 +229,25 @@ namespace EARTHLib
 			}
 		}
 
+		/// <summary>
+		/// No balloons are drawn, so there are none to hide.
+		/// </summary>
 		public void HideDescriptionBalloons()
 		{
-			balloonsHidden_ = true;
 		}
 
 		public void OpenKmlFile(string fileName, int suppressMessages)
 		{
 			XmlDocument document = new XmlDocument();
 			document.Load(fileName);
-			AddKml(document, Path.GetFileName(fileName));
+			// Loading a file again replaces what was loaded from it before.
+			string path = Path.GetFullPath(fileName);
+			FeatureGEClass old;
+			if (files_.TryGetValue(path, out old))
+			{
+				places_.RemoveChild(old);
+			}
+			files_[path] = AddKml(document, Path.GetFileName(fileName));
 		}
 
 		public void LoadKmlData(ref string kmlData)
@@ -313,7 +267,7 @@ namespace EARTHLib
 		/// named after the source when it has none) under Temporary Places, with the Folders and
 		/// Placemarks below it in document order.
 		/// </summary>
-		private void AddKml(XmlDocument document, string sourceName)
+		private FeatureGEClass AddKml(XmlDocument document, string sourceName)
 		{
 			XmlElement kml = document.DocumentElement;
 			XmlElement top = null;
@@ -327,15 +281,12 @@ namespace EARTHLib
 			}
 			if (top != null)
 			{
-				AddFeature(top, places_);
+				return AddFeature(top, places_);
 			}
-			else
-			{
-				new FeatureGEClass(sourceName, "Document", places_);
-			}
+			return new FeatureGEClass(sourceName, "Document", places_);
 		}
 
-		private static void AddFeature(XmlElement element, FeatureGEClass parent)
+		private static FeatureGEClass AddFeature(XmlElement element, FeatureGEClass parent)
 		{
 			FeatureGEClass feature = new FeatureGEClass(GetName(element), element.LocalName, parent);
 			XmlElement visibility = FindChild(element, "visibility");
@@ -344,6 +295,7 @@ namespace EARTHLib
 				feature.Visibility = 0;
 			}
 			AddChildren(element, feature);
+			return feature;
 		}
 
 		private static void AddChildren(XmlElement element, FeatureGEClass parent)

@@ -42,7 +42,6 @@ namespace GALRALIX.MapViewer
 		private static readonly Dictionary<int, Window> windows_ = new Dictionary<int, Window>();
 		private static readonly Dictionary<int, WinEventDelegate> hooks_ = new Dictionary<int, WinEventDelegate>();
 		private static int nextHook_ = 1;
-		private static int foreground_;
 		private static int focus_;
 
 		private static Window Get(int hWnd)
@@ -57,14 +56,6 @@ namespace GALRALIX.MapViewer
 				}
 				return window;
 			}
-		}
-
-		/// <summary>
-		/// The foreground window set last (0 if none).
-		/// </summary>
-		public static int ForegroundWindow
-		{
-			get { return foreground_; }
 		}
 
 		public static bool IsWindowVisible(int hWnd)
@@ -160,7 +151,6 @@ namespace GALRALIX.MapViewer
 
 		public static bool SetForegroundWindow(int hWnd)
 		{
-			foreground_ = hWnd;
 			return hWnd != 0;
 		}
 

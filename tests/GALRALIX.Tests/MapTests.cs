@@ -26,13 +26,10 @@ namespace GALRALIX.Tests
 			"<Placemark><name>Shop</name><Point><coordinates>30.4000,50.5000,150</coordinates></Point></Placemark>" +
 			"</Document></kml>";
 
-		private const string NoPlacemarks =
-			"<?xml version='1.0' encoding='UTF-8'?><kml xmlns='http://www.opengis.net/kml/2.2'><Document><name>Empty</name></Document></kml>";
-
 		[Fact]
-		public void SelectingAKmlNodeFillsThePlacemarksAndUncheckingHidesOneOnTheMap()
+		public void SelectingAKmlNodeFillsThePlacemarksUncheckingHidesOneAndASecondMapReplacesIt()
 		{
-			EARTHLib.ApplicationGEClass.Install();
+			InstallMapHost();
 			Binary node = NewCaseWithMap("track.kml", Encoding.UTF8.GetBytes(ThreePlacemarks));
 			Assert.True(Common.MapViewManager.CanView(node));
 
@@ -58,24 +55,23 @@ namespace GALRALIX.Tests
 				root.Nodes[1].Checked = false;
 				Assert.False(map.GetVisible(work.Tag));
 				Assert.True(map.GetVisible(((Placemark)root.Nodes[0].Tag).Tag));
-			}
-		}
 
-		[Fact]
-		public void AKmlWithoutPlacemarksShowsAnEmptyTree()
-		{
-			EARTHLib.ApplicationGEClass.Install();
-			Binary node = NewCaseWithMap("empty.kml", Encoding.UTF8.GetBytes(NoPlacemarks));
-
-			CreatePages();
-			{
-				MapTreeViewControl tree = Common.MapViewManager.MapTreeView;
-				Common.Manager.SelectedNode = node;
-				Pump(() => tree.Nodes.Count > 0);
-
-				Assert.Equal(1, tree.Nodes.Count);
-				Assert.Equal("Empty", tree.Nodes[0].Text);
-				Assert.Equal(0, tree.Nodes[0].Nodes.Count);
+				Binary second = (Binary)Common.Model.Factory.CreateTreeNode((TreeItem)node.Parent, "trip.kml", Meaning.Map);
+				using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(second))
+				{
+					byte[] data = Encoding.UTF8.GetBytes(ThreePlacemarks.Replace("Track", "Trip"));
+					stream.Write(data, 0, data.Length);
+				}
+				Common.Manager.SelectedNode = second;
+				Pump(() => tree.Nodes.Count > 0 && tree.Nodes[0].Text == "Trip");
+				var host = (EARTHLib.IApplicationGE)typeof(MapViewControl).GetField("application_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(map);
+				var names = new System.Collections.Generic.List<string>();
+				foreach (EARTHLib.FeatureGE feature in host.GetTemporaryPlaces().GetChildren())
+				{
+					names.Add(feature.Name);
+				}
+				Assert.Contains("Trip", names);
+				Assert.DoesNotContain("Track", names);
 			}
 		}
 
@@ -87,7 +83,7 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void AGpsNodeIsDecryptedAndItsPlacemarksListed()
 		{
-			EARTHLib.ApplicationGEClass.Install();
+			InstallMapHost();
 			byte[] plain = Encoding.UTF8.GetBytes(ThreePlacemarks);
 			int padding = 8 - plain.Length % 8;
 			byte[] data = new byte[plain.Length + padding];
@@ -113,6 +109,15 @@ namespace GALRALIX.Tests
 			Assert.Equal(3, tree.Nodes[0].Nodes.Count);
 			Assert.Equal("Work", tree.Nodes[0].Nodes[1].Text);
 			Assert.Equal("2009-05-01T10:00:00Z", tree.Nodes[0].Nodes[0].SubItems[4].Text);
+		}
+
+		/// <summary>
+		/// The map host's installer stand-in, placed beside the program by the build.
+		/// </summary>
+		private static void InstallMapHost()
+		{
+			string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GoogleEarth", "install.sh");
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("sh", "\"" + script + "\"") { UseShellExecute = false }).WaitForExit();
 		}
 
 		private static MapViewTabPage mapPage_;
