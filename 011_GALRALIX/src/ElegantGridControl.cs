@@ -911,6 +911,8 @@ namespace GALRALIX
 					// so the clearing itself is not saved.
 					this.isDirty_ = true;
 					this.SaveColumnsSettings();
+					// The grid leaves the node, so a later fill saves nothing over its settings.
+					this.currentNode_ = null;
 
 					this.boundGrid.Columns.Clear();
 					this.boundGrid.SortRules.Clear();

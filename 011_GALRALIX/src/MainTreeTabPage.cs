@@ -323,6 +323,15 @@ namespace GALRALIX
 			set { this.Tag = value; }
 		}
 
+		/// <summary>
+		/// As TabViewPage.IsActivated (this page is a DockContent of its own): the panel that holds
+		/// the focus counts as active, since Mono gives the docking library no focus hook.
+		/// </summary>
+		public new bool IsActivated
+		{
+			get { return base.IsActivated || ContainsFocus; }
+		}
+
 		///<summary>
 		/// Shows context menu for workspace tree (if data exist in workspace).
 		///</summary>

@@ -168,7 +168,12 @@ namespace GALRALIX
 
 		private void RTFViewTabPage_Layout(object sender, LayoutEventArgs e)
 		{
-			this.Repopulate();
+			// Mono's box fails sizing a text put in before its window was made, so a layout before
+			// then leaves the box to ReDraw.
+			if (this.richTextBox.IsHandleCreated)
+			{
+				this.Repopulate();
+			}
 		}
 
 		private void ContextMenu_Opening(object sender, CancelEventArgs e)
@@ -283,16 +288,23 @@ namespace GALRALIX
 			{
 				finds |= RichTextBoxFinds.Reverse;
 			}
+			int found;
 			if (forward)
 			{
-				return this.richTextBox.Find(Common.View.SearchSettings.SearchTextExpression, pos, finds);
+				found = this.richTextBox.Find(Common.View.SearchSettings.SearchTextExpression, pos, finds);
 			}
 			else
 			{
 				// A reverse search scans the range 0..pos backwards, so the match nearest before
 				// pos is found.
-				return this.richTextBox.Find(Common.View.SearchSettings.SearchTextExpression, 0, pos, finds);
+				found = this.richTextBox.Find(Common.View.SearchSettings.SearchTextExpression, 0, pos, finds);
 			}
+			// Mono's Find does not select the match, so it is selected here.
+			if (found != -1)
+			{
+				this.richTextBox.Select(found, Common.View.SearchSettings.SearchTextExpression.Length);
+			}
+			return found;
 		}
 
 		/// <summary>
@@ -330,12 +342,13 @@ namespace GALRALIX
 					if( Common.Manager.SelectedValue.ToString() != string.Empty )
 					{
 						OnMenuStatusChanged( true );
-						this.Repopulate();
 						// A page the user has hidden stays hidden even when it has content.
 						if( !IsCustomHidden )
 						{
 							this.Show();
 						}
+						// The box is filled once the page is shown and the box's window made.
+						this.Repopulate();
 						return;
 					}
 				}

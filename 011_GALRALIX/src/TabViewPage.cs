@@ -84,6 +84,15 @@ namespace GALRALIX
             }
         }
 
+        /// <summary>
+        /// Hides DockContent.IsActivated: the docking library marks the active pane from a Windows
+        /// focus hook that Mono lacks, so a page that holds the focus counts as active too.
+        /// </summary>
+        public new bool IsActivated
+        {
+            get { return base.IsActivated || ContainsFocus; }
+        }
+
         public new void Show(DockPanel dockPanel, DockState dockState)
         {
             if (IsHidden)

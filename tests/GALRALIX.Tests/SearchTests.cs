@@ -90,6 +90,26 @@ namespace GALRALIX.Tests
 		}
 
 		[Fact]
+		public void ChoosingAnRtfHitSelectsItInTheRtfView()
+		{
+			MainWindow.Run(delegate
+			{
+				Views.Case c = Views.NewCase();
+				SearchTabPage pane = Views.Pane<SearchTabPage>("searchTabPage");
+				pane.Show(Views.Pane<BookmarkTabPage>("bookmarkTabPage").Pane, null);
+				FindResult result = Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchText");
+					Type(dialog, "textBoxSearchText", "lunch");
+				});
+
+				Choose(pane, result, c.Notes);
+				RichTextBox box = (RichTextBox)Views.Get(Views.Pane<RTFViewTabPage>("rtfViewTabPage"), "richTextBox");
+				Assert.Equal("lunch", box.SelectedText);
+			});
+		}
+
+		[Fact]
 		public void HexAndFileMaskSearchesFindTheirNodes()
 		{
 			MainWindow.Run(delegate
@@ -129,6 +149,17 @@ namespace GALRALIX.Tests
 					Assert.False(box.IsExpressionValid);
 					box.Text = "falcon AND (phone OR \"secret word\")";
 					Assert.True(box.IsExpressionValid);
+
+					// Start with a refused expression: the refusal shows and no search starts.
+					box.Text = "falcon AND";
+					var texts = new System.Collections.Generic.List<string>();
+					using (PluginJobs.AnswerMessageBoxes(DialogResult.OK, texts))
+					{
+						Views.Call(dialog, "buttonStart_Click", null, EventArgs.Empty);
+					}
+					Assert.Equal(new[] { Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Text") }, texts);
+					Assert.False(Common.SearchManager.SearchInProgress);
+					Assert.False(((Button)Views.Get(dialog, "buttonPause")).Enabled);
 					dialog.Close();
 				}
 			});

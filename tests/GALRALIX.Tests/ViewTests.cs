@@ -88,6 +88,8 @@ namespace GALRALIX.Tests
 				Common.Model.Close();
 				Common.ModelPool.Remove(Common.Model);
 			}
+			// Grid column settings are kept by table ID, which each new case reuses.
+			Common.View.Clear();
 			Common.ModelPool.New(Model.Data.Storage.ModelPool.ModelTypes.SQLite);
 			Common.Model.New(path);
 			var factory = Common.Model.Factory;
@@ -108,6 +110,8 @@ namespace GALRALIX.Tests
 			Column note = factory.CreateColumn(c.Notes, factory.CreatePropertyCell("Note"), ColumnType.Normal);
 			factory.CreateCell(factory.CreateRow(c.Notes), note,
 				new PropertyCell(DataType.RtfText, Encoding.Unicode.GetBytes(@"{\rtf1\ansi {\b Meeting} at noon\par}")));
+			factory.CreateCell(factory.CreateRow(c.Notes), note,
+				new PropertyCell(DataType.RtfText, Encoding.Unicode.GetBytes(@"{\rtf1\ansi Then lunch with Dave\par}")));
 			c.Empty = factory.CreateTreeNode(c.Folder, "Calls", Meaning.Table) as Table;
 			c.Text = factory.CreateTreeNode(c.Folder, "sms.txt", Meaning.Binary) as Binary;
 			Write(factory, c.Text, Encoding.ASCII.GetBytes(Sms));
@@ -166,18 +170,21 @@ namespace GALRALIX.Tests
 			Application.DoEvents();
 		}
 
-		/// <summary>
-		/// Activates the pane as a click on it does. The docking library marks the active pane from
-		/// a Win32 focus hook that Mono lacks, so the mark is set here as that hook would.
-		/// </summary>
+		/// <summary>Activates the pane as a click on it does: its first control takes the focus.</summary>
 		public static void Activate(WeifenLuo.WinFormsUI.Docking.DockContent pane)
 		{
 			pane.Activate();
-			PropertyInfo activated = typeof(WeifenLuo.WinFormsUI.Docking.DockContentHandler).GetProperty("IsActivated");
-			foreach (WeifenLuo.WinFormsUI.Docking.IDockContent content in pane.DockPanel.Contents)
-			{
-				activated.SetValue(content.DockHandler, content == pane, null);
-			}
+			Application.DoEvents();
+		}
+
+		/// <summary>Opens the Edit menu and clicks the item if the menu offers it enabled.</summary>
+		public static void Edit(string item)
+		{
+			object constructor = Get(Form, "constructor");
+			Call(constructor, "menuItemEdit_Popup", null, EventArgs.Empty);
+			ToolStripMenuItem menuItem = (ToolStripMenuItem)Get(constructor, item);
+			Assert.True(menuItem.Enabled, item);
+			menuItem.PerformClick();
 			Application.DoEvents();
 		}
 
@@ -227,7 +234,18 @@ namespace GALRALIX.Tests
 				Assert.Equal("Hello", text.StreamTextView.GetSelectedText());
 				Assert.Equal("Hello", hex.StreamHexView.GetSelectedText());
 
+				// The RTF page's first showing raises nothing on the main window's thread, also once
+				// another text box has measured the font (as File > New's case wizard does).
+				using (TextBox typed = new TextBox { Text = "Meeting at noon" })
+				{
+					typed.CreateControl();
+				}
+				Exception thrown = null;
+				System.Threading.ThreadExceptionEventHandler record = (sender, e) => thrown = e.Exception;
+				Application.ThreadException += record;
 				Views.Select(c.Notes);
+				Application.ThreadException -= record;
+				Assert.Null(thrown);
 				Assert.False(rtf.IsHidden);
 				Assert.Equal("Meeting at noon", ((RichTextBox)Views.Get(rtf, "richTextBox")).Text.Trim());
 
@@ -261,21 +279,38 @@ namespace GALRALIX.Tests
 
 				Views.Select(c.Text);
 				Views.Activate(text);
-				Common.Manager.OnSelectAll();
+				Views.Edit("menuItemSelectAll");
 				Assert.Equal(0, hex.StreamHexView.FirstSelectedByte);
 				Assert.Equal(Views.Sms.Length - 1, hex.StreamHexView.LastSelectedByte);
-				Common.Manager.OnCopy();
+				Views.Edit("menuItemCopy");
 				Assert.Equal(Views.Sms, Clipboard.GetText());
+
+				// Go to 30, typed into the offset dialog.
+				using (Timer answer = new Timer { Interval = 100 })
+				{
+					answer.Tick += delegate
+					{
+						Form go = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Go to" && f.Visible);
+						if (go != null)
+						{
+							go.Controls.OfType<TextBox>().Single().Text = "30";
+							((Button)go.AcceptButton).PerformClick();
+						}
+					};
+					answer.Start();
+					Views.Edit("menuItemGoTo");
+				}
+				Assert.Equal(30, text.StreamTextView.FirstSelectedByte);
 
 				Views.Activate(hex);
 				hex.StreamHexView.SelectText(0, 1);
-				Common.Manager.OnCopy();
+				Views.Edit("menuItemCopy");
 				Assert.Equal("48 65", Clipboard.GetText().Trim());
 
 				Views.Select(c.Table);
 				Views.Activate(grid);
 				grid.dataGrid.Select(c.Table.ItemAt(1).ItemAt(1));
-				Common.Manager.OnCopy();
+				Views.Edit("menuItemCopy");
 				Assert.Equal("555-0102", Clipboard.GetText());
 			});
 		}
@@ -310,6 +345,13 @@ namespace GALRALIX.Tests
 				var shown = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
 				Assert.Equal(new[] { "Number", "Name" }, shown.Select(col => col.HeaderText).ToArray());
 				Assert.Equal(new[] { false, true }, shown.Select(col => col.Visible).ToArray());
+
+				// The choice is kept with a binary selected in between.
+				Views.Select(c.Text);
+				Views.Select(c.Table);
+				shown = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
+				Assert.Equal(new[] { "Number", "Name" }, shown.Select(col => col.HeaderText).ToArray());
+				Assert.Equal(new[] { false, true }, shown.Select(col => col.Visible).ToArray());
 			});
 		}
 
@@ -326,10 +368,25 @@ namespace GALRALIX.Tests
 					stream.Write(new byte[] { 7, 8, 9 }, 0, 3);
 				}
 				Views.Select(binary);
-
-				Assert.True(Common.MainLogic.FileCommands.OpenSelectedNodeFile());
+				// The desktop's opener is a script here that notes what it was given.
+				string bin = Path.GetDirectoryName(Program.TempPath("xdg-open"));
+				string log = Path.Combine(bin, "opened.txt");
+				File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + log + "\n");
+				System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+				string path = Environment.GetEnvironmentVariable("PATH");
+				Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+				try
+				{
+					Assert.True(Common.MainLogic.FileCommands.OpenSelectedNodeFile());
+					Assert.True(Views.WaitFor(() => File.Exists(log)));
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("PATH", path);
+				}
 
 				string written = Path.Combine(Path.GetTempPath(), name);
+				Assert.Equal(written, File.ReadAllText(log).Trim());
 				Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(written));
 				File.Delete(written);
 			});

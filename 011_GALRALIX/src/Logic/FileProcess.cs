@@ -45,6 +45,12 @@ namespace GALRALIX.Logic
 			{
 				process.StartInfo.FileName      = fileName;
 				process.StartInfo.Verb          = "Open";
+				// Mono's shell start runs only programs: elsewhere the desktop's opener shows the document.
+				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				{
+					process.StartInfo.FileName  = "xdg-open";
+					process.StartInfo.Arguments = "\"" + fileName + "\"";
+				}
 				process.Start();
 			}
 			catch

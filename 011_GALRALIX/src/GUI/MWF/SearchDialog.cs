@@ -911,6 +911,7 @@ namespace GALRALIX.GUI.MWF
           else
           {
             MessageBox.Show(GALRALIX.Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Text"), GALRALIX.Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Title"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return;
           }
         }
         else
