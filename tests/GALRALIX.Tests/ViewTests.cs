@@ -235,7 +235,7 @@ namespace GALRALIX.Tests
 				Assert.Equal("Hello", hex.StreamHexView.GetSelectedText());
 
 				// The RTF page's first showing raises nothing on the main window's thread, also once
-				// another text box has measured the font (as File > New's case wizard does).
+				// another text box has measured the font (as the running program's boxes have).
 				using (TextBox typed = new TextBox { Text = "Meeting at noon" })
 				{
 					typed.CreateControl();
