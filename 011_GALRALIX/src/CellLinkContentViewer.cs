@@ -40,7 +40,7 @@ namespace GALRALIX
 
             if (cell.GridControl.Tag != null)
             {
-                foreach (object obj in cell.GridControl.Tag as List<Model.Data.Cell>)
+                foreach (object obj in cell.GridControl.Tag as System.Collections.IList)
                 {
                     if (currentCell.Equals(obj as Model.Data.Cell))
                     {

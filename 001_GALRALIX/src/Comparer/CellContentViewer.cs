@@ -89,9 +89,9 @@ namespace Comparer
                             break;
                         }
 
-            // Numbers and logical values are drawn as text here. Only Member cells are drawn as
-            // images. Other data types draw nothing beyond the background.
-            if (cell.DataType == DataType.Integer || cell.DataType == DataType.Numeric || cell.DataType == DataType.Logical)
+            // Text, numbers and logical values are drawn as text here. Only Member cells are drawn
+            // as images. Other data types draw nothing beyond the background.
+            if (cell.DataType == DataType.Text || cell.DataType == DataType.Integer || cell.DataType == DataType.Numeric || cell.DataType == DataType.Logical)
             {
                 CellStyle style = gridCell.GetInheritedStyleClone();
                 // Exact type-name match: a subclass of TextCellStyle takes the black fixed-font

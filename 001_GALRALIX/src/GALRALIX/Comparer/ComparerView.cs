@@ -219,12 +219,34 @@ namespace GALRALIX.Comparer
             this.ResumeLayout();
         }
 
+        /// <summary>
+        /// Mono's ListView covers OnPaint with an item area of its own that paints only items; each
+        /// item there paints the rows of this view that lie under it.
+        /// </summary>
+        protected override void OnDrawItem(DrawListViewItemEventArgs e)
+        {
+            base.OnDrawItem(e);
+            int startLine = this.vScrollBar_.Visible ? this.vScrollBar_.Value : 0;
+            for (int line = startLine; line < this.visibleLines_.Count; line++)
+                if (e.Bounds.IntersectsWith(new Rectangle(0, (line - startLine) * this.rowHeight_ + this.headerHeight_ + 4, this.Width, this.rowHeight_)))
+                    this.DrawComparerLine(e.Graphics, line - startLine, (line == this.SelectedLineNumber), this.visibleLines_[line]);
+        }
+
+        protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e)
+        {
+            base.OnDrawColumnHeader(e);
+            e.DrawDefault = true;
+        }
+
         protected override void OnFontChanged(EventArgs e)
         {
             base.OnFontChanged (e);
 
             // Five pixels of padding per row; with a 13 px font a row is 18 px, the default.
             this.rowHeight_ = this.Font.Height + 5;
+            // The items (see GetVisibleLines) take the rows' height, so that they reach as far down.
+            this.SmallImageList = new ImageList();
+            this.SmallImageList.ImageSize = new Size(1, this.rowHeight_);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -563,6 +585,13 @@ namespace GALRALIX.Comparer
                         i--;
                 }
             }
+
+            // One owner-drawn item a visible line, for Mono's item area (see OnDrawItem).
+            this.Items.Clear();
+            ListViewItem[] items = new ListViewItem[this.visibleLines_.Count];
+            for (int i = 0; i < items.Length; i++)
+                items[i] = new ListViewItem();
+            this.Items.AddRange(items);
         }
         /// <summary>
         /// Setting a different value raises SelectedIndexChanged; setting the same value does not.
@@ -716,6 +745,7 @@ namespace GALRALIX.Comparer
             this.Controls.Add(this.vScrollBar_);
             this.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
             this.MultiSelect = false;
+            this.OwnerDraw = true;
             this.Scrollable = false;
             this.Size = new System.Drawing.Size(100, 100);
             this.View = System.Windows.Forms.View.Details;

@@ -479,7 +479,7 @@ namespace GALRALIX.Comparer
         {
             CellStyle cellStyle = new CellStyle();
             cellStyle.AllowEdit = false;
-            cellStyle.CustomContentViewerType = typeof(global::Comparer.CellImageContentViewer);
+            cellStyle.CustomContentViewerType = typeof(CellImageContentViewer);
             cellStyle.MinimalHeight = 20;
             return cellStyle;
         }
@@ -488,7 +488,7 @@ namespace GALRALIX.Comparer
         {
             TextCellStyle textCellStyle = new TextCellStyle();
             textCellStyle.AllowEdit = false;
-            textCellStyle.CustomContentViewerType = typeof(global::Comparer.CellLinkContentViewer);
+            textCellStyle.CustomContentViewerType = typeof(CellLinkContentViewer);
             textCellStyle.TextColor = Color.Blue;
             textCellStyle.HoveredTextColor = Color.CornflowerBlue;
             textCellStyle.TextFont = new Font(this.Font, FontStyle.Underline);

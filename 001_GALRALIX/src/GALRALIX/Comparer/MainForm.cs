@@ -437,6 +437,9 @@ namespace GALRALIX.Comparer
 		/// </summary>
 		private void MainForm_Load(object sender, System.EventArgs e)
 		{
+			// Mono's ShowDialog disables every open form, and the docked panes of this window are
+			// forms too: they are part of this dialog and take its clicks.
+			compareViewTab.Enabled = leftPropViewTab.Enabled = rightPropViewTab.Enabled = true;
             if (firstModel_ != null)
             {
                 // Saved here and put back on closing.

@@ -93,8 +93,8 @@ namespace GALRALIX.Comparer.Logic
 			List<Model.Data.TreeItem> processedNodes = new List<Model.Data.TreeItem>();
 			if (right != null)
 			{
-				// Only Tree, Workbook and Worksheet nodes are descended into. Tables and binaries
-				// are leaves for pairing purposes.
+				// Only containers (IsTree) are descended into. Tables and binaries are leaves for
+				// pairing purposes.
 				if (IsTree(right.Meaning))
 				{
 					foreach (Model.Data.TreeItem rightChildNode in right)
@@ -130,10 +130,6 @@ namespace GALRALIX.Comparer.Logic
 						}
 		}
 
-		/// <summary>Добавить в список найденных ветвей, ... </summary>
-		/// <param name="right">Ветви из правого дерева</param>
-		/// <param name="left">Ветви из левого дерева</param>
-		/// <param name="level">Уровень иерархии</param>
 		/// <summary>
 		/// Nodes whose children are paired: Tree, Workbook and Worksheet, and the case's own
 		/// containers (root, device, folders), which hold their children the same way.
@@ -156,6 +152,10 @@ namespace GALRALIX.Comparer.Logic
 			return false;
 		}
 
+		/// <summary>Добавить в список найденных ветвей, ... </summary>
+		/// <param name="right">Ветви из правого дерева</param>
+		/// <param name="left">Ветви из левого дерева</param>
+		/// <param name="level">Уровень иерархии</param>
 		private void AddBoth(Model.Data.TreeItem right, Model.Data.TreeItem left, int level)
 		{
 			/*
@@ -330,10 +330,9 @@ namespace GALRALIX.Comparer.Logic
 					// example, 3 of 4 gives 0.75. A childless candidate scores 0.
 					if (child.SubItemsCount != 0)
 						l = (double)count / (double)child.SubItemsCount;
-					// Candidates with equal scores collapse to the first one seen. The highest key
-					// wins, even when it is 0, so some unpaired child is always returned while one
-					// exists.
-					if (!result.ContainsKey(l))
+					// Candidates with equal scores collapse to the first one seen, and the highest
+					// key wins. A candidate scoring 0 shares no child name and is not paired.
+					if (l > 0 && !result.ContainsKey(l))
 						result.Add(l, child);
 				}
 
