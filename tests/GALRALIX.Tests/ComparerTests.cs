@@ -10,68 +10,70 @@ using Model.Data;
 using Model.Data.Storage;
 using Xunit;
 using ComparerForm = GALRALIX.Comparer.MainForm;
+using ComparerView = GALRALIX.Comparer.ComparerView;
 
 namespace GALRALIX.Tests
 {
 	/// <summary>
-	/// Tools > Comparer: the comparer window as PDAConstructor opens it (on the open case, the
-	/// view and the model pool), the second case chosen from its combo box.
+	/// Tools > Comparer: the comparer window as PDAConstructor opens it (ShowDialog on the open
+	/// case, the view and the model pool), the second case chosen from its combo box, and the
+	/// lines read and clicked on the compare view as a user does.
 	/// </summary>
 	public class ComparerTests
 	{
+		/// <summary>
+		/// The lines show on screen in their colours; a folder only in the first case and one only
+		/// in the second are two lines.
+		/// </summary>
 		[Fact]
-		public void TwoCasesShowTheChangedCellTheChangedBinaryAndTheLeftOnlyFolder()
+		public void TwoCasesShowTheirLinesOnScreenWithTheLeftOnlyAndRightOnlyFoldersApart()
 		{
 			MainWindow.Run(delegate
 			{
-				string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4 }, false);
+				string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4 }, "OnlyRight");
 				// The first case is the open one.
-				MakeCase("first", "Alice", new byte[] { 1, 2, 9, 4 }, true);
+				MakeCase("first", "Alice", new byte[] { 1, 2, 9, 4 }, "OnlyLeft");
 
-				using (ComparerForm form = Open(second))
+				Compare(second, delegate (ComparerForm form, ComparerView view)
 				{
-					Dictionary<string, TreeLine.Comparing> lines = Lines(form);
-					Assert.Equal(TreeLine.Comparing.Different, lines["Log"]);
-					Assert.Equal(TreeLine.Comparing.Different, lines["photo.bin"]);
-					Assert.Equal(TreeLine.Comparing.LeftOne, lines["OnlyLeft"]);
-					Assert.Equal(TreeLine.Comparing.Equal, lines["Calls"]);
-					Assert.Equal(TreeLine.Comparing.Equal, lines["same.bin"]);
-					form.Close();
-				}
+					Dictionary<string, TreeLine> lines = Rows(form, view);
+					Assert.Equal(TreeLine.Comparing.Different, lines["Log"].ComparingResult);
+					Assert.Equal(TreeLine.Comparing.Different, lines["photo.bin"].ComparingResult);
+					Assert.Equal(TreeLine.Comparing.LeftOne, lines["OnlyLeft"].ComparingResult);
+					Assert.Equal(TreeLine.Comparing.RightOne, lines["OnlyRight"].ComparingResult);
+					Assert.Equal(TreeLine.Comparing.Equal, lines["Calls"].ComparingResult);
+					Assert.Equal(TreeLine.Comparing.Equal, lines["same.bin"].ComparingResult);
+					Assert.True(ScreenPixels(view, view.ChangedNodeColor) > 0);
+					Assert.True(ScreenPixels(view, view.NewNodeColor) > 0);
+				});
 			});
 		}
 
 		/// <summary>
-		/// What a double-click on a line opens (MainForm.OpenFileComparer): the grid compare for
-		/// the table pair paints the changed cell pink; the hex compare marks the changed byte.
+		/// A double-click on a line opens its compare (MainForm.OpenFileComparer): the grid compare
+		/// for the table paints the changed cell pink with its text; the hex compare marks the
+		/// changed bytes.
 		/// </summary>
 		[Fact]
-		public void TheGridAndHexComparesMarkTheChangedCellAndBytes()
+		public void ADoubleClickOnALineOpensItsGridOrHexCompare()
 		{
 			MainWindow.Run(delegate
 			{
-				string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4, 5 }, false);
-				MakeCase("first", "Alice", new byte[] { 1, 2, 9, 9, 5 }, true);
+				string second = MakeCase("second", "Bob", new byte[] { 1, 2, 3, 4, 5 }, "OnlyLeft");
+				MakeCase("first", "Alice", new byte[] { 1, 2, 9, 9, 5 }, "OnlyLeft");
 
-				using (ComparerForm form = Open(second))
+				Compare(second, delegate (ComparerForm form, ComparerView view)
 				{
-					TreeLine log = Line(form, "Log");
-					using (GALRALIX.Comparer.GridsComparer grids = new GALRALIX.Comparer.GridsComparer(
-						log.LeftItem.Tag as Table, log.RightItem.Tag as Table, Common.View))
+					Rows(form, view);
+					DoubleClick<GALRALIX.Comparer.GridsComparer>(view, "Log", delegate (GALRALIX.Comparer.GridsComparer grids)
 					{
-						grids.Show();
-						Application.DoEvents();
 						Control left = Field<Control>(grids, "leftGridView");
 						System.Collections.ArrayList changed = (System.Collections.ArrayList)left.Tag;
 						Assert.Equal(new[] { "Alice" }, changed.Cast<Cell>().Select(c => c.ToString()).ToArray());
-						Assert.True(PinkPixels(left) > 0);
-						Assert.True(PinkPixels(Field<Control>(grids, "rightGridView")) > 0);
-					}
-
-					TreeLine photo = Line(form, "photo.bin");
-					using (Stream l = ((Binary)photo.LeftItem.Tag).ToStream())
-					using (Stream r = ((Binary)photo.RightItem.Tag).ToStream())
-					using (GALRALIX.Comparer.FilesComparer files = new GALRALIX.Comparer.FilesComparer(l, r))
+						Assert.True(TextPixelsInPink(left) > 0);
+						Assert.True(TextPixelsInPink(Field<Control>(grids, "rightGridView")) > 0);
+					});
+					DoubleClick<GALRALIX.Comparer.FilesComparer>(view, "photo.bin", delegate (GALRALIX.Comparer.FilesComparer files)
 					{
 						var differences = Field<GALRALIX.Comparer.ComparerHexView>(files, "leftHexView").differences;
 						Assert.Equal(1, differences.Count);
@@ -81,34 +83,38 @@ namespace GALRALIX.Tests
 						Assert.False(differences.Has(1));
 						Assert.True(differences.Has(3));
 						Assert.False(differences.Has(4));
-					}
-					form.Close();
-				}
+					});
+				});
 			});
 		}
 
+		/// <summary>
+		/// The open case chosen as the second one: its tree reuses the open model's root
+		/// (ComparableTree.Open) instead of opening the file again, so both sides of every line are
+		/// the same node, and all are equal.
+		/// </summary>
 		[Fact]
-		public void ACaseComparedWithItselfIsEqualEverywhere()
+		public void TheOpenCaseAsTheSecondOneIsComparedOnItsOwnNodes()
 		{
 			MainWindow.Run(delegate
 			{
-				string path = MakeCase("self", "Bob", new byte[] { 1, 2, 3 }, true);
-				using (ComparerForm form = Open(path))
+				string path = MakeCase("self", "Bob", new byte[] { 1, 2, 3 }, "OnlyLeft");
+				Compare(path, delegate (ComparerForm form, ComparerView view)
 				{
-					Dictionary<string, TreeLine.Comparing> lines = Lines(form);
-					Assert.True(lines.Count >= 6);
-					Assert.All(lines.Values, c => Assert.Equal(TreeLine.Comparing.Equal, c));
-					form.Close();
-				}
+					Dictionary<string, TreeLine> lines = Rows(form, view);
+					Assert.Equal(new[] { "Calls", "Log", "OnlyLeft", "Same", "photo.bin", "same.bin" }, lines.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray());
+					Assert.All(lines.Values, l => Assert.Same(l.LeftItem.Tag, l.RightItem.Tag));
+					Assert.All(lines.Values, l => Assert.Equal(TreeLine.Comparing.Equal, l.ComparingResult));
+				});
 			});
 		}
 
 		/// <summary>
 		/// A case with a folder "Calls" holding a table "Log" (Name, Number; two rows, the first
-		/// name given), a binary "photo.bin", a folder "Same" with "same.bin", and optionally a
-		/// folder "OnlyLeft". Saved; it stays the open case.
+		/// name given), a binary "photo.bin", a folder "Same" with "same.bin", and an empty folder
+		/// of the given name. Saved; it stays the open case.
 		/// </summary>
-		private static string MakeCase(string name, string firstName, byte[] photo, bool onlyLeft)
+		private static string MakeCase(string name, string firstName, byte[] photo, string folder)
 		{
 			Program.Start();
 			Common.Manager.SelectedNode = null;
@@ -134,10 +140,7 @@ namespace GALRALIX.Tests
 			Write(factory, (Binary)factory.CreateTreeNode(calls, "photo.bin", Meaning.Binary), photo);
 			TreeItem same = factory.CreateTreeNode(null, "Same", Meaning.Folder);
 			Write(factory, (Binary)factory.CreateTreeNode(same, "same.bin", Meaning.Binary), new byte[] { 7, 7, 7 });
-			if (onlyLeft)
-			{
-				factory.CreateTreeNode(null, "OnlyLeft", Meaning.Folder);
-			}
+			factory.CreateTreeNode(null, folder, Meaning.Folder);
 			Common.Model.Save();
 			return path;
 		}
@@ -158,63 +161,154 @@ namespace GALRALIX.Tests
 		}
 
 		/// <summary>
-		/// Opens the comparer as the Tools menu does, then picks the other case in the second
-		/// combo box (the list of files chosen before).
+		/// Opens the comparer as the Tools menu does (ShowDialog), picks the other case in the
+		/// second combo box (the list of files chosen before) and runs the body in the dialog.
 		/// </summary>
-		private static ComparerForm Open(string other)
+		private static void Compare(string other, Action<ComparerForm, ComparerView> body)
 		{
-			ComparerForm form = new ComparerForm(Common.Model, Common.View, Common.ModelPool);
-			form.Show();
-			Application.DoEvents();
-			ComboBox combo = Field<ComboBox>(form, "secondFilesComboBox");
-			combo.Items.Add(other);
-			combo.Text = other;
-			combo.SelectedIndex = combo.Items.Count - 1;
-			Application.DoEvents();
-			return form;
+			Exception error = null;
+			using (ComparerForm form = new ComparerForm(Common.Model, Common.View, Common.ModelPool))
+			{
+				IntPtr handle = form.Handle;
+				form.BeginInvoke((MethodInvoker)delegate
+				{
+					try
+					{
+						ComboBox combo = Field<ComboBox>(form, "secondFilesComboBox");
+						combo.Items.Add(other);
+						combo.Text = other;
+						combo.SelectedIndex = combo.Items.Count - 1;
+						Application.DoEvents();
+						body(form, Field<GALRALIX.Comparer.ComparerTreeTabPage>(form, "compareViewTab").ComparerView);
+					}
+					catch (Exception e)
+					{
+						error = e;
+					}
+					form.Close();
+				});
+				form.ShowDialog();
+			}
+			Rethrow(error);
 		}
 
 		/// <summary>
-		/// Every line of the compare view (expanded), by the name on either side.
+		/// Every line of the view after the context menu's Expand all, by the name on either side,
+		/// read as a user does: one row an item of the view, a click on the row selects its line.
 		/// </summary>
-		private static Dictionary<string, TreeLine.Comparing> Lines(ComparerForm form)
+		private static Dictionary<string, TreeLine> Rows(ComparerForm form, ComparerView view)
 		{
-			var view = Field<GALRALIX.Comparer.ComparerTreeTabPage>(form, "compareViewTab").ComparerView;
-			view.ExpandAll();
-			var result = new Dictionary<string, TreeLine.Comparing>();
-			foreach (TreeLine line in view.Lines)
+			Field<ToolStripMenuItem>(form, "menuItemExpandAll").PerformClick();
+			var result = new Dictionary<string, TreeLine>();
+			for (int row = 0; row < view.Items.Count; row++)
 			{
-				string text = line.LeftItem.IsNull ? line.RightItem.Text : line.LeftItem.Text;
-				result[text] = line.ComparingResult;
+				Click(view, row, 1);
+				TreeLine line = view.SelectedLine;
+				result[line.LeftItem.IsNull ? line.RightItem.Text : line.LeftItem.Text] = line;
 			}
 			return result;
 		}
 
-		private static TreeLine Line(ComparerForm form, string name)
+		/// <summary>
+		/// A click on the row as Mono's ListView hands it on: the view must be enabled to get it.
+		/// </summary>
+		private static void Click(ComparerView view, int row, int clicks)
 		{
-			var view = Field<GALRALIX.Comparer.ComparerTreeTabPage>(form, "compareViewTab").ComparerView;
-			view.ExpandAll();
-			return view.Lines.Cast<TreeLine>().First(l => l.LeftItem.Text == name);
+			Assert.True(view.Enabled);
+			int height = Field<int>(view, "rowHeight_");
+			var args = new MouseEventArgs(MouseButtons.Left, clicks, 100, Field<int>(view, "headerHeight_") + row * height + height / 2, 0);
+			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { args });
 		}
 
-		private static int PinkPixels(Control control)
+		/// <summary>
+		/// Double-clicks the row of the named line; the compare window it opens (modal) is checked
+		/// and closed.
+		/// </summary>
+		private static void DoubleClick<T>(ComparerView view, string name, Action<T> check) where T : Form
 		{
-			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(control.Width, control.Height))
+			int row = 0;
+			for (Click(view, row, 1); view.SelectedLine.LeftItem.Text != name; Click(view, ++row, 1))
 			{
-				control.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, control.Width, control.Height));
-				int count = 0;
-				for (int x = 0; x < bitmap.Width; x++)
+			}
+			T window = null;
+			Exception error = null;
+			view.BeginInvoke((MethodInvoker)delegate
+			{
+				try
 				{
-					for (int y = 0; y < bitmap.Height; y++)
+					window = Application.OpenForms.OfType<T>().Single();
+					Application.DoEvents();
+					check(window);
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				if (window != null)
+				{
+					window.Close();
+				}
+			});
+			Click(view, row, 2);
+			Rethrow(error);
+			Assert.NotNull(window);
+		}
+
+		private static void Rethrow(Exception error)
+		{
+			if (error != null)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+			}
+		}
+
+		/// <summary>
+		/// Pixels of the colour on screen over the control's client area, as a user sees them.
+		/// </summary>
+		private static int ScreenPixels(Control control, System.Drawing.Color colour)
+		{
+			control.Refresh();
+			Application.DoEvents();
+			System.Drawing.Rectangle area = control.RectangleToScreen(control.ClientRectangle);
+			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(area.Width, area.Height))
+			{
+				using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+				{
+					g.CopyFromScreen(area.Location, System.Drawing.Point.Empty, area.Size);
+				}
+				return Pixels(bitmap, bitmap.Width, bitmap.Height, c => c.ToArgb() == colour.ToArgb()).Count;
+			}
+		}
+
+		/// <summary>
+		/// Dark (text) pixels inside the bounds of the grid's pink (changed) cells.
+		/// </summary>
+		private static int TextPixelsInPink(Control grid)
+		{
+			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+			{
+				grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, grid.Width, grid.Height));
+				var pink = Pixels(bitmap, bitmap.Width, bitmap.Height, c => c.ToArgb() == System.Drawing.Color.Pink.ToArgb());
+				Assert.NotEmpty(pink);
+				return Pixels(bitmap, pink.Max(p => p.X), pink.Max(p => p.Y), c => c.R + c.G + c.B < 300)
+					.Count(p => p.X >= pink.Min(q => q.X) && p.Y >= pink.Min(q => q.Y));
+			}
+		}
+
+		private static List<System.Drawing.Point> Pixels(System.Drawing.Bitmap bitmap, int width, int height, Func<System.Drawing.Color, bool> match)
+		{
+			var found = new List<System.Drawing.Point>();
+			for (int x = 0; x < width; x++)
+			{
+				for (int y = 0; y < height; y++)
+				{
+					if (match(bitmap.GetPixel(x, y)))
 					{
-						if (bitmap.GetPixel(x, y).ToArgb() == System.Drawing.Color.Pink.ToArgb())
-						{
-							count++;
-						}
+						found.Add(new System.Drawing.Point(x, y));
 					}
 				}
-				return count;
 			}
+			return found;
 		}
 
 		private static T Field<T>(object owner, string name)
