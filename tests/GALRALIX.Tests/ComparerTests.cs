@@ -210,14 +210,18 @@ namespace GALRALIX.Tests
 		}
 
 		/// <summary>
-		/// A click on the row as Mono's ListView hands it on: the view must be enabled to get it.
+		/// A click on the row (press and release) as Mono's ListView hands it on: the view must be
+		/// enabled to get it.
 		/// </summary>
 		private static void Click(ComparerView view, int row, int clicks)
 		{
 			Assert.True(view.Enabled);
 			int height = Field<int>(view, "rowHeight_");
 			var args = new MouseEventArgs(MouseButtons.Left, clicks, 100, Field<int>(view, "headerHeight_") + row * height + height / 2, 0);
-			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { args });
+			foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+			{
+				typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { args });
+			}
 		}
 
 		/// <summary>

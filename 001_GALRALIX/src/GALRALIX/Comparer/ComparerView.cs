@@ -31,6 +31,7 @@ namespace GALRALIX.Comparer
         private Lines lines_ = new Lines();
         private Lines visibleLines_ = new Lines();
         private int selectedLineNumber_ = -1;
+        private bool doubleClicked_ = false;
 
         public ComparerView()
         {
@@ -184,12 +185,23 @@ namespace GALRALIX.Comparer
             CheckPlusMinus(line.LeftItem, vLine, e, 0);
             
 
-            // A second click is forwarded as a double-click after any toggle has been handled.
-            if (e.Clicks > 1)
-                base.OnDoubleClick(e);
+            // A second click is forwarded as a double-click after any toggle has been handled, on
+            // its release: Mono counts a press whose release went to the window that the
+            // double-click opened into the clicks of the next press.
+            this.doubleClicked_ = e.Clicks > 1;
 
             this.SelectedLineNumber = visibleLine;
             this.Invalidate();
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (this.doubleClicked_)
+            {
+                this.doubleClicked_ = false;
+                base.OnDoubleClick(e);
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)
