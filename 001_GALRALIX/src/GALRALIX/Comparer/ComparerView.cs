@@ -244,6 +244,9 @@ namespace GALRALIX.Comparer
                     this.DrawComparerLine(e.Graphics, line - startLine, (line == this.SelectedLineNumber), this.visibleLines_[line]);
         }
 
+        /// <summary>
+        /// With OwnerDraw set the column headers keep their own drawing.
+        /// </summary>
         protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e)
         {
             base.OnDrawColumnHeader(e);
@@ -256,7 +259,8 @@ namespace GALRALIX.Comparer
 
             // Five pixels of padding per row; with a 13 px font a row is 18 px, the default.
             this.rowHeight_ = this.Font.Height + 5;
-            // The items (see GetVisibleLines) take the rows' height, so that they reach as far down.
+            // The items (see GetVisibleLines) are as high as the rows, so that they reach as far
+            // down as the rows they paint.
             this.SmallImageList = new ImageList();
             this.SmallImageList.ImageSize = new Size(1, this.rowHeight_);
         }
