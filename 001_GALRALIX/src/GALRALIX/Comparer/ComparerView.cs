@@ -31,6 +31,7 @@ namespace GALRALIX.Comparer
         private Lines lines_ = new Lines();
         private Lines visibleLines_ = new Lines();
         private int selectedLineNumber_ = -1;
+        private bool doubleClicked_ = false;
 
         public ComparerView()
         {
@@ -184,12 +185,23 @@ namespace GALRALIX.Comparer
             CheckPlusMinus(line.LeftItem, vLine, e, 0);
             
 
-            // A second click is forwarded as a double-click after any toggle has been handled.
-            if (e.Clicks > 1)
-                base.OnDoubleClick(e);
+            // A second click is forwarded as a double-click after any toggle has been handled, on
+            // its release: Mono counts a press whose release went to the window that the
+            // double-click opened into the clicks of the next press.
+            this.doubleClicked_ = e.Clicks > 1;
 
             this.SelectedLineNumber = visibleLine;
             this.Invalidate();
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (this.doubleClicked_)
+            {
+                this.doubleClicked_ = false;
+                base.OnDoubleClick(e);
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -219,12 +231,38 @@ namespace GALRALIX.Comparer
             this.ResumeLayout();
         }
 
+        /// <summary>
+        /// Mono's ListView covers OnPaint with an item area of its own that paints only items; each
+        /// item there paints the rows of this view that lie under it.
+        /// </summary>
+        protected override void OnDrawItem(DrawListViewItemEventArgs e)
+        {
+            base.OnDrawItem(e);
+            int startLine = this.vScrollBar_.Visible ? this.vScrollBar_.Value : 0;
+            for (int line = startLine; line < this.visibleLines_.Count; line++)
+                if (e.Bounds.IntersectsWith(new Rectangle(0, (line - startLine) * this.rowHeight_ + this.headerHeight_ + 4, this.Width, this.rowHeight_)))
+                    this.DrawComparerLine(e.Graphics, line - startLine, (line == this.SelectedLineNumber), this.visibleLines_[line]);
+        }
+
+        /// <summary>
+        /// With OwnerDraw set the column headers keep their own drawing.
+        /// </summary>
+        protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e)
+        {
+            base.OnDrawColumnHeader(e);
+            e.DrawDefault = true;
+        }
+
         protected override void OnFontChanged(EventArgs e)
         {
             base.OnFontChanged (e);
 
             // Five pixels of padding per row; with a 13 px font a row is 18 px, the default.
             this.rowHeight_ = this.Font.Height + 5;
+            // The items (see GetVisibleLines) are as high as the rows, so that they reach as far
+            // down as the rows they paint.
+            this.SmallImageList = new ImageList();
+            this.SmallImageList.ImageSize = new Size(1, this.rowHeight_);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -563,6 +601,13 @@ namespace GALRALIX.Comparer
                         i--;
                 }
             }
+
+            // One owner-drawn item a visible line, for Mono's item area (see OnDrawItem).
+            this.Items.Clear();
+            ListViewItem[] items = new ListViewItem[this.visibleLines_.Count];
+            for (int i = 0; i < items.Length; i++)
+                items[i] = new ListViewItem();
+            this.Items.AddRange(items);
         }
         /// <summary>
         /// Setting a different value raises SelectedIndexChanged; setting the same value does not.
@@ -716,6 +761,7 @@ namespace GALRALIX.Comparer
             this.Controls.Add(this.vScrollBar_);
             this.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
             this.MultiSelect = false;
+            this.OwnerDraw = true;
             this.Scrollable = false;
             this.Size = new System.Drawing.Size(100, 100);
             this.View = System.Windows.Forms.View.Details;
