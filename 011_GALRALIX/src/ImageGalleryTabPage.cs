@@ -33,6 +33,7 @@ namespace GALRALIX
 			this.Text = Common.ResourceManager.GetString("TabPage.ImageGallery");
 			Common.SorterManager.Completed += new SorterManager.CompletedEventHandler(SorterManager_Completed);
 			Common.SorterManager.Started += new SorterManager.StartedEventHandler(SorterManager_Started);
+			Common.SorterManager.SelectedCategoryChanged += new SorterManager.SelectedCategoryChangedEventHandler(SorterManager_SelectedCategoryChanged);
 			Common.ModelPool.ModelSwitched += new ModelPool.ModelSwitchedEventHandler(Common_ModelSwitched);
 		}
 
@@ -112,6 +113,18 @@ namespace GALRALIX
 			{
 				ClearGallery();
 			});
+		}
+
+		/// <summary>
+		/// Choosing the sorter's Image category shows the gallery, as the viewers show when their
+		/// content applies.
+		/// </summary>
+		private void SorterManager_SelectedCategoryChanged(CategoryType categoryType)
+		{
+			if (categoryType == CategoryType.Image && !IsCustomHidden && !Visible)
+			{
+				Show(Common.Manager.DockPanel, DockState.Document);
+			}
 		}
 
 		private void SorterManager_Completed()

@@ -133,6 +133,10 @@ namespace GALRALIX.Tests
 				ListView thumbnails = Field<ListView>(gallery, "listView_");
 				Assert.Equal(2, thumbnails.Items.Count);
 				Assert.Equal(2, thumbnails.LargeImageList.Images.Count);
+				// Choosing the Images category in the sorter pane shows the gallery's pane.
+				Assert.True(gallery.IsHidden);
+				tree.FocusedNode = images;
+				Assert.False(gallery.IsHidden);
 
 				// Choosing an item in the sorter pane selects it in the case and shows it in the file view.
 				SorterTreeNode png = images.Nodes.Cast<SorterTreeNode>().Single(n => n.NodeLink.TreeNode == files["photo.png"]);
