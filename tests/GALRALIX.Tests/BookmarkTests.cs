@@ -104,6 +104,8 @@ namespace GALRALIX.Tests
 				Choose(pane, 1);
 				Assert.Same(note, Common.Manager.SelectedNode);
 				Assert.Equal(new long[] { 8, 15 }, new[] { Common.Manager.SelectedData.Start, Common.Manager.SelectedData.End });
+				Assert.False(MainWindow.Pane<StreamTextViewTabPage>("streamTextViewTabPage").IsHidden);
+				Assert.Equal("tomorrow", Common.HexTextViewManager.TextView.GetSelectedText());
 
 				string path = Common.Model.GetPath();
 				Common.MainLogic.FileCommands.Save();
