@@ -95,6 +95,12 @@ namespace GALRALIX.Tests
 				Assert.Same(model, Common.Model);
 				Assert.True(model.ReadOnlyMode);
 				Assert.Equal(new[] { "Phone" }, tree.Nodes.Cast<MainTreeListNode>().Select(n => n.Node.GetPath().FullBaseName).ToArray());
+				// Expanding the device and then its folder lists the file.
+				MainTreeListNode phone = tree.Nodes.Cast<MainTreeListNode>().Single();
+				phone.Expand();
+				MainTreeListNode files = phone.Nodes.Cast<MainTreeListNode>().Single(n => n.Node.GetPath().FullBaseName == "Files");
+				files.Expand();
+				Assert.Equal(new[] { "photo.jpg" }, files.Nodes.Cast<MainTreeListNode>().Select(n => n.Node.GetPath().FullBaseName).ToArray());
 				AssertOldCase(model);
 				model.Close();
 			});

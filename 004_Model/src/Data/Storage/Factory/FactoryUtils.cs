@@ -11,11 +11,11 @@ namespace Model.Data.Storage.Factory
 	{
 		/// <summary>
 		/// Significant items directly under node: the row count of a table, or the binaries and
-		/// tables among its children.
+		/// tables among its children (none under a binary, whose children are not walked).
 		/// </summary>
 		public virtual int GetSignificantSubItems(TreeItem node)
 		{
-			if (node == null)
+			if (node == null || node is Binary)
 			{
 				return 0;
 			}
