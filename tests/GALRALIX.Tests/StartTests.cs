@@ -1,4 +1,7 @@
+using System;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using GALRALIX;
 using Xunit;
 
@@ -24,6 +27,23 @@ namespace GALRALIX.Tests
 			Assert.Equal("PDAConstructor.ctor.UnableLoadCore", error);
 			Assert.False(loader.IsInitialized);
 			Assert.True(plugins > 0);
+		}
+
+		[Fact]
+		public void TheMainWindowShownAfterTheRefusalStaysWhenItsFirstActivationComesLate()
+		{
+			MainWindow.Run(delegate
+			{
+				// The refusal's path: no welcome, then the manager shows the main window.
+				Common.Manager.ShowWelcome = false;
+				ManagerProxy.Instance.OnMainFormShow();
+				Assert.True(MainWindow.Form.Visible);
+
+				// The window system's first activation, late where there is no window manager.
+				typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.Form, new object[] { EventArgs.Empty });
+				Assert.True(MainWindow.Form.Visible);
+				MainWindow.Form.Visible = false;
+			});
 		}
 	}
 }

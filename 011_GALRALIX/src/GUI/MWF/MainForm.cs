@@ -8,8 +8,8 @@ using Logic = GALRALIX.Logic;
 namespace GALRALIX.GUI.MWF
 {
 	/// <summary>
-	/// Main application window. The first time it is activated it hides itself, and it opens files
-	/// sent to it through a custom window message.
+	/// Main application window. Activated for the first time before the manager shows it, it
+	/// hides itself, and it opens files sent to it through a custom window message.
 	/// </summary>
 	public class MainForm : System.Windows.Forms.Form
 	{
@@ -42,6 +42,8 @@ namespace GALRALIX.GUI.MWF
 			SetCommonParentAsThisForm();
 
 			Common.Manager.OnMainFormLoad();
+			// Once the manager has shown the form, a first activation that comes late no longer hides it.
+			Common.Manager.MainFormDone += delegate { firstBoot = false; };
 
 			// Without this style OnNotifyMessage is never called, and files sent by another copy
 			// would not be opened.
@@ -162,8 +164,8 @@ namespace GALRALIX.GUI.MWF
 
 		#region MainForm public methodes
 		/// <summary>
-		/// The first activation hides the window. After that, a visible owned window is brought
-		/// back in front of this form.
+		/// The first activation before the manager shows the window hides it. After that, a
+		/// visible owned window is brought back in front of this form.
 		/// </summary>
 		private void MainForm_Activated(object sender, EventArgs e)
 		{
