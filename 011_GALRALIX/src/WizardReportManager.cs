@@ -1508,7 +1508,8 @@ namespace GALRALIX
 
 			string fileFullName = fileFullBaseName + ".xml";
 			string htmlFileFullName = String.Empty;
-			string htmlFullFileName = fileFullBaseName + "." + settings.Type;
+			// The report is written under the target's name, which carries the type's extension.
+			string htmlFullFileName = settings.FileName;
 
 			// The binary files folder sits next to the report. For example, FileName
 			// "C:\r\case.html" with Type "html" gives the folder "C:\r\case.html Files".

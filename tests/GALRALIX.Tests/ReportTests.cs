@@ -95,6 +95,7 @@ namespace GALRALIX.Tests
 		{
 			ExportCase.Build("pdf");
 			string report = ReportOf("PDF", "report");
+			Assert.EndsWith("report.pdf", report);
 
 			Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "\"" + report + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
 			string text = pdftotext.StandardOutput.ReadToEnd();
@@ -128,11 +129,15 @@ namespace GALRALIX.Tests
 		public void TextAndCsvReportsWriteTheirFiles()
 		{
 			ExportCase.Build("text");
-			string text = File.ReadAllText(ReportOf("TEXT", "report"));
+			string report = ReportOf("TEXT", "report");
+			Assert.EndsWith("report.txt", report);
+			string text = File.ReadAllText(report);
 			Assert.Contains("Examiner Joe", text);
 			Assert.Contains("Alice | +1 555 0100", text);
 
-			string csv = File.ReadAllText(ReportOf("CSV", "report"));
+			report = ReportOf("CSV", "report");
+			Assert.EndsWith("report.csv", report);
+			string csv = File.ReadAllText(report);
 			Assert.Contains("\"Case Number\",\"CASE-42\"", csv);
 			Assert.Contains("\"Bob\",\"+1 555 0199\"", csv);
 		}

@@ -154,7 +154,8 @@ namespace GALRALIX.WizardReport
 				{
 					case "XLS": return ".xls";
 					case "XML": return ".xml";
-					default:    return "." + type;
+					case "TEXT": return ".txt";
+					default:    return "." + type.ToLower();
 				}
 			}
 		}
