@@ -374,6 +374,10 @@ namespace GALRALIX
 	/// </summary>
 	public enum Language
 	{
+		// English and Russian: the names the menus and options use. Placed first and last, they leave ToString
+		// (a binary search over the names in value order) on EN and RU, the names of the string tables and settings.
+		English = EN,
+		
 		/// <summary>
 		/// 英語
 		/// </summary>
@@ -403,5 +407,7 @@ namespace GALRALIX
 		/// ロシア語
 		/// </summary>
 		RU = 5,
+		
+		Russian = RU,
 	}
 }

@@ -46,8 +46,7 @@ namespace GALRALIX
         {
             IStorageModel created = null;
 
-            // BinaryFile is the old binary case file the converter reads, so it gets the old model.
-            if (ModelTypes.Old == type || ModelTypes.BinaryFile == type)
+            if (ModelTypes.Old == type)
             {
                 created = CreateOldModel();
             }

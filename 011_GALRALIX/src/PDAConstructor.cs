@@ -1435,11 +1435,11 @@ namespace GALRALIX
             this.menuItemEnglish.Checked = !this.menuItemRussian.Checked;
             if (this.menuItemRussian.Checked)
             {
-                Common.Options.Language = Language.RU;
+                Common.Options.Language = Language.Russian;
             }
             else
             {
-                Common.Options.Language = Language.EN;
+                Common.Options.Language = Language.English;
             }
             // Update settings
             Common.Options = new GALRALIX.OptionsComponents.Options(Common.Options);
@@ -2452,13 +2452,13 @@ namespace GALRALIX
             // language
             this.menuItemEnglish.MergeIndex = 0;
             // Exactly one language item starts checked, taken from the current options.
-            this.menuItemEnglish.Checked = Common.Options.Language == Language.EN;
+            this.menuItemEnglish.Checked = Common.Options.Language == Language.English;
             this.menuItemEnglish.CheckOnClick = true;
             this.menuItemEnglish.Text = Common.ResourceManager.GetString("Menu.Language.English");
             this.menuItemEnglish.Click += new EventHandler(menuItemLanguage_Click);
 
             this.menuItemRussian.MergeIndex = 1;
-            this.menuItemRussian.Checked = Common.Options.Language == Language.RU;
+            this.menuItemRussian.Checked = Common.Options.Language == Language.Russian;
             this.menuItemRussian.CheckOnClick = true;
             this.menuItemRussian.Text = Common.ResourceManager.GetString("Menu.Language.Russian");
             this.menuItemRussian.Click += new EventHandler(menuItemLanguage_Click);

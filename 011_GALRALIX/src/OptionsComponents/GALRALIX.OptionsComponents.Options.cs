@@ -53,9 +53,9 @@ namespace GALRALIX.OptionsComponents
 			// Only "RU" and "EN" are recognized; anything else leaves the language at its default
 			// enum value.
 			if ("RU" == langStr)
-				_language = Language.RU;
+				_language = Language.Russian;
 			if ("EN" == langStr)
-				_language = Language.EN;
+				_language = Language.English;
 
 		
 			string nValue = settings["logs.serialLog"];

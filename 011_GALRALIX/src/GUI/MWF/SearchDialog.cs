@@ -17,6 +17,8 @@ using RennoVia.Controls.HexView;
 
 namespace GALRALIX.GUI.MWF
 {
+  using static GALRALIX.Common;
+
   public class SearchDialog : System.Windows.Forms.Form
   {
     #region Form Controls
@@ -524,30 +526,30 @@ namespace GALRALIX.GUI.MWF
     {
       // View.
       radioButtonSearchFiles.Checked = true;
-      radioButtonSearchText.Checked = GALRALIX.Common.View.SearchSettings.SearchText;
-      radioButtonSearchHex.Checked = GALRALIX.Common.View.SearchSettings.SearchHex;
+      radioButtonSearchText.Checked = View.SearchSettings.SearchText;
+      radioButtonSearchHex.Checked = View.SearchSettings.SearchHex;
 
-      checkBoxSaveHistory.Checked = GALRALIX.Common.View.SearchSettings.SaveHistory;
-      checkBoxMatchCase.Checked = GALRALIX.Common.View.SearchSettings.MatchCase;
-      checkBoxWholeWord.Checked = GALRALIX.Common.View.SearchSettings.WholeWord;
+      checkBoxSaveHistory.Checked = View.SearchSettings.SaveHistory;
+      checkBoxMatchCase.Checked = View.SearchSettings.MatchCase;
+      checkBoxWholeWord.Checked = View.SearchSettings.WholeWord;
 
-      comboBoxCodePage.Text = GALRALIX.Common.View.SearchSettings.ActiveCodePage;
-      comboBoxLocale.Text = GALRALIX.Common.View.SearchSettings.ActiveLocale;
-      textBoxFileMask.Text = GALRALIX.Common.View.SearchSettings.FileMask;
+      comboBoxCodePage.Text = View.SearchSettings.ActiveCodePage;
+      comboBoxLocale.Text = View.SearchSettings.ActiveLocale;
+      textBoxFileMask.Text = View.SearchSettings.FileMask;
       radioButtonFileMask.Checked = true;
 
       // Text.
-      textBoxSearchText.Text = GALRALIX.Common.View.SearchSettings.SearchTextExpression;
+      textBoxSearchText.Text = View.SearchSettings.SearchTextExpression;
       textBoxSearchText.HideToolTip();
 
       // Hex.
-      textBoxSearchHex.HexData = GALRALIX.Common.View.SearchSettings.SearchHexExpression;
+      textBoxSearchHex.HexData = View.SearchSettings.SearchHexExpression;
       textBoxSearchHex.HideToolTip();
 
       // Plain file search and hex search have no use for Match Case or Whole Word, so these are
       // turned off after EnableSearch(true) turns them on. A text or hex mode with an empty saved
       // expression leaves Start disabled.
-      if (!GALRALIX.Common.View.SearchSettings.SearchHex && !GALRALIX.Common.View.SearchSettings.SearchText)
+      if (!View.SearchSettings.SearchHex && !View.SearchSettings.SearchText)
       {
         EnableSearch(true);
 
@@ -555,7 +557,7 @@ namespace GALRALIX.GUI.MWF
         checkBoxWholeWord.Enabled = false;
 
       }
-      else if (GALRALIX.Common.View.SearchSettings.SearchHex && (GALRALIX.Common.View.SearchSettings.SearchHexExpression.Length > 0))
+      else if (View.SearchSettings.SearchHex && (View.SearchSettings.SearchHexExpression.Length > 0))
       { 
         EnableSearch(true);
         
@@ -563,7 +565,7 @@ namespace GALRALIX.GUI.MWF
         checkBoxWholeWord.Enabled = false;
         
       }
-      else if (GALRALIX.Common.View.SearchSettings.SearchText && (GALRALIX.Common.View.SearchSettings.SearchTextExpression.Length > 0))
+      else if (View.SearchSettings.SearchText && (View.SearchSettings.SearchTextExpression.Length > 0))
       {
         EnableSearch(true);
       }
@@ -575,32 +577,32 @@ namespace GALRALIX.GUI.MWF
 
     public void InitCaptions()
     {
-      labelForSearchParam.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.SearchParam");
+      labelForSearchParam.Text = ResourceManager.GetString("SearchDialog.Label.SearchParam");
 
-      radioButtonSearchFiles.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SearchFiles");
-      radioButtonSearchHex.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SearchHex");
-      radioButtonSearchText.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SearchText");
-      checkBoxMatchCase.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.CheckBox.MatchCase");
+      radioButtonSearchFiles.Text = ResourceManager.GetString("SearchDialog.RadioButton.SearchFiles");
+      radioButtonSearchHex.Text = ResourceManager.GetString("SearchDialog.RadioButton.SearchHex");
+      radioButtonSearchText.Text = ResourceManager.GetString("SearchDialog.RadioButton.SearchText");
+      checkBoxMatchCase.Text = ResourceManager.GetString("SearchDialog.CheckBox.MatchCase");
 
-      buttonLocale.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.EncLoc");
-      labelLocale.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.Locale");
+      buttonLocale.Text = ResourceManager.GetString("SearchDialog.Button.EncLoc");
+      labelLocale.Text = ResourceManager.GetString("SearchDialog.Label.Locale");
 
-      checkBoxWholeWord.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.CheckBox.WholeWord");
-      buttonCodePage.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.EncLoc");
-      labelCodePage.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.CodePage");
+      checkBoxWholeWord.Text = ResourceManager.GetString("SearchDialog.CheckBox.WholeWord");
+      buttonCodePage.Text = ResourceManager.GetString("SearchDialog.Button.EncLoc");
+      labelCodePage.Text = ResourceManager.GetString("SearchDialog.Label.CodePage");
 
-      radioButtonAllFiles.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.AllFiles");
-      radioButtonFileMask.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.FileMask");
-      radioButtonSelectedFiles.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.RadioButton.SelectedFilesOnly");
+      radioButtonAllFiles.Text = ResourceManager.GetString("SearchDialog.RadioButton.AllFiles");
+      radioButtonFileMask.Text = ResourceManager.GetString("SearchDialog.RadioButton.FileMask");
+      radioButtonSelectedFiles.Text = ResourceManager.GetString("SearchDialog.RadioButton.SelectedFilesOnly");
 
-      checkBoxSaveHistory.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.CheckBox.SaveHistory");
+      checkBoxSaveHistory.Text = ResourceManager.GetString("SearchDialog.CheckBox.SaveHistory");
       
-      buttonStart.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Start");
-      buttonPause.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Pause");
-      buttonStop.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Stop");
-      buttonClear.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Button.Clear");      
+      buttonStart.Text = ResourceManager.GetString("SearchDialog.Button.Start");
+      buttonPause.Text = ResourceManager.GetString("SearchDialog.Button.Pause");
+      buttonStop.Text = ResourceManager.GetString("SearchDialog.Button.Stop");
+      buttonClear.Text = ResourceManager.GetString("SearchDialog.Button.Clear");      
       
-      this.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Title.Text");
+      this.Text = ResourceManager.GetString("SearchDialog.Title.Text");
     }
 
     /// <summary>
@@ -609,16 +611,16 @@ namespace GALRALIX.GUI.MWF
     /// </summary>
     private void HookToSearchManager()
     {
-      GALRALIX.Common.SearchManager.SearchStarted += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
-      GALRALIX.Common.SearchManager.SearchFinished += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
-      GALRALIX.Common.SearchManager.ProgressChanged += new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
+      SearchManager.SearchStarted += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
+      SearchManager.SearchFinished += new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
+      SearchManager.ProgressChanged += new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
     }
 
     private void UnhookFromSearchManager()
     {
-      GALRALIX.Common.SearchManager.SearchStarted -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
-      GALRALIX.Common.SearchManager.SearchFinished -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
-      GALRALIX.Common.SearchManager.ProgressChanged -= new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
+      SearchManager.SearchStarted -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
+      SearchManager.SearchFinished -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchFinished);
+      SearchManager.ProgressChanged -= new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
     }
 
     /// <summary>
@@ -697,7 +699,7 @@ namespace GALRALIX.GUI.MWF
       comboBoxCodePage.Items.AddRange(supportedEncodings);
 
       // Last one.
-      string supportedEncoding = GALRALIX.Common.View.SearchSettings.ActiveCodePage;
+      string supportedEncoding = View.SearchSettings.ActiveCodePage;
 
       if ((supportedEncoding != string.Empty) && (IsEncoding(supportedEncodings, supportedEncoding)))
       {
@@ -729,7 +731,7 @@ namespace GALRALIX.GUI.MWF
       comboBoxLocale.Items.AddRange(supportedLocales);
 
       // Last one.
-      string supportedLocale = GALRALIX.Common.View.SearchSettings.ActiveLocale;
+      string supportedLocale = View.SearchSettings.ActiveLocale;
 
       // Unlike the code page, the saved locale is not checked against the list. If it is missing,
       // SelectedItem finds no match and the combo keeps its current selection.
@@ -752,30 +754,30 @@ namespace GALRALIX.GUI.MWF
     private void UpdateSearchParameters()
     {
       // Text.
-      GALRALIX.Common.View.SearchSettings.SearchTextExpression = textBoxSearchText.Text;
-      GALRALIX.Common.View.SearchSettings.ActiveLocale = comboBoxLocale.Text;
+      View.SearchSettings.SearchTextExpression = textBoxSearchText.Text;
+      View.SearchSettings.ActiveLocale = comboBoxLocale.Text;
 
-      GALRALIX.Common.View.SearchSettings.ActiveCodePage = comboBoxCodePage.Text;
+      View.SearchSettings.ActiveCodePage = comboBoxCodePage.Text;
 
       if (radioButtonAllFiles.Checked || radioButtonSelectedFiles.Checked)
       {
-        GALRALIX.Common.View.SearchSettings.FileMask = "*.*";
+        View.SearchSettings.FileMask = "*.*";
       }
       else
       {
-        GALRALIX.Common.View.SearchSettings.FileMask = textBoxFileMask.Text;
+        View.SearchSettings.FileMask = textBoxFileMask.Text;
       }
           
       // Hex.
-      GALRALIX.Common.View.SearchSettings.SearchHexExpression = textBoxSearchHex.HexData;
-      GALRALIX.Common.View.SearchSettings.SearchHexExpressionAsString = textBoxSearchHex.Text;
+      View.SearchSettings.SearchHexExpression = textBoxSearchHex.HexData;
+      View.SearchSettings.SearchHexExpressionAsString = textBoxSearchHex.Text;
 
-      GALRALIX.Common.View.SearchSettings.SearchText = radioButtonSearchText.Checked;
-      GALRALIX.Common.View.SearchSettings.SearchHex = radioButtonSearchHex.Checked;
+      View.SearchSettings.SearchText = radioButtonSearchText.Checked;
+      View.SearchSettings.SearchHex = radioButtonSearchHex.Checked;
 
-      GALRALIX.Common.View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
-      GALRALIX.Common.View.SearchSettings.MatchCase = checkBoxMatchCase.Checked;
-      GALRALIX.Common.View.SearchSettings.WholeWord = checkBoxWholeWord.Checked;
+      View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
+      View.SearchSettings.MatchCase = checkBoxMatchCase.Checked;
+      View.SearchSettings.WholeWord = checkBoxWholeWord.Checked;
     }
     #endregion
 
@@ -844,7 +846,7 @@ namespace GALRALIX.GUI.MWF
       {
         progressSearchBar.Value = progressSearchBar.Maximum;
         timerStatus.Enabled = false;
-        labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusReady");
+        labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusReady");
       });
       EnableSearch(true);
     }
@@ -887,15 +889,15 @@ namespace GALRALIX.GUI.MWF
     #region Operations button events
     /// <summary>
     /// One button serves both start and resume. While a search is in progress the click resumes it;
-    /// otherwise settings are copied into GALRALIX.Common.View.SearchSettings before RunGlobalSearch reads them.
+    /// otherwise settings are copied into View.SearchSettings before RunGlobalSearch reads them.
     /// </summary>
     private void buttonStart_Click(object sender, System.EventArgs e)
     {
-      if (GALRALIX.Common.SearchManager.SearchInProgress)
+      if (SearchManager.SearchInProgress)
       {
         // Resume search.
         buttonStart.Enabled = false;
-        GALRALIX.Common.SearchManager.ResumeSearch();
+        SearchManager.ResumeSearch();
       }
       else
       {
@@ -906,24 +908,24 @@ namespace GALRALIX.GUI.MWF
           if (textBoxSearchText.IsExpressionValid)
           {
             UpdateSearchParameters();
-            GALRALIX.Common.SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
+            SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
           }
           else
           {
-            MessageBox.Show(GALRALIX.Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Text"), GALRALIX.Common.ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Title"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Text"), ResourceManager.GetString("SearchDialog.InvalidExpression.Message.Title"), MessageBoxButtons.OK, MessageBoxIcon.Error);
           }
         }
         else
         {
           UpdateSearchParameters();
-          GALRALIX.Common.SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
+          SearchManager.RunGlobalSearch(isSearchInSelectedNode_, radioButtonSelectedFiles.Checked);
         }
       }
 
       // The Tag is reset so the animated dots restart from none.
       timerStatus.Enabled = true;
       timerStatus.Tag = "";
-      labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusSearching");
+      labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusSearching");
 
       buttonPause.Enabled = true;
     }
@@ -934,10 +936,10 @@ namespace GALRALIX.GUI.MWF
     /// </summary>
     private void buttonPause_Click(object sender, System.EventArgs e)
     {
-      GALRALIX.Common.SearchManager.PauseGlobalSearch();
+      SearchManager.PauseGlobalSearch();
 
       timerStatus.Enabled = false;
-      labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusPaused");
+      labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusPaused");
 
       buttonStart.Enabled = true;
       buttonPause.Enabled = false;
@@ -945,7 +947,7 @@ namespace GALRALIX.GUI.MWF
 
     private void buttonStop_Click(object sender, System.EventArgs e)
     {
-      GALRALIX.Common.SearchManager.StopGlobalSearch();
+      SearchManager.StopGlobalSearch();
     }
 
     private void buttonClear_Click(object sender, System.EventArgs e)
@@ -959,7 +961,7 @@ namespace GALRALIX.GUI.MWF
     #region Check box and radio buttons events
     private void checkBoxSaveHistory_CheckedChanged(object sender, System.EventArgs e)
     {
-        GALRALIX.Common.View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
+        View.SearchSettings.SaveHistory = checkBoxSaveHistory.Checked;
     }
 
     private void radioButtonSearchFiles_CheckedChanged(object sender, System.EventArgs e)
@@ -1044,12 +1046,12 @@ namespace GALRALIX.GUI.MWF
     #region Button events
     private void buttonCodePage_Click(object sender, System.EventArgs e)
     {
-      GALRALIX.Common.SearchManager.ShowSearchEncodings(this);
+      SearchManager.ShowSearchEncodings(this);
     }
 
     private void buttonLocale_Click(object sender, System.EventArgs e)
     {
-      GALRALIX.Common.SearchManager.ShowSearchLocales(this);
+      SearchManager.ShowSearchLocales(this);
     }
     #endregion
 
@@ -1109,7 +1111,7 @@ namespace GALRALIX.GUI.MWF
       }
 
       timerStatus.Tag = add;
-      labelStatus.Text = GALRALIX.Common.ResourceManager.GetString("SearchDialog.Label.StatusSearching") + add;
+      labelStatus.Text = ResourceManager.GetString("SearchDialog.Label.StatusSearching") + add;
     }
 
     /// <summary>
@@ -1119,10 +1121,10 @@ namespace GALRALIX.GUI.MWF
     /// </summary>
     private void SearchDialog_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
     {
-      if (GALRALIX.Common.SearchManager.SearchInProgress)
+      if (SearchManager.SearchInProgress)
       {
         e.Cancel = true;
-        GALRALIX.Common.SearchManager.StopGlobalSearchAsync(new AsyncCallback(SearchManager_SearchStoppedAsync));
+        SearchManager.StopGlobalSearchAsync(new AsyncCallback(SearchManager_SearchStoppedAsync));
       }
     }
   }
