@@ -125,12 +125,11 @@ namespace GALRALIX
 		}
 
 		/// <summary>
-		/// Unhooks from the model (when a case is still open), the manager and its own events.
+		/// Unhooks from the model, the manager and its own events.
 		/// </summary>
 		~MainTreeList()
 		{
-			if (Common.Model != null)
-				UnHookFromModel();
+			UnHookFromModel();
 			UnHookFromEvents();
 			UnhookFromManager();
 		}

@@ -73,9 +73,8 @@ namespace GALRALIX
 		{
             if (Common.Service != ServiceEnum.Remote)
             {
-                // Unhook from global events (the model's only while a case is open)
-                if (Common.Model != null)
-                    UnhookFromModel();
+                // Unhook from global events
+                UnhookFromModel();
 
                 UnhookFromManager();
                 UnhookFromSorterManager();
