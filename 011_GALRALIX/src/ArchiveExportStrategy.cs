@@ -344,13 +344,11 @@ public class ArchiveExportStrategy : ExportStrategy
 				Hashes hashes = Utils.Utils.getHashes(node.Stream, false);
 				// Not disposed here: the archiver reads the hash stream when the archive is written.
 				MemoryStream stream = new MemoryStream();
-				{
-					XmlSerializer serial = new XmlSerializer(typeof(Hashes));
-					serial.Serialize(stream, hashes);
-					stream.Position = 0;
-					FileNode hashNode =FileNode.CreateFileNodeAsFile( path + System.IO.Path.DirectorySeparatorChar + fileName + hashext, stream);
-					nodeList_.Add(hashNode);
-				}
+				XmlSerializer serial = new XmlSerializer(typeof(Hashes));
+				serial.Serialize(stream, hashes);
+				stream.Position = 0;
+				FileNode hashNode =FileNode.CreateFileNodeAsFile( path + System.IO.Path.DirectorySeparatorChar + fileName + hashext, stream);
+				nodeList_.Add(hashNode);
 			}
 			
 			node.Close();

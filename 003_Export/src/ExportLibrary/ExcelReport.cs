@@ -72,13 +72,19 @@ namespace ExportLibrary
 
 				if (objBook != null)
 				{
-					if (System.Runtime.InteropServices.Marshal.IsComObject(objBook)) System.Runtime.InteropServices.Marshal.ReleaseComObject(objBook);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(objBook))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(objBook);
+					}
 					objBook = null;
 				}
 				
 				if (exApp != null)
 				{
-					if (System.Runtime.InteropServices.Marshal.IsComObject(exApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(exApp);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(exApp))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(exApp);
+					}
 					exApp = null;
 				}
 			}
@@ -195,7 +201,10 @@ namespace ExportLibrary
 			{
 				if (caseInfoSheet != null)
 				{
-					if (System.Runtime.InteropServices.Marshal.IsComObject(caseInfoSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(caseInfoSheet);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(caseInfoSheet))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(caseInfoSheet);
+					}
 					caseInfoSheet = null;
 				}
 			}
@@ -225,10 +234,16 @@ namespace ExportLibrary
 					Microsoft.Office.Interop.Excel.Range currentGrid = FillGridInExcel(tableNode, currentTitle, caseStorageWorksheet);
 					// graphics
 					AddStyle(currentGrid, caseStorageWorksheet);
-					if (System.Runtime.InteropServices.Marshal.IsComObject(currentGrid)) System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(currentGrid))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
+					}
 					currentGrid = null;
 					previousSheetName = caseStorageWorksheet.Name;
-					if (System.Runtime.InteropServices.Marshal.IsComObject(caseStorageWorksheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(caseStorageWorksheet);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(caseStorageWorksheet))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(caseStorageWorksheet);
+					}
 					caseStorageWorksheet = null;
 				}
 			}
@@ -334,10 +349,16 @@ namespace ExportLibrary
 						currentGrid.Select();
 						// graphics
 						AddStyle(currentGrid, featureSheet);
-						if (System.Runtime.InteropServices.Marshal.IsComObject(currentGrid)) System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
+						if (System.Runtime.InteropServices.Marshal.IsComObject(currentGrid))
+						{
+							System.Runtime.InteropServices.Marshal.ReleaseComObject(currentGrid);
+						}
 						currentGrid = null;
 						previousSheetName = featureSheet.Name;
-						if (System.Runtime.InteropServices.Marshal.IsComObject(featureSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
+						if (System.Runtime.InteropServices.Marshal.IsComObject(featureSheet))
+						{
+							System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
+						}
 						featureSheet = null;
 					}
 				}
@@ -354,7 +375,10 @@ namespace ExportLibrary
 				// to null after each normal release.
 				if (featureSheet != null)
 				{
-					if (System.Runtime.InteropServices.Marshal.IsComObject(featureSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(featureSheet))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(featureSheet);
+					}
 					featureSheet = null;
 				}
 			}

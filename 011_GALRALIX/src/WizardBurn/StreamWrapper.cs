@@ -19,10 +19,9 @@ namespace GALRALIX.WizardBurn
         const uint   STGM_READ              = 0x00000000;
         
         /// <summary>
-        /// With PreserveSig false, a failing HRESULT is thrown as an exception instead of being
-        /// returned.
+        /// shlwapi's SHCreateStreamOnFileW, joined to the IMAPI2 stand-in's stream over the file. A file
+        /// that can't be opened throws (e.g. FileNotFoundException) instead of returning a failure.
         /// </summary>
-        // shlwapi's SHCreateStreamOnFileW, joined to the IMAPI2 stand-in's stream over the file.
         static void SHCreateStreamOnFile(string fileName, uint mode, ref IStream stream) { stream = IMAPI2.Interop.StreamOnFile.Create(fileName, mode); }
         
         #region private data
@@ -47,7 +46,8 @@ namespace GALRALIX.WizardBurn
         {
             if (null != impl_)
             {
-                if (Marshal.IsComObject(impl_)) Marshal.ReleaseComObject(impl_); else ((IDisposable)impl_).Dispose();
+                if (Marshal.IsComObject(impl_)) Marshal.ReleaseComObject(impl_);
+                else ((IDisposable)impl_).Dispose();
                 impl_ = null;
             }
         }
