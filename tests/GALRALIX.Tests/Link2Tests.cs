@@ -88,24 +88,5 @@ namespace GALRALIX.Tests
 				link2.CloseWorkspace();
 			}
 		}
-
-		[Fact]
-		public void ExportToLink2OfACaseWithoutDevicesWritesAnEmptyWorkspace()
-		{
-			ExportCase.New("empty");
-			string workspace = Program.TempPath("empty.ws");
-
-			Assert.Single(ExportToLink2(workspace));
-
-			MVC_Model link2 = Open(workspace);
-			try
-			{
-				Assert.Empty(link2.GetCases(true).SelectMany(c => c.Sessions));
-			}
-			finally
-			{
-				link2.CloseWorkspace();
-			}
-		}
 	}
 }

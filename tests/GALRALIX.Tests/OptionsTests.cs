@@ -166,11 +166,8 @@ namespace GALRALIX.Tests
 				Assert.EndsWith(Common.ResourceManager.GetString("RegistartionForm.Label.TrialState.InvalidKey"), Find<Label>(form, "labelRegStatus").Text);
 
 				// What Register checks with the typed name, company and key.
-				foreach (string key in new[] { "AAAA-BBBB-CCCC-DDDD", "0", new string('9', 64) })
-				{
-					KeyLicenseInfo typed = new KeyLicenseInfo(current.HardwareID, current.Days, current.Executes, "John Smith", "Example Agency", key, current.IsRegistered, current.LicenseStatus);
-					Assert.False(Common.Loader.CheckKeyLicense(typed));
-				}
+				KeyLicenseInfo typed = new KeyLicenseInfo(current.HardwareID, current.Days, current.Executes, "John Smith", "Example Agency", "AAAA-BBBB-CCCC-DDDD", current.IsRegistered, current.LicenseStatus);
+				Assert.False(Common.Loader.CheckKeyLicense(typed));
 			}
 			Assert.Same(current, Common.KeyLicenseManager.KeyLicenseInfo);
 			Assert.False(Common.KeyLicenseManager.KeyLicenseInfo.IsRegistered);

@@ -1,4 +1,7 @@
+using System;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using GALRALIX;
 using Xunit;
 
@@ -7,23 +10,44 @@ namespace GALRALIX.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void LoaderRefusesTheLicenceAndReportsItsPlugins()
+		public void StartShowsTheLoadersRefusalInTheStatusBarAndDisablesNewAndOpen()
 		{
-			Program.Start();
-			string error = null;
-			int plugins = 0;
-			var done = new ManualResetEvent(false);
-			var loader = new GALRALIX.PluginManager.Loader();
-			loader.PluginFound += delegate { plugins++; };
-			loader.Initialized += delegate { done.Set(); };
-			loader.ErrorInitialized += delegate (string message) { error = message; done.Set(); };
+			// The program's start (EntryPoint.Main's mainApp.Run) on a UI thread of its own.
+			Thread ui = new Thread(delegate () { Manager.GUIFactory.CreateMainApp().Run(); });
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
+			ui.Start();
 
-			loader.Initialize(Common.Service, "", new System.Version(1, 0, 0, 0));
-
-			Assert.True(done.WaitOne(30000));
-			Assert.Equal("PDAConstructor.ctor.UnableLoadCore", error);
-			Assert.False(loader.IsInitialized);
-			Assert.True(plugins > 0);
+			Form form = null;
+			Func<string, object> pane = name => typeof(PDAConstructor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)
+				.GetValue(form.GetType().GetField("constructor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+			string refusal = null, status = null;
+			for (DateTime end = DateTime.Now.AddMinutes(1); (refusal == null || status != refusal) && DateTime.Now < end; Thread.Sleep(100))
+			{
+				form = Manager.GUIFactory.MainForm;
+				if (form != null && form.IsHandleCreated)
+				{
+					refusal = Common.ResourceManager.GetString("PDAConstructor.ctor.UnableLoadCore");
+					status = (string)form.Invoke((Func<string>)(() => ((StatusBarPanel)pane("statusBarPanel2")).Text));
+				}
+			}
+			try
+			{
+				// The loader refuses the licence after listing its plug-ins (Options > Plugins).
+				Assert.Equal(refusal, status);
+				Assert.False(Common.Loader.IsInitialized);
+				Assert.NotEmpty(Common.Options.Plugins.PluginItems);
+				form.Invoke((MethodInvoker)delegate
+				{
+					Assert.False(((ToolStripMenuItem)pane("menuItemNew")).Enabled);
+					Assert.False(((ToolStripMenuItem)pane("menuItemOpen")).Enabled);
+				});
+			}
+			finally
+			{
+				form.Invoke((MethodInvoker)form.Close);
+			}
+			Assert.True(ui.Join(30000));
 		}
 	}
 }
