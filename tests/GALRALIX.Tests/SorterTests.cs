@@ -143,6 +143,49 @@ namespace GALRALIX.Tests
 		}
 
 		[Fact]
+		public void SortResultsAreSavedWithTheCaseAndReadBackWhenItOpens()
+		{
+			MainWindow.Run(delegate
+			{
+				byte[] zip;
+				using (MemoryStream ms = new MemoryStream())
+				{
+					using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(ms))
+					{
+						archive.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("note.txt"));
+						archive.Write(Text, 0, Text.Length);
+					}
+					zip = ms.ToArray();
+				}
+				byte[] junk = Enumerable.Range(0, 2000).Select(i => (byte)(i * 37 % 251)).ToArray();
+				NewCase(F("photo.jpg", Picture(ImageFormat.Jpeg, Color.Blue)), F("photo.png", Picture(ImageFormat.Png, Color.Red)),
+					F("note.txt", Text), F("paper.pdf", Pdf), F("notes.zip", zip), F("junk.bin", junk));
+				SorterTreeList tree = Field<SorterTreeList>(MainWindow.Pane<SorterTabPage>("sorterTabPage"), "magicTreeView_");
+				Func<string[]> shown = () => tree.Nodes.Cast<SorterTreeNode>().Where(n => n.Nodes.Count > 0).Select(n => n.Text).ToArray();
+				RunSort(Common.MainLogic.FileCommands.FillSorter);
+				Assert.Equal(new[] { "Images [2]", "Text [1]", "Documents [1]", "Archives [1]", "Unknown [1]" }, shown());
+
+				string path = Common.Model.GetPath();
+				Common.MainLogic.FileCommands.Save();
+				Common.MainLogic.FileCommands.Close(true);
+				Assert.Empty(tree.Nodes);
+				Common.MainLogic.FileCommands.OpenFile(path);
+				Application.DoEvents();
+
+				Assert.Equal(new[] { "Images [2]", "Text [1]", "Documents [1]", "Archives [1]", "Unknown [1]" }, shown());
+				SorterTreeNode png = tree.Nodes.Cast<SorterTreeNode>().First().Nodes.Cast<SorterTreeNode>().Single(n => n.Text == "photo.png");
+				tree.FocusedNode = png;
+				Assert.Equal("photo.png", Common.Manager.SelectedNode.GetPath().FullBaseName);
+				Assert.Same(Common.Model.Root, Common.Manager.SelectedNode.Parent.Parent);
+				Assert.NotNull(Field<ImageViewControl>(MainWindow.Pane<ViewFileTabPage>("viewFileTabPage"), "imageViewControl_").Image);
+				using (Image thumbnail = Image.FromStream(Common.Model.Components.Sorter.GetReadStream(png.NodeLink.ThumbnailName)))
+				{
+					Assert.Equal(100, Math.Max(thumbnail.Width, thumbnail.Height));
+				}
+			});
+		}
+
+		[Fact]
 		public void AdvancedSorterSortsTheCheckedNodesAndFindsTheImagesInside()
 		{
 			MainWindow.Run(delegate

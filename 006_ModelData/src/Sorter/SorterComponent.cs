@@ -8,7 +8,8 @@ namespace Model.Data.Sorter
 	/// <summary>
 	/// The case's sorter results: the categories in id order with their sorted items, and the
 	/// thumbnail streams keyed by name (GetWriteStream stores what is written when the stream is
-	/// closed; GetReadStream returns a copy of it).
+	/// closed; GetReadStream returns a copy of it). Backends that keep the results in their
+	/// storage override the members that read and change them.
 	/// </summary>
 	public class SorterComponent : IEnumerable<Category>
 	{
@@ -22,7 +23,7 @@ namespace Model.Data.Sorter
 		/// Adds the category if it is not there yet; an existing one keeps its items and takes
 		/// the new name.
 		/// </summary>
-		public Category AddCategory(CategoryType categoryType, string name)
+		public virtual Category AddCategory(CategoryType categoryType, string name)
 		{
 			lock (this)
 			{
@@ -40,7 +41,7 @@ namespace Model.Data.Sorter
 			}
 		}
 
-		public Category GetCategory(CategoryType categoryType)
+		public virtual Category GetCategory(CategoryType categoryType)
 		{
 			lock (this)
 			{
@@ -56,7 +57,7 @@ namespace Model.Data.Sorter
 		/// <summary>
 		/// Puts a sorted item into its category; returns false when that category is not known.
 		/// </summary>
-		public bool Add(NodeLink nodeLink)
+		public virtual bool Add(NodeLink nodeLink)
 		{
 			lock (this)
 			{
@@ -74,7 +75,7 @@ namespace Model.Data.Sorter
 		/// <summary>
 		/// Removes every sorted item pointing at the case item with this id, with its thumbnail.
 		/// </summary>
-		public void DeleteNode(int nodeID)
+		public virtual void DeleteNode(int nodeID)
 		{
 			lock (this)
 			{
@@ -97,7 +98,7 @@ namespace Model.Data.Sorter
 		/// <summary>
 		/// Empties the categories and drops the thumbnails; the categories themselves stay.
 		/// </summary>
-		public void ClearNodes()
+		public virtual void ClearNodes()
 		{
 			lock (this)
 			{
@@ -120,7 +121,7 @@ namespace Model.Data.Sorter
 			OnChanged();
 		}
 
-		public bool ContainsStream(string id)
+		public virtual bool ContainsStream(string id)
 		{
 			lock (this)
 			{
@@ -128,7 +129,7 @@ namespace Model.Data.Sorter
 			}
 		}
 
-		public Stream GetReadStream(string id)
+		public virtual Stream GetReadStream(string id)
 		{
 			lock (this)
 			{
@@ -158,7 +159,7 @@ namespace Model.Data.Sorter
 			}
 		}
 
-		private void SetStream(string id, byte[] data)
+		protected virtual void SetStream(string id, byte[] data)
 		{
 			lock (this)
 			{
@@ -174,7 +175,7 @@ namespace Model.Data.Sorter
 			}
 		}
 
-		public IEnumerator<Category> GetEnumerator()
+		public virtual IEnumerator<Category> GetEnumerator()
 		{
 			lock (this)
 			{

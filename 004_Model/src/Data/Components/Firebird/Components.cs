@@ -5,8 +5,8 @@ using Model.Data.Storage.Firebird;
 namespace Model.Data.Components.Firebird
 {
 	/// <summary>
-	/// Components of the main case storage: bookmarks, attachments and case info kept in the
-	/// case database, and the sorter results of the session.
+	/// Components of the main case storage: bookmarks, attachments, case info and the sorter
+	/// results kept in the case database.
 	/// </summary>
 	public class Components : Model.Data.Components.Components
 	{
@@ -22,6 +22,7 @@ namespace Model.Data.Components.Firebird
 			bookmarks_.SetModel(model);
 			attachments_.SetModel(model);
 			caseInfo_.SetModel(model);
+			sorter_.SetModel(model);
 		}
 
 		/// <summary>
@@ -32,7 +33,7 @@ namespace Model.Data.Components.Firebird
 			bookmarks_.Reset();
 			attachments_.Reset();
 			caseInfo_.Reset();
-			sorter_ = new SorterComponent();
+			sorter_.Reset();
 		}
 
 		public override Model.Data.Components.BookmarksComponent Bookmarks
@@ -50,7 +51,7 @@ namespace Model.Data.Components.Firebird
 			get { return caseInfo_; }
 		}
 
-		public override SorterComponent Sorter
+		public override Model.Data.Sorter.SorterComponent Sorter
 		{
 			get { return sorter_; }
 		}

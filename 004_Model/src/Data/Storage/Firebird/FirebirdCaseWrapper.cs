@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using FirebirdSql.Data.FirebirdClient;
 
 using Model.Data;
+using Model.Data.Sorter;
 
 namespace Model.Data.Storage.Firebird
 {
@@ -615,6 +616,114 @@ namespace Model.Data.Storage.Firebird
 		internal static void SetCaseInfoField(StorageModel model, string field, string value)
 		{
 			model.Execute("UPDATE OR INSERT INTO CASE_INFO (FIELD, VAL) VALUES (@p0, @p1) MATCHING (FIELD)", field, value);
+			model.Changed(false);
+		}
+
+		#endregion
+
+		#region Sorter
+
+		/// <summary>
+		/// The sorter categories of the open case with their sorted items, each bound to its item
+		/// in the tree; an item whose tree item is gone is skipped with its sub nodes.
+		/// </summary>
+		internal static List<Category> LoadSorter(StorageModel model, SorterComponent sorter)
+		{
+			List<Category> categories = new List<Category>();
+			foreach (object[] row in model.Query("SELECT CATEGORY_TYPE, NAME FROM SORTER_CATEGORIES ORDER BY CATEGORY_TYPE"))
+			{
+				categories.Add(new Category((CategoryType)Convert.ToInt32(row[0]), row[1] as string));
+			}
+			Dictionary<int, Model.Data.TreeItem> items = new Dictionary<int, Model.Data.TreeItem>();
+			IndexItems(model.Root, items);
+			Dictionary<int, NodeLink> links = new Dictionary<int, NodeLink>();
+			foreach (object[] row in model.Query(
+				"SELECT ID, PARENT_ID, NODE_ID, ITEM_ID, NAME, DETECT_ID, CATEGORY_TYPE, STREAM_OFFSET, STREAM_LENGTH, THUMBNAIL_NAME " +
+				"FROM SORTER_LINKS ORDER BY ID"))
+			{
+				NodeLink parent = null;
+				Model.Data.TreeItem node;
+				if ((row[1] != null && !links.TryGetValue(Convert.ToInt32(row[1]), out parent)) || !items.TryGetValue(Convert.ToInt32(row[3]), out node))
+				{
+					continue;
+				}
+				DetectInfo info = new DetectInfo(Convert.ToInt32(row[5]), (CategoryType)Convert.ToInt32(row[6]), Convert.ToInt64(row[7]), Convert.ToInt64(row[8]));
+				NodeLink link = new NodeLink(Convert.ToInt32(row[2]), node, parent, row[4] as string, info, row[9] as string, sorter);
+				links.Add(Convert.ToInt32(row[0]), link);
+				if (parent == null)
+				{
+					categories.Find(delegate(Category c) { return c.CategoryType == link.CategoryID; }).Nodes.Add(link);
+				}
+			}
+			return categories;
+		}
+
+		private static void IndexItems(Model.Data.TreeItem node, Dictionary<int, Model.Data.TreeItem> items)
+		{
+			items[node.ID] = node;
+			if (node is Model.Data.Table || node is Model.Data.Binary)
+			{
+				return;
+			}
+			foreach (AbstractItemModel child in node)
+			{
+				IndexItems(child as Model.Data.TreeItem, items);
+			}
+		}
+
+		internal static void SetSorterCategory(StorageModel model, Category category)
+		{
+			model.Execute("UPDATE OR INSERT INTO SORTER_CATEGORIES (CATEGORY_TYPE, NAME) VALUES (@p0, @p1) MATCHING (CATEGORY_TYPE)",
+				(int)category.CategoryType, category.Name);
+			model.Changed(false);
+		}
+
+		/// <summary>
+		/// Stores a sorted item and its sub nodes under the key of parentId's row.
+		/// </summary>
+		internal static void InsertSorterLink(StorageModel model, NodeLink link, object parentId)
+		{
+			int id = model.NextId();
+			model.Execute(
+				"INSERT INTO SORTER_LINKS (ID, PARENT_ID, NODE_ID, ITEM_ID, NAME, DETECT_ID, CATEGORY_TYPE, STREAM_OFFSET, STREAM_LENGTH, THUMBNAIL_NAME) " +
+				"VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)",
+				id, parentId, link.ID, link.TreeNode.ID, link.Name, link.DetectInfo.DetectID, (int)link.CategoryID,
+				link.DetectInfo.StreamLocation.offset, link.DetectInfo.StreamLocation.length, link.ThumbnailName);
+			foreach (NodeLink sub in link.SubNodes)
+			{
+				InsertSorterLink(model, sub, id);
+			}
+			model.Changed(false);
+		}
+
+		/// <summary>
+		/// Drops the sorted items of the tree item with this key, their sub nodes and thumbnails.
+		/// </summary>
+		internal static void DeleteSorterLinks(StorageModel model, int itemId)
+		{
+			model.Execute("DELETE FROM SORTER_STREAMS WHERE NAME IN (SELECT THUMBNAIL_NAME FROM SORTER_LINKS WHERE ITEM_ID = @p0)", itemId);
+			model.Execute("DELETE FROM SORTER_LINKS WHERE ITEM_ID = @p0", itemId);
+			model.Changed(false);
+		}
+
+		internal static void ClearSorterLinks(StorageModel model)
+		{
+			model.Execute("DELETE FROM SORTER_STREAMS");
+			model.Execute("DELETE FROM SORTER_LINKS");
+			model.Changed(false);
+		}
+
+		/// <summary>
+		/// The sorter stream stored under name, or null when there is none.
+		/// </summary>
+		internal static byte[] ReadSorterStream(StorageModel model, string name)
+		{
+			return model.Scalar("SELECT DATA FROM SORTER_STREAMS WHERE NAME = @p0", name) as byte[];
+		}
+
+		internal static void WriteSorterStream(StorageModel model, string name, byte[] data)
+		{
+			model.Execute("UPDATE OR INSERT INTO SORTER_STREAMS (NAME, DATA) VALUES (@p0, @p1) MATCHING (NAME)", name, data);
 			model.Changed(false);
 		}
 
