@@ -170,7 +170,6 @@ namespace GALRALIX.Tests
 				Common.MainLogic.FileCommands.Close(true);
 				Assert.Empty(tree.Nodes);
 				Common.MainLogic.FileCommands.OpenFile(path);
-				Application.DoEvents();
 
 				Assert.Equal(new[] { "Images [2]", "Text [1]", "Documents [1]", "Archives [1]", "Unknown [1]" }, shown());
 				SorterTreeNode png = tree.Nodes.Cast<SorterTreeNode>().First().Nodes.Cast<SorterTreeNode>().Single(n => n.Text == "photo.png");
