@@ -10,7 +10,7 @@ namespace GALRALIX.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void StartShowsTheLoadersRefusalInTheStatusBarAndDisablesNewAndOpen()
+		public void StartShowsTheLoadersRefusalInTheStatusBarDisablesNewAndOpenAndALateFirstActivationKeepsTheWindow()
 		{
 			// The program's start (EntryPoint.Main's mainApp.Run) on a UI thread of its own.
 			Thread ui = new Thread(delegate () { Manager.GUIFactory.CreateMainApp().Run(); });
@@ -22,11 +22,17 @@ namespace GALRALIX.Tests
 			Func<string, object> pane = name => typeof(PDAConstructor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)
 				.GetValue(form.GetType().GetField("constructor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
 			string refusal = null, status = null;
-			for (DateTime end = DateTime.Now.AddMinutes(1); (refusal == null || status != refusal) && DateTime.Now < end; Thread.Sleep(100))
+			bool shown = false;
+			for (DateTime end = DateTime.Now.AddMinutes(1); (refusal == null || status != refusal || !shown) && DateTime.Now < end; Thread.Sleep(100))
 			{
 				form = Manager.GUIFactory.MainForm;
 				if (form != null && form.IsHandleCreated)
 				{
+					if (refusal == null)
+					{
+						// A second after the refusal the manager shows the window (LoaderInit.Loader_ErrorInitialized).
+						Common.Manager.MainFormDone += delegate { shown = true; };
+					}
 					refusal = Common.ResourceManager.GetString("PDAConstructor.ctor.UnableLoadCore");
 					status = (string)form.Invoke((Func<string>)(() => ((StatusBarPanel)pane("statusBarPanel2")).Text));
 				}
@@ -41,6 +47,10 @@ namespace GALRALIX.Tests
 				{
 					Assert.False(((ToolStripMenuItem)pane("menuItemNew")).Enabled);
 					Assert.False(((ToolStripMenuItem)pane("menuItemOpen")).Enabled);
+					// The window system's first activation, late where there is no window manager,
+					// leaves the shown window shown.
+					typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+					Assert.True(form.Visible);
 				});
 			}
 			finally
@@ -48,23 +58,6 @@ namespace GALRALIX.Tests
 				form.Invoke((MethodInvoker)form.Close);
 			}
 			Assert.True(ui.Join(30000));
-		}
-
-		[Fact]
-		public void TheMainWindowShownAfterTheRefusalStaysWhenItsFirstActivationComesLate()
-		{
-			MainWindow.Run(delegate
-			{
-				// The refusal's path: no welcome, then the manager shows the main window.
-				Common.Manager.ShowWelcome = false;
-				ManagerProxy.Instance.OnMainFormShow();
-				Assert.True(MainWindow.Form.Visible);
-
-				// The window system's first activation, late where there is no window manager.
-				typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.Form, new object[] { EventArgs.Empty });
-				Assert.True(MainWindow.Form.Visible);
-				MainWindow.Form.Visible = false;
-			});
 		}
 	}
 }
