@@ -1,8 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using GALRALIX;
 using GALRALIX.GUI.MWF;
+using GALRALIX.OptionsComponents;
 using GlacialComponents.Controls.GlacialTreeList;
 using Model.Data;
 using Xunit;
@@ -131,6 +134,100 @@ namespace GALRALIX.Tests
 					Assert.True(box.IsExpressionValid);
 					dialog.Close();
 				}
+			});
+		}
+
+		/// <summary>
+		/// Presses the dialog's code-page button ("..."); a UI timer answers the options window it
+		/// opens: ticks the encoding on the page shown and presses OK. Returns that page's name.
+		/// </summary>
+		private static string AddCodePage(SearchDialog dialog, string encoding)
+		{
+			string page = null;
+			using (Timer timer = new Timer { Interval = 100 })
+			{
+				timer.Tick += delegate
+				{
+					OptionForm options = Application.OpenForms.OfType<OptionForm>().FirstOrDefault(f => f.Visible);
+					if (options != null && page == null)
+					{
+						page = ((TabControl)Views.Get(options, "tabcontrolOptions")).SelectedTab.Name;
+						CheckedListBox list = (CheckedListBox)Views.Get(options, "checkedLBEncodings");
+						list.SetItemChecked(list.Items.IndexOf(encoding), true);
+						((Button)Views.Get(options, "buttonOk")).PerformClick();
+					}
+				};
+				timer.Start();
+				((Button)Views.Get(dialog, "buttonCodePage")).PerformClick();
+			}
+			return page;
+		}
+
+		[Fact]
+		public void CodePageButtonOpensTheOptionsOnTheEncodingsAndTheDialogOffersTheOnesTicked()
+		{
+			MainWindow.Run(delegate
+			{
+				Views.NewCase();
+				string[] before = Common.Settings.EncodingsNames;
+				using (SearchDialog dialog = new SearchDialog(false))
+				{
+					dialog.Show();
+					Check(dialog, "radioButtonSearchText");
+					Assert.Equal("tabPageEncodings", AddCodePage(dialog, "UTF-16"));
+					Assert.Contains("UTF-16", ((ComboBox)Views.Get(dialog, "comboBoxCodePage")).Items.Cast<string>());
+					dialog.Close();
+				}
+				Common.Settings.EncodingsNames = before;
+			});
+		}
+
+		/// <summary>
+		/// With Match case off a term is a hit only where it is written in the chosen code page,
+		/// and a hit is as long as the term in it: "Falcon" in UTF-16 is 12 bytes.
+		/// </summary>
+		[Fact]
+		public void TextIsFoundOnlyInTheChosenCodePageAndItsHitIsTheTermsBytes()
+		{
+			MainWindow.Run(delegate
+			{
+				Views.Case c = Views.NewCase();
+				Binary utf16 = (Binary)Common.Model.Factory.CreateTreeNode(c.Folder, "note16.txt", Meaning.Binary);
+				using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(utf16))
+				{
+					byte[] data = Encoding.Unicode.GetBytes("Falcon seen at the gate");
+					stream.Write(data, 0, data.Length);
+				}
+				Common.MainLogic.FileCommands.Save();
+				SearchTabPage pane = Views.Pane<SearchTabPage>("searchTabPage");
+				pane.Show(Views.Pane<BookmarkTabPage>("bookmarkTabPage").Pane, null);
+				string[] before = Common.Settings.EncodingsNames;
+
+				FindResult unicode = Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchText");
+					AddCodePage(dialog, "UTF-16");
+					Type(dialog, "textBoxSearchText", "falcon");
+					((ComboBox)Views.Get(dialog, "comboBoxCodePage")).SelectedItem = "UTF-16";
+				});
+				Assert.Contains(unicode.Nodes, n => n == utf16);
+				Assert.DoesNotContain(unicode.Nodes, n => n == c.Text);
+				Choose(pane, unicode, utf16);
+				StreamHexViewTabPage hex = Views.Pane<StreamHexViewTabPage>("streamHexViewTabPage");
+				Assert.Equal(0, hex.StreamHexView.FirstSelectedByte);
+				Assert.Equal(11, hex.StreamHexView.LastSelectedByte);
+				Assert.Equal(11, Views.Pane<StreamTextViewTabPage>("streamTextViewTabPage").StreamTextView.LastSelectedByte);
+
+				FindResult utf8 = Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchText");
+					Type(dialog, "textBoxSearchText", "falcon");
+					((ComboBox)Views.Get(dialog, "comboBoxCodePage")).SelectedItem = "UTF-8";
+				});
+				Assert.DoesNotContain(utf8.Nodes, n => n == utf16);
+				Assert.Contains(utf8.Nodes, n => n == c.Text);
+
+				Common.Settings.EncodingsNames = before;
 			});
 		}
 	}

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Model.Data;
 using Model.Data.Utils;
 using GALRALIX.GUI.MWF;
+using GALRALIX.OptionsComponents;
 using SearchSettings = GALRALIX.DatabaseModel.Database.SearchSettings;
 
 namespace GALRALIX.Search
@@ -111,7 +112,7 @@ namespace GALRALIX.Search
 		/// </summary>
 		private void ShowOptions(SearchDialog dialog, string pageName)
 		{
-			using (Form options = Manager.GUIFactory.CreateOptionsForm() as Form)
+			using (OptionForm options = Manager.GUIFactory.CreateOptionsForm() as OptionForm)
 			{
 				Control[] pages = options.Controls.Find(pageName, true);
 				if (pages.Length > 0 && pages[0].Parent is TabControl)

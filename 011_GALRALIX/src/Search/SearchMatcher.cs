@@ -186,7 +186,8 @@ namespace GALRALIX.Search
 		}
 
 		/// <summary>
-		/// Every occurrence of the expression's terms in the bytes read as text, in bytes; empty
+		/// Every occurrence of the expression's terms in the bytes read as text, in characters of
+		/// that text (the hex view turns them into bytes of the code page for both views); empty
 		/// when the expression as a whole does not match.
 		/// </summary>
 		public Location[] FindText(byte[] data)
@@ -202,9 +203,7 @@ namespace GALRALIX.Search
 				int pos = Find(text, term, 0);
 				while (pos >= 0)
 				{
-					long start = encoding_.GetByteCount(text.Substring(0, pos));
-					long length = encoding_.GetByteCount(text.Substring(pos, term.Length));
-					res.Add(new Location(start, length));
+					res.Add(new Location(pos, term.Length));
 					pos = Find(text, term, pos + Math.Max(1, term.Length));
 				}
 			}
@@ -430,7 +429,11 @@ namespace GALRALIX.Search
 				{
 					return -1;
 				}
-				if (!settings_.WholeWord || IsWholeWord(text, pos, term.Length))
+				// The case-blind compare passes over characters it gives no weight (the zero bytes
+				// of UTF-16 read in another code page), so the hit's own characters must
+				// equal the term.
+				bool whole = compare_.Compare(text, pos, Math.Min(term.Length, text.Length - pos), term, 0, term.Length, options) == 0;
+				if (whole && (!settings_.WholeWord || IsWholeWord(text, pos, term.Length)))
 				{
 					return pos;
 				}
