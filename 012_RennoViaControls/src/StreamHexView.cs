@@ -26,13 +26,21 @@ namespace RennoVia.Controls
 
 		protected override void BuildContextMenu(ContextMenu menu)
 		{
-			menu.MenuItems.Add(new MenuItem("Copy text", new EventHandler(this.menuCopyText_Click)));
+			menu.MenuItems.Add(new MenuItem("Copy text", new EventHandler(this.menuHexCopyText_Click)));
 			menu.MenuItems.Add(new MenuItem("Copy hex", new EventHandler(this.menuCopyHex_Click)));
 			menu.MenuItems.Add(new MenuItem("Clear selection", new EventHandler(this.menuClearSelection_Click)));
 			menu.MenuItems.Add(new MenuItem("Select all", new EventHandler(this.menuSelectAll_Click)));
 			menu.MenuItems.Add(new MenuItem("-"));
 			menu.MenuItems.Add(new MenuItem("Go to...", new EventHandler(this.menuGoTo_Click)));
 			menu.MenuItems.Add(new MenuItem("-"));
+		}
+
+		/// <summary>
+		/// Copy text gives the selection as text, as the text view copies it.
+		/// </summary>
+		private void menuHexCopyText_Click(object sender, EventArgs e)
+		{
+			base.CopyToClipboard();
 		}
 
 		/// <summary>
@@ -147,6 +155,14 @@ namespace RennoVia.Controls
 		/// The byte under a point: in the hex area by its pair, in the character area by its
 		/// character; left of the bytes the first byte of the line, between the areas the last.
 		/// </summary>
+		/// <summary>
+		/// A drag in the hex view ends on the byte under the mouse.
+		/// </summary>
+		protected override long LastByteOfChar(long position)
+		{
+			return position;
+		}
+
 		protected override long ByteAt(int x, int y)
 		{
 			if (!this.StreamIsOk)

@@ -147,7 +147,7 @@ namespace RennoVia.Controls
 
 		protected void menuCopyHex_Click(object sender, EventArgs e)
 		{
-			string text = this.GetSelectedHex();
+			string text = this.GetSelectedHex().TrimEnd();
 			if (text.Length > 0)
 				Clipboard.SetDataObject(text, true);
 		}
@@ -1222,6 +1222,20 @@ namespace RennoVia.Controls
 			return charBytes[column];
 		}
 
+		/// <summary>
+		/// The last byte of the character that starts at the byte: in a multi-byte code page a
+		/// drag forward takes the whole character under the mouse.
+		/// </summary>
+		protected virtual long LastByteOfChar(long position)
+		{
+			Decoder decoder = this.textEncoding.GetDecoder();
+			char[] chars = new char[8];
+			long last = position;
+			while (last < this.Length - 1 && decoder.GetChars(this.reader.ReadHex(last, 1), 0, 1, chars, 0, false) == 0)
+				last++;
+			return last;
+		}
+
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
@@ -1254,7 +1268,8 @@ namespace RennoVia.Controls
 				this.vScrollBar.Value = this.vScrollBar.Value - 1;
 			else if (e.Y > this.ClientSize.Height && this.vScrollBar.Value < this.vScrollBar.Maximum)
 				this.vScrollBar.Value = this.vScrollBar.Value + 1;
-			this.lastSelectedByte = this.ByteAt(e.X, Math.Max(0, Math.Min(e.Y, this.ClientSize.Height - 1)));
+			long position = this.ByteAt(e.X, Math.Max(0, Math.Min(e.Y, this.ClientSize.Height - 1)));
+			this.lastSelectedByte = position < this.firstSelectedByte ? position : this.LastByteOfChar(position);
 			this.Invalidate();
 		}
 
