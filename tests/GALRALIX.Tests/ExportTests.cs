@@ -273,6 +273,28 @@ namespace GALRALIX.Tests
 			Assert.DoesNotContain("\"Bob\"", csv);
 		}
 
+		[Fact]
+		public void SelectedModeWithNothingCheckedKeepsNextOffAndSaysSo()
+		{
+			ExportCase.Build("nothing");
+			Common.WizardExportManager = new WizardExportManager();
+			using (Form form = Manager.GUIFactory.CreateExportForm())
+			{
+				form.Show();
+				WizardControl wizard = form.Controls.OfType<WizardControl>().Single();
+				wizard.NextClick();
+				wizard.NextClick();
+				Assert.Equal(ExportForm.mode, wizard.SelectedPage);
+				ComboBox mode = ExportCase.Control<ComboBox>(form, "ModeComboBox");
+				Button next = ExportCase.Control<Button>(form, "buttonNext");
+				mode.SelectedIndex = 1;
+				Assert.False(next.Enabled);
+				Assert.True(ExportCase.Control<Label>(form, "labelWarning").Visible);
+				mode.SelectedIndex = 0;
+				Assert.True(next.Enabled);
+			}
+		}
+
 		private static readonly string[] ExpectedFiles =
 		{
 			"Attachments/note.property", "Attachments/note.txt", "Attachments/note.txt.hash",

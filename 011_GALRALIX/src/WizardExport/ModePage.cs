@@ -9,11 +9,13 @@ namespace GALRALIX.WizardExport
 {
 	/// <summary>
 	/// Chooses what is exported: everything (with the attachments) or only the checked nodes.
+	/// Selected mode with nothing checked keeps Next off.
 	/// </summary>
 	public class ModePage : InteriorPage
 	{
 		private System.Windows.Forms.ComboBox ModeComboBox;
 		private System.Windows.Forms.Label labelExportMode;
+		private System.Windows.Forms.Label labelWarning;
 		private System.ComponentModel.IContainer components;
 
 		public ModePage()
@@ -40,6 +42,7 @@ namespace GALRALIX.WizardExport
 		{
 			this.ModeComboBox = new System.Windows.Forms.ComboBox();
 			this.labelExportMode = new System.Windows.Forms.Label();
+			this.labelWarning = new System.Windows.Forms.Label();
 			this.SuspendLayout();
 			// 
 			// ModeComboBox
@@ -63,14 +66,26 @@ namespace GALRALIX.WizardExport
 			this.labelExportMode.TabIndex = 2;
 			this.labelExportMode.Text = "Export mode:";
 			// 
+			// labelWarning
+			// 
+			this.labelWarning.ForeColor = System.Drawing.Color.Red;
+			this.labelWarning.Location = new System.Drawing.Point(80, 192);
+			this.labelWarning.Name = "labelWarning";
+			this.labelWarning.Size = new System.Drawing.Size(344, 40);
+			this.labelWarning.TabIndex = 3;
+			this.labelWarning.Text = Common.ResourceManager.GetString("WizardExport.ModePage.NothingSelected");
+			this.labelWarning.Visible = false;
+			// 
 			// ModePage
 			// 
+			this.Controls.Add(this.labelWarning);
 			this.Controls.Add(this.labelExportMode);
 			this.Controls.Add(this.ModeComboBox);
 			this.Name = "ModePage";
 			this.VisibleWizardPage = true;
 			this.Controls.SetChildIndex(this.ModeComboBox, 0);
 			this.Controls.SetChildIndex(this.labelExportMode, 0);
+			this.Controls.SetChildIndex(this.labelWarning, 0);
 			this.ResumeLayout(false);
 		}
 
@@ -97,7 +112,7 @@ namespace GALRALIX.WizardExport
 			{
 				ModeComboBox.SelectedIndex = Common.WizardExportManager.Mode == ExportMode.Selected ? 1 : 0;
 			}
-			Wizard.EnableButton(WizardButtons.Next, Common.WizardExportManager.Mode != ExportMode.Undefined);
+			UpdateState();
 			ModeComboBox.Focus();
 		}
 
@@ -116,7 +131,18 @@ namespace GALRALIX.WizardExport
 
 		private void ManagerModeChanged(ExportMode Mode)
 		{
-			Wizard.EnableButton(WizardButtons.Next, Mode != ExportMode.Undefined);
+			UpdateState();
+		}
+
+		/// <summary>
+		/// The export takes its nodes from the report manager's tree, so the same test of the
+		/// top-level nodes tells that Selected mode has nothing to export.
+		/// </summary>
+		private void UpdateState()
+		{
+			bool nothingSelected = Common.WizardExportManager.Mode == ExportMode.Selected && new WizardReportManager().IsEmptyRootNodes();
+			labelWarning.Visible = nothingSelected;
+			Wizard.EnableButton(WizardButtons.Next, Common.WizardExportManager.Mode != ExportMode.Undefined && !nothingSelected);
 		}
 
 		private void ModeComboBoxKeyPress(object sender, KeyPressEventArgs e)
