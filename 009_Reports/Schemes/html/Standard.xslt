@@ -135,7 +135,8 @@
     <xsl:if test="lastPageIndex != '1'">
       <p class="nav">
         <xsl:if test="backHLink != ''"><a href="{backHLink}">&lt;</a></xsl:if>
-        <a href="{firstPageHyp}"><xsl:value-of select="firstPageIndex"/></a>
+        <xsl:if test="currentPageIndex = '1'"><b><xsl:value-of select="firstPageIndex"/></b></xsl:if>
+        <xsl:if test="currentPageIndex != '1'"><a href="{firstPageHyp}"><xsl:value-of select="firstPageIndex"/></a></xsl:if>
         <xsl:if test="backPage1Index != ''"><a href="{backPage1Hyp}"><xsl:value-of select="backPage1Index"/></a></xsl:if>
         <xsl:if test="backPage2Index != ''"><a href="{backPage2Hyp}"><xsl:value-of select="backPage2Index"/></a></xsl:if>
         <xsl:if test="currentPageIndex != '1' and currentPageIndex != lastPageIndex"><b><xsl:value-of select="currentPageIndex"/></b></xsl:if>
