@@ -51,6 +51,7 @@ namespace GALRALIX.Comparer
         private IStorageModel rootModel_;
         private Data.View view_;
         private ModelPool modelPool_;
+        private Font startFont_;
 
 		/// <summary>
 		/// Reuses the caller's model as the first side only when it has a root and a path and is
@@ -400,8 +401,9 @@ namespace GALRALIX.Comparer
 		private void InitializeDockPanels()
 		{
 			// Resetting first makes fontDialog.Font the default font. The tree takes that font
-			// here, and the Defaults menu returns to it.
+			// here, and the Defaults menu returns to it (kept, as Mono's Reset keeps a chosen font).
 			fontDialog.Reset();
+			startFont_ = fontDialog.Font;
 
 			compareViewTab = new ComparerTreeTabPage();
 			compareViewTab.DockAreas = DockAreas.Document;
@@ -791,6 +793,7 @@ namespace GALRALIX.Comparer
 		private void menuItemDefaults_Click(object sender, EventArgs e)
 		{
 			fontDialog.Reset();
+			fontDialog.Font = startFont_;
 			compareViewTab.ComparerView.Font = fontDialog.Font;
 
 			colorsOptionsForm.Reset();
