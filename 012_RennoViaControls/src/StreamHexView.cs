@@ -152,10 +152,6 @@ namespace RennoVia.Controls
 		}
 
 		/// <summary>
-		/// The byte under a point: in the hex area by its pair, in the character area by its
-		/// character; left of the bytes the first byte of the line, between the areas the last.
-		/// </summary>
-		/// <summary>
 		/// A drag in the hex view ends on the byte under the mouse.
 		/// </summary>
 		protected override long LastByteOfChar(long position)
@@ -163,6 +159,10 @@ namespace RennoVia.Controls
 			return position;
 		}
 
+		/// <summary>
+		/// The byte under a point: in the hex area by its pair, in the character area by its
+		/// character; left of the bytes the first byte of the line, between the areas the last.
+		/// </summary>
 		protected override long ByteAt(int x, int y)
 		{
 			if (!this.StreamIsOk)
