@@ -164,6 +164,8 @@ namespace GALRALIX.Tests
 		/// </summary>
 		private static System.Windows.Forms.Timer AnswerFileDialog(FileDialog dialog, string path)
 		{
+			// Mono's dialog opens on ~/Desktop, and where that folder is missing it stops on a message first.
+			dialog.InitialDirectory = Path.GetDirectoryName(path);
 			var timer = new System.Windows.Forms.Timer { Interval = 100 };
 			timer.Tick += delegate
 			{
