@@ -89,24 +89,14 @@ namespace GALRALIX.Tests
 				Choose(pane, result, c.Table);
 				Assert.Same(c.Table, Common.Manager.SelectedNode);
 				Assert.Equal("Falcon Ltd", grid.dataGrid.FocusedCell.DataValue.ToString());
-			});
-		}
 
-		[Fact]
-		public void ChoosingAnRtfHitSelectsItInTheRtfView()
-		{
-			MainWindow.Run(delegate
-			{
-				Views.Case c = Views.NewCase();
-				SearchTabPage pane = Views.Pane<SearchTabPage>("searchTabPage");
-				pane.Show(Views.Pane<BookmarkTabPage>("bookmarkTabPage").Pane, null);
-				FindResult result = Find(dialog =>
+				// A hit in an RTF cell: the RTF view selects it.
+				FindResult rtf = Find(dialog =>
 				{
 					Check(dialog, "radioButtonSearchText");
 					Type(dialog, "textBoxSearchText", "lunch");
 				});
-
-				Choose(pane, result, c.Notes);
+				Choose(pane, rtf, c.Notes);
 				RichTextBox box = (RichTextBox)Views.Get(Views.Pane<RTFViewTabPage>("rtfViewTabPage"), "richTextBox");
 				Assert.Equal("lunch", box.SelectedText);
 			});
