@@ -116,7 +116,7 @@ namespace GALRALIX {
                 if (!ModelUtils.IsBinaryType(this.bookmark.Value.DataType)) {
                     Common.Manager.SelectedValue = this.bookmark.Value;
                 }
-            } else if (node.Meaning != Meaning.Binary) {
+            } else if (!(node is Binary)) {
                 // A binary node is its own value (the manager selected it with the node), which
                 // a bookmark without a value keeps, so the text view shows the marked bytes.
                 Common.Manager.SelectedValue = null;

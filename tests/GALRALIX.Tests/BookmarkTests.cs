@@ -30,8 +30,14 @@ namespace GALRALIX.Tests
 		/// </summary>
 		private static Binary NewCase(out Table table)
 		{
-			Binary note = SorterTests.NewCase(new KeyValuePair<string, byte[]>("note.txt", Note))["note.txt"];
+			SorterTests.NewCase();
 			var factory = Common.Model.Factory;
+			// A file node, as the case storage puts a text file in.
+			Binary note = (Binary)factory.CreateTreeNode(null, "note.txt", Meaning.File);
+			using (Stream stream = factory.CreateBinaryWriteStream(note))
+			{
+				stream.Write(Note, 0, Note.Length);
+			}
 			table = (Table)factory.CreateTreeNode(null, "Contacts", Meaning.Table);
 			Column name = factory.CreateColumn(table, factory.CreatePropertyCell("Name"), ColumnType.Normal);
 			Column number = factory.CreateColumn(table, factory.CreatePropertyCell("Number"), ColumnType.Normal);

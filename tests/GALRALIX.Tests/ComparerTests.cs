@@ -110,6 +110,68 @@ namespace GALRALIX.Tests
 		}
 
 		/// <summary>
+		/// Options > Font: the size picked in the font dialog paints the view, a pick left with
+		/// Cancel changes nothing, and Defaults brings back the starting font (Mono's dialog
+		/// disposes the font it held when another is picked).
+		/// </summary>
+		[Fact]
+		public void AFontPickedInTheFontDialogPaintsTheViewAndDefaultsRestoresTheFirst()
+		{
+			MainWindow.Run(delegate
+			{
+				string path = MakeCase("font", "Bob", new byte[] { 1, 2, 3 }, "OnlyLeft");
+				Compare(path, delegate (ComparerForm form, ComparerView view)
+				{
+					float start = view.Font.Size;
+					PickFont(form, "16", "OK");
+					Assert.Equal(16, view.Font.Size);
+					PickFont(form, "20", "Cancel");
+					Assert.Equal(16, view.Font.Size);
+					Assert.True(view.Font.Height > 0);
+					Field<ToolStripMenuItem>(form, "menuItemDefaults").PerformClick();
+					Assert.Equal(start, view.Font.Size);
+					Assert.True(view.Font.Height > 0);
+					Assert.True(ScreenPixels(view, view.ForeColor) > 0);
+				});
+			});
+		}
+
+		/// <summary>
+		/// Options > Font, the size chosen in the dialog's size list, then its OK or Cancel button.
+		/// </summary>
+		private static void PickFont(ComparerForm form, string size, string button)
+		{
+			using (Timer answer = new Timer { Interval = 100 })
+			{
+				answer.Tick += delegate
+				{
+					Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && Controls(f).OfType<ListBox>().Any());
+					if (dialog != null)
+					{
+						answer.Stop();
+						ListBox sizes = Controls(dialog).OfType<ListBox>().First();
+						sizes.SelectedItem = sizes.Items.Cast<object>().First(o => o.ToString() == size);
+						Controls(dialog).OfType<Button>().First(b => b.Text == button).PerformClick();
+					}
+				};
+				answer.Start();
+				Field<ToolStripMenuItem>(form, "menuItemFont").PerformClick();
+			}
+		}
+
+		private static IEnumerable<Control> Controls(Control parent)
+		{
+			foreach (Control child in parent.Controls)
+			{
+				yield return child;
+				foreach (Control inner in Controls(child))
+				{
+					yield return inner;
+				}
+			}
+		}
+
+		/// <summary>
 		/// A case with a folder "Calls" holding a table "Log" (Name, Number; two rows, the first
 		/// name given), a binary "photo.bin", a folder "Same" with "same.bin", and an empty folder
 		/// of the given name. Saved; it stays the open case.

@@ -200,6 +200,25 @@ namespace GALRALIX.Tests
 			}
 		}
 
+		/// <summary>
+		/// An HTML report over more rows than a page takes, with the shipped scheme: the page shown
+		/// is its number in bold with no link, on the first page and on the last.
+		/// </summary>
+		[Fact]
+		public void APagedHtmlReportShowsTheCurrentPageUnlinked()
+		{
+			string xml = Program.TempPath("report.xml");
+			File.WriteAllText(xml, "<Node><Nodes><Node><Rows>" + string.Concat(Enumerable.Repeat("<Row/>", 2001)) + "</Rows></Node></Nodes></Node>");
+			string html = Path.Combine(Path.GetDirectoryName(xml), "report.html");
+			var report = new Export.HTMLReportDS();
+			report.SetConfiguration(Path.Combine(Path.GetDirectoryName(typeof(WizardReportManager).Assembly.Location), "Schemes", "html", "Standard.xslt"), xml, html, null);
+			report.Generate();
+			Assert.Contains("<b>1</b>", File.ReadAllText(html));
+			string last = File.ReadAllText(Path.Combine(html + " Files", "report(3).html"));
+			Assert.Contains("<b>3</b>", last);
+			Assert.DoesNotContain("(3).html\"", last);
+		}
+
 		private static string[] Texts(ISheet sheet)
 		{
 			Assert.NotNull(sheet);

@@ -47,7 +47,10 @@ namespace GALRALIX.Tests
 
 		private static string Tries(CloneWizardForm form)
 		{
-			return PluginJobs.Find<GroupBox>(form, "groupBoxPinCode_").Text;
+			GroupBox box = PluginJobs.Find<GroupBox>(form, "groupBoxPinCode_");
+			// The whole caption, with the count, fits the box the user reads it in.
+			Assert.True(TextRenderer.MeasureText(box.Text, box.Font).Width < box.Width, box.Text);
+			return box.Text;
 		}
 
 		[Fact]

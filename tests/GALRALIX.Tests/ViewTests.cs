@@ -362,12 +362,15 @@ namespace GALRALIX.Tests
 			{
 				Views.Case c = Views.NewCase();
 				string name = "evidence-" + Guid.NewGuid().ToString("N") + ".bin";
-				Binary binary = Common.Model.Factory.CreateTreeNode(c.Folder, name, Meaning.Binary) as Binary;
+				// A file node (as the case storage, converter and sorter put in) opens as a binary does.
+				Binary binary = Common.Model.Factory.CreateTreeNode(c.Folder, name, Meaning.File) as Binary;
 				using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(binary))
 				{
 					stream.Write(new byte[] { 7, 8, 9 }, 0, 3);
 				}
 				Views.Select(binary);
+				ToolStripMenuItem openWith = (ToolStripMenuItem)Views.Get(Views.Get(Views.Form, "constructor"), "menuItemOpenWith");
+				Assert.True(openWith.Enabled);
 				// The desktop's opener is a script here that notes what it was given.
 				string bin = Path.GetDirectoryName(Program.TempPath("xdg-open"));
 				string log = Path.Combine(bin, "opened.txt");
@@ -377,7 +380,7 @@ namespace GALRALIX.Tests
 				Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
 				try
 				{
-					Assert.True(Common.MainLogic.FileCommands.OpenSelectedNodeFile());
+					openWith.PerformClick();
 					Assert.True(Views.WaitFor(() => File.Exists(log)));
 				}
 				finally

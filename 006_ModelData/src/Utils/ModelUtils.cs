@@ -46,7 +46,7 @@ namespace Model.Data.Utils
 		/// </summary>
 		public static bool CanOpenData(TreeItem node)
 		{
-			return node != null && node.Meaning == Meaning.Binary && node is Binary;
+			return node is Binary;
 		}
 
 		/// <summary>

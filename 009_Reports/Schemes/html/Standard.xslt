@@ -142,7 +142,8 @@
         <xsl:if test="currentPageIndex != '1' and currentPageIndex != lastPageIndex"><b><xsl:value-of select="currentPageIndex"/></b></xsl:if>
         <xsl:if test="forwPage1Index != ''"><a href="{forwPage1Hyp}"><xsl:value-of select="forwPage1Index"/></a></xsl:if>
         <xsl:if test="forwPage2Index != ''"><a href="{forwPage2Hyp}"><xsl:value-of select="forwPage2Index"/></a></xsl:if>
-        <a href="{lastPageHyp}"><xsl:value-of select="lastPageIndex"/></a>
+        <xsl:if test="currentPageIndex = lastPageIndex"><b><xsl:value-of select="lastPageIndex"/></b></xsl:if>
+        <xsl:if test="currentPageIndex != lastPageIndex"><a href="{lastPageHyp}"><xsl:value-of select="lastPageIndex"/></a></xsl:if>
         <xsl:if test="forwHLink != ''"><a href="{forwHLink}">&gt;</a></xsl:if>
       </p>
     </xsl:if>

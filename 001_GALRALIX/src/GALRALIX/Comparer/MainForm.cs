@@ -400,10 +400,11 @@ namespace GALRALIX.Comparer
 		#region InitializeDockPanels
 		private void InitializeDockPanels()
 		{
-			// Resetting first makes fontDialog.Font the default font. The tree takes that font
+			// Resetting first makes fontDialog.Font the default font. The tree takes a copy of it
 			// here, and the Defaults menu returns to it (kept, as Mono's Reset keeps a chosen font).
+			// The view holds fonts of its own: the dialog disposes its font when another is picked.
 			fontDialog.Reset();
-			startFont_ = fontDialog.Font;
+			startFont_ = (Font)fontDialog.Font.Clone();
 
 			compareViewTab = new ComparerTreeTabPage();
 			compareViewTab.DockAreas = DockAreas.Document;
@@ -414,7 +415,7 @@ namespace GALRALIX.Comparer
 			compareViewTab.ComparerView.StateImageList = nodesImageList;
 			compareViewTab.ComparerView.ImageListPlusMinus = PMImageList;
 			compareViewTab.ComparerView.Dock = DockStyle.Fill;
-			compareViewTab.ComparerView.Font = fontDialog.Font;
+			compareViewTab.ComparerView.Font = startFont_;
 			compareViewTab.ComparerView.SelectedIndexChanged += new EventHandler(ComparerView_SelectedIndexChanged);
 			compareViewTab.ComparerView.DoubleClick += new EventHandler(ComparerView_DoubleClick);
 			compareViewTab.ComparerView.ContextMenuStrip = contextMenu;
@@ -495,7 +496,7 @@ namespace GALRALIX.Comparer
 		private void menuItemFont_Click(object sender, System.EventArgs e)
 		{
 			if (fontDialog.ShowDialog() == DialogResult.OK)
-                compareViewTab.ComparerView.Font = fontDialog.Font;
+                compareViewTab.ComparerView.Font = (Font)fontDialog.Font.Clone();
 		}
 
 		private void menuItemCompareFiles_Click(object sender, System.EventArgs e)
@@ -796,8 +797,8 @@ namespace GALRALIX.Comparer
 		private void menuItemDefaults_Click(object sender, EventArgs e)
 		{
 			fontDialog.Reset();
-			fontDialog.Font = startFont_;
-			compareViewTab.ComparerView.Font = fontDialog.Font;
+			fontDialog.Font = (Font)startFont_.Clone();
+			compareViewTab.ComparerView.Font = startFont_;
 
 			colorsOptionsForm.Reset();
 			compareViewTab.ComparerView.NewNodeColor = colorsOptionsForm.firstColor;
