@@ -247,7 +247,11 @@ namespace GALRALIX
 				{		
 					boundGrid.Tag = v;
 					Refresh();
-					Select(v[0]);
+					// A first hit that has the focus already gets no focus change, so it is shown as on one.
+					if (boundGrid.FocusedCell != null && ((object)v[0]).Equals(boundGrid.FocusedCell.DataValue))
+						boundGrid_FocusedCellChanged(boundGrid, null);
+					else
+						Select(v[0]);
 				}
 				catch (Exception) {}
 			});

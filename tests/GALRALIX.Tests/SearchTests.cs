@@ -99,6 +99,13 @@ namespace GALRALIX.Tests
 				Choose(pane, rtf, c.Notes);
 				RichTextBox box = (RichTextBox)Views.Get(Views.Pane<RTFViewTabPage>("rtfViewTabPage"), "richTextBox");
 				Assert.Equal("lunch", box.SelectedText);
+				// Also in the table's first row, where the grid's focus does not move.
+				Choose(pane, Find(dialog =>
+				{
+					Check(dialog, "radioButtonSearchText");
+					Type(dialog, "textBoxSearchText", "noon");
+				}), c.Notes);
+				Assert.Equal("noon", box.SelectedText);
 			});
 		}
 
