@@ -355,6 +355,36 @@ namespace GALRALIX.Tests
 			});
 		}
 
+		/// <summary>A right click as the window system hands it to the control; returns the menu's items.</summary>
+		private static string[] RightClick(Control control, ContextMenuStrip menu, int x, int y)
+		{
+			foreach (int message in new[] { 0x204, 0x205 })
+			{
+				Views.Call(control, "WndProc", Message.Create(control.Handle, message, (IntPtr)(message == 0x204 ? 2 : 0), (IntPtr)((y << 16) | x)));
+			}
+			Application.DoEvents();
+			string[] items = menu.Items.Cast<ToolStripItem>().Where(item => menu.Visible && item.Available && !(item is ToolStripSeparator)).Select(item => item.Text).ToArray();
+			menu.Close();
+			return items;
+		}
+
+		[Fact]
+		public void RightClickOnAColumnHeaderOffersColumns()
+		{
+			MainWindow.Run(delegate
+			{
+				Views.Case c = Views.NewCase();
+				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
+				Views.Select(c.Table);
+				Control bound = (Control)Views.Get(grid.dataGrid, "boundGrid");
+				ContextMenuStrip menu = (ContextMenuStrip)Views.Get(grid.dataGrid, "contextMenuStrip1");
+				Assert.Equal(new[] { "Columns..." }, RightClick(bound, menu, 30, 8));
+				string[] onCell = RightClick(bound, menu, 30, 30);
+				Assert.Contains("Copy Focused Cell", onCell);
+				Assert.DoesNotContain("Columns...", onCell);
+			});
+		}
+
 		[Fact]
 		public void OpenWithWritesTheSelectedBinaryToATempFile()
 		{

@@ -1162,6 +1162,10 @@ namespace Elegant.Grid
 					Focus();
 				MouseDownLeft(e.Location);
 			}
+			// The real grid's column header strip is a control of its own: a right press there
+			// raises no MouseDown of the grid.
+			else if (e.Button == MouseButtons.Right && e.Y >= GroupBoxHeight && e.Y < DataTop)
+				return;
 			base.OnMouseDown(e);
 		}
 
