@@ -16,6 +16,7 @@ using Model.Services.Firebird;
 using Model.Services.Old;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Common = GALRALIX.Common;
 
 namespace GALRALIX
@@ -62,6 +63,13 @@ namespace GALRALIX
             if (list_.Count == 1)
             {
                 OnModelSwitched(created);
+            }
+
+            // A temporary model (an acquisition with no case open) is a case file of its own in
+            // the temporary folder, made as File > New makes one.
+            if (ModelTypes.Temporary == type)
+            {
+                created.New(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension")));
             }
 
             return created;

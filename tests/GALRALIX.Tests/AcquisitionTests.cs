@@ -164,6 +164,11 @@ namespace GALRALIX.Tests
 			Common.AcquisitionManager.AcquisitionType = type;
 			WizardForm form = (WizardForm)Manager.GUIFactory.CreateWizardAcquisition();
 			form.Show();
+			return Choose(form, model, connection, features);
+		}
+
+		private static WizardForm Choose(WizardForm form, string model, string connection, params string[] features)
+		{
 			WizardControl wizard = PluginJobs.WizardOf(form);
 
 			wizard.NextClick();
@@ -261,6 +266,55 @@ namespace GALRALIX.Tests
 				Assert.DoesNotContain(device.Cast<TreeItem>(), c => c.GetPath().FullBaseName == "SMS");
 				// Case > Validate hashes: the hashes kept while the plug-in wrote the binary.
 				Assert.True(Common.Model.Services.HashManager.ValidateDatabase());
+			});
+		}
+
+		[Fact]
+		public void AcquisitionWithNoCaseOpenKeepsTheDumpInATemporaryCase()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.LoadPlugins();
+				if (Common.Model != null)
+				{
+					Common.Model.Close();
+					Common.ModelPool.Remove(Common.Model);
+				}
+				Phones();
+				// The welcome wizard's OK with no case open; its acquisition wizard driven once it shows.
+				Exception error = null;
+				var answer = PluginJobs.AnswerMessageBoxes(DialogResult.No);
+				var timer = new System.Windows.Forms.Timer { Interval = 100 };
+				timer.Tick += delegate
+				{
+					WizardForm form = Application.OpenForms.OfType<WizardForm>().FirstOrDefault();
+					if (form == null)
+						return;
+					timer.Stop();
+					try
+					{
+						EnterPin(Choose(form, "6230", "alice.phone", "Contacts"), PinPageCode, "1234");
+						WizardControl wizard = PluginJobs.WizardOf(form);
+						PluginJobs.Pump(() => wizard.SelectedPage == AcqResultPageCode, () => wizard.SelectedPage);
+						wizard.NextClick();
+						Assert.Equal(FinishPageCode, wizard.SelectedPage);
+						wizard.NextClick();
+					}
+					catch (Exception e)
+					{
+						error = e;
+						form.Close();
+					}
+				};
+				timer.Start();
+				Common.AcquisitionManager.StartWizardAcquisition(MainWindow.Form, AcquisitionTypes.Acquisition);
+				timer.Dispose();
+				answer.Dispose();
+				Assert.Null(error);
+
+				// Saved into its case file and reopened by the wizard.
+				Table contacts = (Table)PluginJobs.Child(PluginJobs.Child(PluginJobs.Child(Common.Model.Root, "Nokia Alice"), "Phonebook"), "Contacts");
+				Assert.Equal(new[] { "Alice", "Bob" }, PluginJobs.Column(contacts, 0));
 			});
 		}
 
