@@ -325,6 +325,13 @@ namespace GALRALIX.Tests
 				Views.Select(c.Table);
 				Elegant.Grid.BoundGridControl bound = (Elegant.Grid.BoundGridControl)Views.Get(grid.dataGrid, "boundGrid");
 
+				// A right click on a column header offers "Columns..."; one on a cell the usual items.
+				ContextMenuStrip menu = (ContextMenuStrip)Views.Get(grid.dataGrid, "contextMenuStrip1");
+				Assert.Equal(new[] { "Columns..." }, RightClick(bound, menu, 30, 8));
+				string[] onCell = RightClick(bound, menu, 30, 30);
+				Assert.Contains("Copy Focused Cell", onCell);
+				Assert.DoesNotContain("Columns...", onCell);
+
 				// Grid menu "Columns...": the dialog gets the grid's columns but the check box column.
 				var columns = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
 				using (ColumnEditorDialog dialog = new ColumnEditorDialog(columns))
@@ -366,23 +373,6 @@ namespace GALRALIX.Tests
 			string[] items = menu.Items.Cast<ToolStripItem>().Where(item => menu.Visible && item.Available && !(item is ToolStripSeparator)).Select(item => item.Text).ToArray();
 			menu.Close();
 			return items;
-		}
-
-		[Fact]
-		public void RightClickOnAColumnHeaderOffersColumns()
-		{
-			MainWindow.Run(delegate
-			{
-				Views.Case c = Views.NewCase();
-				GridTabPage grid = Views.Pane<GridTabPage>("gridTabPage");
-				Views.Select(c.Table);
-				Control bound = (Control)Views.Get(grid.dataGrid, "boundGrid");
-				ContextMenuStrip menu = (ContextMenuStrip)Views.Get(grid.dataGrid, "contextMenuStrip1");
-				Assert.Equal(new[] { "Columns..." }, RightClick(bound, menu, 30, 8));
-				string[] onCell = RightClick(bound, menu, 30, 30);
-				Assert.Contains("Copy Focused Cell", onCell);
-				Assert.DoesNotContain("Columns...", onCell);
-			});
 		}
 
 		[Fact]
