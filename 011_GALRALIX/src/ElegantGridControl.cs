@@ -247,7 +247,7 @@ namespace GALRALIX
 				{		
 					boundGrid.Tag = v;
 					Refresh();
-					// A first hit that has the focus already gets no focus change, so it is shown as on one.
+					// Select passes over a first hit that has the focus already, so the focus handler shows it here.
 					if (boundGrid.FocusedCell != null && ((object)v[0]).Equals(boundGrid.FocusedCell.DataValue))
 						boundGrid_FocusedCellChanged(boundGrid, null);
 					else
