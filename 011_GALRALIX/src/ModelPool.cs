@@ -16,7 +16,6 @@ using Model.Services.Firebird;
 using Model.Services.Old;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Common = GALRALIX.Common;
 
 namespace GALRALIX
@@ -65,11 +64,12 @@ namespace GALRALIX
                 OnModelSwitched(created);
             }
 
-            // A temporary model (an acquisition with no case open) is a case file of its own in
-            // the temporary folder, made as File > New makes one.
+            // A temporary model (an acquisition with no case open) becomes the default case,
+            // Case1, Case2, ... in the Cases folder, saved through Save As later.
             if (ModelTypes.Temporary == type)
             {
-                created.New(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Common.ResourceManager.GetString("PDAConstructor.CaseFileMainExtension")));
+                Common.Manager.CreateDefaultCase = true;
+                Common.Manager.OnCreateDefaultCase();
             }
 
             return created;

@@ -182,10 +182,6 @@ namespace GALRALIX
 				return;
 			}
 
-			if (needAcquire_)
-			{
-				Common.Manager.OnCreateDefaultCase();
-			}
 			session_.Bases = workedStickBaseInfo_;
 			session_.NeedAcquire = needAcquire_;
 			session_.NeedDelete = needDelete_;

@@ -270,7 +270,7 @@ namespace GALRALIX.Tests
 		}
 
 		[Fact]
-		public void AcquisitionWithNoCaseOpenKeepsTheDumpInATemporaryCase()
+		public void AcquisitionWithNoCaseOpenKeepsTheDumpInTheDefaultCase()
 		{
 			MainWindow.Run(delegate
 			{
@@ -281,6 +281,8 @@ namespace GALRALIX.Tests
 					Common.ModelPool.Remove(Common.Model);
 				}
 				Phones();
+				string cases = Path.GetDirectoryName(Program.TempPath("Cases"));
+				Common.Options.Cases.Path = cases;
 				// The welcome wizard's OK with no case open; its acquisition wizard driven once it shows.
 				Exception error = null;
 				var answer = PluginJobs.AnswerMessageBoxes(DialogResult.No);
@@ -312,9 +314,13 @@ namespace GALRALIX.Tests
 				answer.Dispose();
 				Assert.Null(error);
 
-				// Saved into its case file and reopened by the wizard.
+				// Saved into the default case, Case1 in the Cases folder, and reopened by the wizard;
+				// the next save asks for a name.
 				Table contacts = (Table)PluginJobs.Child(PluginJobs.Child(PluginJobs.Child(Common.Model.Root, "Nokia Alice"), "Phonebook"), "Contacts");
 				Assert.Equal(new[] { "Alice", "Bob" }, PluginJobs.Column(contacts, 0));
+				Assert.Equal(Path.Combine(cases, "Case1.case"), Common.Model.GetPath());
+				Assert.True(Common.Manager.CallSaveAs);
+				Common.Manager.CallSaveAs = false;
 			});
 		}
 
