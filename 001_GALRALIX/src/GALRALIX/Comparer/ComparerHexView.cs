@@ -45,8 +45,8 @@ namespace GALRALIX.Comparer
     {
       x *= this.charSize.Width;
       // x is a column in characters and is turned into pixels first. The span width is
-      // hexCharsCount*binaryCharsCount, not pixelsToDrawHex*binaryCharsCount.
-      return x >= begPosToDrawHex && x < begPosToDrawHex + hexCharsCount*binaryCharsCount;
+      // pixelsToDrawHex*binaryCharsCount, one cell per byte of the line.
+      return x >= begPosToDrawHex && x < begPosToDrawHex + pixelsToDrawHex*binaryCharsCount;
     }
 
     private bool IsBinaryNew( int x, long y )
