@@ -125,7 +125,7 @@ namespace GALRALIX.Comparer
         {
             get
             {
-                if (this.SelectedLineNumber != -1)
+                if (this.SelectedLineNumber != -1 && this.SelectedLineNumber < this.visibleLines_.Count)
                     return this.visibleLines_[this.SelectedLineNumber];
                 return null;
             }
@@ -378,7 +378,7 @@ namespace GALRALIX.Comparer
         }
 
         /// <summary>
-        /// Walks up while rows share the starting depth, normally stopping on the parent; row 0 is
+        /// Walks up past rows at the starting depth or deeper, stopping on the parent; row 0 is
         /// the lower bound.
         /// </summary>
         private int GetNearestLineUp(int currentLine)
@@ -389,7 +389,7 @@ namespace GALRALIX.Comparer
             int deep = this.visibleLines_[currentLine].Deep;
 
             currentLine--;
-            while (currentLine > 0 && deep == this.visibleLines_[currentLine].Deep)
+            while (currentLine > 0 && deep <= this.visibleLines_[currentLine].Deep)
                 currentLine --;
 
             return currentLine;
