@@ -86,16 +86,16 @@ namespace GALRALIX.Comparer
 						// After ReadByte, Position is one past the byte just read, so this is the
 						// first differing offset.
 						long start = firstData.Position - 1;
-						while( (first != second) && ( i <= minLength ) )
+						while( (first != second) && ( i < minLength - 1 ) )
 						{
 							first = firstData.ReadByte();
 							second = secondData.ReadByte();
 							i++;
 						}
-						// The loop stops after reading the first matching byte, two positions back
-						// from Position. If bytes 4 and 5 differ and byte 6 matches, Position is 7
-						// and end is 5.
-						long end = firstData.Position - 2;
+						// The loop stops after reading the first matching byte, one before i, or at
+						// the last byte of the shorter stream. If bytes 4 and 5 differ and byte 6
+						// matches, i is 6 and end is 5.
+						long end = (first != second) ? i : i - 1;
 
 						diffs.Add(new Difference(start, end));
 					}
