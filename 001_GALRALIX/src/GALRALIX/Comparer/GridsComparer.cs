@@ -464,8 +464,8 @@ namespace GALRALIX.Comparer
         #region Grid customization
         private int GetColumnWidth(string title)
         {
-            Graphics graphics = CreateGraphics();
-            return Convert.ToInt32(graphics.MeasureString(title, GetTextStyle(Color.White).TextFont).Width) + 5;
+            using (Graphics graphics = CreateGraphics())
+                return Convert.ToInt32(graphics.MeasureString(title, GetTextStyle(Color.White).TextFont).Width) + 5;
         }
 
         private CheckBoxCellStyle GetCheckBoxStyle()
@@ -656,8 +656,8 @@ namespace GALRALIX.Comparer
                     {
                         AddTextColumn(grid, dataTable, column.Cell.ToString(), true);
                     }
-                ReadColumnsSettings(grid, node);
             }
+            ReadColumnsSettings(grid, node);
         }
         /// <summary>
         /// Appends one DataTable row. Column 0 gets the 1-based row number as a string cell, and
@@ -686,6 +686,7 @@ namespace GALRALIX.Comparer
                     var g = CreateGraphics();
                     var style = GetTextStyle(Color.White);
                     var stringSize = g.MeasureString(cell.ToString(), style.TextFont).ToSize();
+                    g.Dispose();
                     // The 5 px padding matches GetColumnWidth.
                     if (boundGrid.Columns[num].Width < stringSize.Width + 5)
                         boundGrid.Columns[num].Width = stringSize.Width + 5;
