@@ -168,7 +168,7 @@ namespace GALRALIX.Comparer.Logic
             {
                 // The current model already points at this file, so its root is reused without
                 // going through the pool.
-                if (fileName == this.model_.GetPath())
+                if (this.model_ != null && fileName == this.model_.GetPath())
                 {
                     this.root_ = this.model_.Root;
                 }
