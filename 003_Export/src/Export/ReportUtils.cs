@@ -41,11 +41,10 @@ namespace Export
                 return;
             }
 
-            // A non-element node stops the walk here, so an element whose first child or next
-            // sibling is text or a comment has the rest of that chain skipped.
-            if (root is XmlElement)
+            // Only elements are matched; text, comments and other nodes are passed over and the
+            // walk goes on through their children and siblings.
             {
-                if (root.Name == nodeName)
+                if (root is XmlElement && root.Name == nodeName)
                 {
                     nodeCount++;
                 }
@@ -89,9 +88,8 @@ namespace Export
                 return null;
             }
 
-            if (rootElement is XmlElement)
             {
-                if (rootElement.Name == nodeName)
+                if (rootElement is XmlElement && rootElement.Name == nodeName)
                 {
                     if (nodeIndex == nodeNumber)
                     {//we have found node
