@@ -41,10 +41,12 @@ public class RtfConverter
 	/// <returns>Text</returns>
 	public static string GetTextFromRTF(string rtf)
 	{
-		RichTextBox fake_rtb = new RichTextBox();
-		// The control parses the string, and the Text property returns it without formatting.
-		fake_rtb.Rtf = rtf;
-		return fake_rtb.Text;
+		using (RichTextBox fake_rtb = new RichTextBox())
+		{
+			// The control parses the string, and the Text property returns it without formatting.
+			fake_rtb.Rtf = rtf;
+			return fake_rtb.Text;
+		}
 	}
 
 	/// <summary>
@@ -54,10 +56,12 @@ public class RtfConverter
 	/// <returns>Fixed RTF string</returns>
 	public static string FixRTFText(string rtf)
 	{
-		RichTextBox fake_rtb = new RichTextBox();
-		fake_rtb.Rtf = rtf;
-		// Returns the RTF as the control writes it back, which normalizes the input markup.
-		return fake_rtb.Rtf;
+		using (RichTextBox fake_rtb = new RichTextBox())
+		{
+			fake_rtb.Rtf = rtf;
+			// Returns the RTF as the control writes it back, which normalizes the input markup.
+			return fake_rtb.Rtf;
+		}
 	}
 }
 
