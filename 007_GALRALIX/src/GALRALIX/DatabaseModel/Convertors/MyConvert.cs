@@ -78,9 +78,8 @@ namespace GALRALIX.DatabaseModel.Convertors
 
 		public static string convertDateIntToString( uint iD )
 		{
-			// Subtracts TIME_DIST seconds and reads the result as ticks counted from year 1.
-			long i = (long)( iD - MyConvert.TIME_DIST ) * 10000000;
-			DateTime dat = new DateTime( i );
+			// Reads the value as seconds since 1970 in local time, as convertIntToDateTime does.
+			DateTime dat = convertIntToDateTime( iD );
 			return dat.ToString();
 		}
 
