@@ -136,6 +136,11 @@ namespace GALRALIX.DatabaseModel.Convertors
 				Common.Model.ViewStorage.CloseStorage();
 			}
 
+			if( Common.Data.Root.Wrapper != null )
+			{
+				Common.Data.Root.Wrapper.CloseStorage();
+			}
+
 			if( File.Exists(dataFile) )
 			{
 				File.Delete(dataFile);
@@ -545,9 +550,15 @@ namespace GALRALIX.DatabaseModel.Convertors
 				// The output buffer is pinned so the decryptor can write through a raw address. It
 				// must stay pinned until DecryptData returns and is freed right after.
 				System.Runtime.InteropServices.GCHandle pinnedData = System.Runtime.InteropServices.GCHandle.Alloc(outData, System.Runtime.InteropServices.GCHandleType.Pinned);
-				int itemSize = Cryptor.DecryptData(bData, pinnedData.AddrOfPinnedObject());
-
-				pinnedData.Free();
+				int itemSize;
+				try
+				{
+					itemSize = Cryptor.DecryptData(bData, pinnedData.AddrOfPinnedObject());
+				}
+				finally
+				{
+					pinnedData.Free();
+				}
 
 				stream = new MemoryStream(outData, 0, itemSize);
 			}
@@ -576,6 +587,7 @@ namespace GALRALIX.DatabaseModel.Convertors
 
 			mainData = null;
 			smallData = null;
+			crypted = false;
 
 			iStorageWrapper.EnumIStorageObject();
 
@@ -647,9 +659,15 @@ namespace GALRALIX.DatabaseModel.Convertors
 
 					byte[] outData = new byte[small.Length];
 					System.Runtime.InteropServices.GCHandle pinnedData = System.Runtime.InteropServices.GCHandle.Alloc(outData, System.Runtime.InteropServices.GCHandleType.Pinned);
-					int itemSize = Cryptor.DecryptData(small, pinnedData.AddrOfPinnedObject());
-
-					pinnedData.Free();
+					int itemSize;
+					try
+					{
+						itemSize = Cryptor.DecryptData(small, pinnedData.AddrOfPinnedObject());
+					}
+					finally
+					{
+						pinnedData.Free();
+					}
 
 					small = new byte[itemSize];
 					System.Array.Copy(outData, 0, small, 0, itemSize);
@@ -686,6 +704,9 @@ namespace GALRALIX.DatabaseModel.Convertors
 					break;
 				case "PDAS":
 					device = Common.Data.AddNode("Palm OS - Based Device", true);
+					break;
+				default:
+					device = Common.Data.AddNode(deviceName, true);
 					break;
 			}
 
@@ -757,9 +778,15 @@ namespace GALRALIX.DatabaseModel.Convertors
 
 						byte[] outData = new byte[bData.Length];
 						System.Runtime.InteropServices.GCHandle pinnedData = System.Runtime.InteropServices.GCHandle.Alloc(outData, System.Runtime.InteropServices.GCHandleType.Pinned);
-						int itemSize = Cryptor.DecryptData(bData, pinnedData.AddrOfPinnedObject());
-
-						pinnedData.Free();
+						int itemSize;
+						try
+						{
+							itemSize = Cryptor.DecryptData(bData, pinnedData.AddrOfPinnedObject());
+						}
+						finally
+						{
+							pinnedData.Free();
+						}
 
 						bData = new byte[itemSize];
 						System.Array.Copy(outData, 0, bData, 0, itemSize);
