@@ -200,8 +200,8 @@ namespace GALRALIX.DatabaseModel.Disk
         }
 
         /// <summary>
-        /// Copies only the data, view and version files, overwriting any existing targets. The
-        /// checksum, hash and storage files are not carried over.
+        /// Copies only the data, view, checksum and version files, overwriting any existing targets.
+        /// The hash and storage files are not carried over.
         /// </summary>
         protected virtual void Copy(string oldName, string newName)
         {
@@ -225,6 +225,12 @@ namespace GALRALIX.DatabaseModel.Disk
             if (File.Exists(oldDirectory + oldFile + VIEW))
             {
                  File.Copy(oldDirectory + oldFile + VIEW, newDirectory + newFile + VIEW,true);
+            }
+
+            //checksum.
+            if (File.Exists(oldDirectory + oldFile + DOCUMENT + MD5))
+            {
+                File.Copy(oldDirectory + oldFile + DOCUMENT + MD5, newDirectory + newFile + DOCUMENT + MD5, true);
             }
 
             //version.
@@ -262,6 +268,14 @@ namespace GALRALIX.DatabaseModel.Disk
                 if (File.Exists(newDirectory + newFile + VIEW))
                     File.Delete(newDirectory + newFile + VIEW);
                 File.Move(oldDirectory + oldFile + VIEW, newDirectory + newFile + VIEW);
+            }
+
+            //checksum.
+            if (File.Exists(oldDirectory + oldFile + DOCUMENT + MD5))
+            {
+                if (File.Exists(newDirectory + newFile + DOCUMENT + MD5))
+                    File.Delete(newDirectory + newFile + DOCUMENT + MD5);
+                File.Move(oldDirectory + oldFile + DOCUMENT + MD5, newDirectory + newFile + DOCUMENT + MD5);
             }
 
             //version.
@@ -1050,13 +1064,13 @@ namespace GALRALIX.DatabaseModel.Disk
             StreamWriter streamWriter = new StreamWriter(stream1);
 
             // The in-memory view is closed and the stored copy reloaded. Both hashes are set on
-            // Common.View, while the checksum line and the saved view come from the reloaded copy.
+            // the reloaded copy, which supplies the checksum line and the saved view.
             Common.View.Close();
             View view = LoadView();
-            Common.View.CaseInfo.OriginalMD5 = Hashes.BytesToString(GetStreamMD5(stream2));
+            view.CaseInfo.OriginalMD5 = Hashes.BytesToString(GetStreamMD5(stream2));
             // The hash read leaves the stream at its end, so it is rewound before the SHA1 pass.
             stream2.Seek(0, SeekOrigin.Begin);
-            Common.View.CaseInfo.OriginalSHA1 = Hashes.BytesToString(GetStreamSHA1(stream2));
+            view.CaseInfo.OriginalSHA1 = Hashes.BytesToString(GetStreamSHA1(stream2));
             streamWriter.WriteLine(view.CaseInfo.OriginalMD5);
             streamWriter.Close();
             stream1.Close();
