@@ -35,8 +35,10 @@ namespace GALRALIX.DatabaseModel.Disk
 				if (bytesToRead > (long)buffer.Length)
 					bytesToRead = (long)buffer.Length;
 				int bytesRead = src.Read(buffer, 0, (int)bytesToRead);
+				if (bytesRead <= 0)
+					break;
 				dest.Write(buffer,0,bytesRead);
-				bytesToCopy -= bytesToRead;
+				bytesToCopy -= bytesRead;
 			}
 		}
 
