@@ -225,19 +225,32 @@ namespace GALRALIX.DatabaseModel.Storage
 			
 			// store cipher service and set raw cipher service
 			Cryptor.BackUpService();
-			Cryptor.SetService(service, string.Empty);
+			GCHandle	handle = new GCHandle();
+			int size;
+			try
+			{
+				Cryptor.SetService(service, string.Empty);
 
-			// Pinned so the address passed to DecryptData stays fixed during the call. It is freed
-			// right after.
-			GCHandle	handle = GCHandle.Alloc(buf, GCHandleType.Pinned);
-			
-			// Descrypt bufer
-			int size = Cryptor.DecryptData(data, handle.AddrOfPinnedObject());
-			
-			handle.Free();
-			
-			// restore cipher service
-			Cryptor.RestoreService();
+				// Pinned so the address passed to DecryptData stays fixed during the call. It is freed
+				// right after.
+				handle = GCHandle.Alloc(buf, GCHandleType.Pinned);
+				
+				// Descrypt bufer
+				size = Cryptor.DecryptData(data, handle.AddrOfPinnedObject());
+			}
+			catch
+			{
+				CloseStream(stream);
+				throw;
+			}
+			finally
+			{
+				if (handle.IsAllocated)
+					handle.Free();
+				
+				// restore cipher service
+				Cryptor.RestoreService();
+			}
 			
 			// Create output bufer
 			byte[]	res = new byte[size];
