@@ -84,9 +84,21 @@ namespace GALRALIX.DatabaseModel.Storage.Ole2.Windows
 			IStorage	iSt = null;
 						
 			// STGM_CREATE replaces an existing file at workPath.
-			Ole32.StgCreateDocfile(workPath,
+			uint iRet = Ole32.StgCreateDocfile(workPath,
 			                                                    (uint)(IBaseStorageWrapper.STGM_READWRITE | IBaseStorageWrapper.STGM_SHARE_EXCLUSIVE | IBaseStorageWrapper.STGM_CREATE), 0,
 			                                                    out iSt);
+
+			switch (iRet) {
+				case S_OK:
+					break;
+				case STG_E_PATHNOTFOUND:
+					throw new Exception("DatabaseModel.Storage.PathNotFound", workPath);
+				case STG_E_ACCESSDENIED:
+				case STG_E_LOCKVIOLATION:
+					throw new Exception("DatabaseModel.Storage.AccessDenied", workPath);
+				default:
+					throw new Exception("DatabaseModel.Storage.WrongFormat");
+			}
 
 			storage = new Storage(iSt);
 			
