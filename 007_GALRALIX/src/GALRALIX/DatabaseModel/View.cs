@@ -213,7 +213,7 @@ namespace GALRALIX.DatabaseModel
 				Bookmark bNode=(Bookmark)this.Bookmarks.Nodes[i];
 				if (bNode.EqualsValue(node))
 				{
-					bNode=node;
+					this.Bookmarks.Nodes[i]=node;
 					Common.Model.IsDirty=true;
 					OnBookmarkUpdated(node);
 					return;
