@@ -18,19 +18,21 @@ namespace Model.Data.Old
 		#region Private data members
 		private StorageModel		model_ = null;
 		private GALRALIX.DatabaseModel.Database.Node		node_;
+		private static readonly Random	random_ = new Random();
 		#endregion
 		
 		public Binary(StorageModel model, GALRALIX.DatabaseModel.Database.Node node, Model.Data.TreeItem parent, string title) : base(parent)
 		{
 			model_	= model;
 			node_	= node;
+
+			// Create Uniq ID
+			lock (random_)
+				this.id_ = random_.Next() + this.ToString().Length;
+
 			treePath_ = new TreePath(id_, title);
 			treePath_.SetName +=new TreePath.SetNameEventHandler(TreePath_SetName);
 			treePath_.AddParent(parent.GetPath());
-
-			// Create Uniq ID
-			Random	rnd = new Random();
-			this.id_ = rnd.Next() + this.ToString().Length;
 
 			// Hashes are taken only when the node's entity is a Value; for any other entity
 			// hashes_ keeps whatever the base class set.
@@ -51,13 +53,13 @@ namespace Model.Data.Old
 			icon_		= icon;
 			checkState_	= state;
 
+			// Create Uniq ID
+			lock (random_)
+				this.id_ = random_.Next() + this.ToString().Length;
+
 			treePath_ = new TreePath(id_, title);
 			treePath_.SetName +=new TreePath.SetNameEventHandler(TreePath_SetName);
 			treePath_.AddParent(parent.GetPath());
-
-			// Create Uniq ID
-			Random	rnd = new Random();
-			this.id_ = rnd.Next() + this.ToString().Length;
 
 			if (node.DataEntity is Value)
 				hashes_ = (node.DataEntity as Value).Hash;

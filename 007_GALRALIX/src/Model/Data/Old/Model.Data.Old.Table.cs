@@ -12,6 +12,7 @@ namespace Model.Data.Old
 	/// </summary>
 	public class Table : Model.Data.Table
 	{
+		private static readonly Random random_ = new Random();
 		private StorageModel model_;
 		private Node node_;
 		private Header header_ = null;
@@ -22,7 +23,8 @@ namespace Model.Data.Old
 		{
 			model_ = model;
 			node_ = node;
-			id_ = new Random().Next();
+			lock (random_)
+				id_ = random_.Next();
 			icon_ = IconType.Grid;
 			treePath_ = new TreePath(id_, title);
 			if (parent != null)

@@ -13,6 +13,7 @@ namespace Model.Data.Old
 	/// </summary>
 	public class TreeItem : Model.Data.TreeItem
 	{
+		private static readonly Random random_ = new Random();
 		private StorageModel model_;
 		private Node node_;
 		private List<AbstractItemModel> children_ = null;
@@ -22,7 +23,8 @@ namespace Model.Data.Old
 		{
 			model_ = model;
 			node_ = node;
-			id_ = new Random().Next();
+			lock (random_)
+				id_ = random_.Next();
 			treePath_ = new TreePath(id_, title);
 			if (parent != null)
 			{
