@@ -115,8 +115,8 @@ namespace GALRALIX.PluginManager
     #region Deinitialize
     public void Deinitialize()
     {
-      // Any non-zero result is failure. Dispose and the finalizer both call this, so the exception
-      // can come from either.
+      // Any non-zero result is failure. Dispose and the finalizer both call this; the finalizer
+      // drops the exception.
       if (DeinitializeLoader() != 0)
       {
         throw new Exception("Unable deinit loader");
@@ -204,7 +204,13 @@ namespace GALRALIX.PluginManager
 
     ~Loader()
     {
-      Dispose();
+      try
+      {
+        Dispose();
+      }
+      catch (Exception)
+      {
+      }
     }
 
     #endregion // Constructor/Destructor
