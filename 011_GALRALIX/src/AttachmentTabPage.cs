@@ -594,6 +594,8 @@ namespace GALRALIX
 			if (Common.Model != null && Common.Model.ReadOnlyMode)
 			{
 				this.menuItemAdd.Enabled = false;
+				this.menuItemDelete.Enabled = false;
+				this.menuItemEditDesrciption.Enabled = false;
 			}
 		} 
         #endregion
@@ -608,6 +610,9 @@ namespace GALRALIX
         #region menuItemDeleteAttachment_Click
         private void menuItemDeleteAttachment_Click(object sender, EventArgs args)
 		{
+			// The Delete key reaches here without the menu opening, so read-only mode is checked here too.
+			if (Common.Model != null && Common.Model.ReadOnlyMode)
+				return;
 			if (attachmentGrid.SelectedDataSourceItems.Length > 0)
 			{
 				// Button2 makes No the default answer, so pressing Enter does not delete.
