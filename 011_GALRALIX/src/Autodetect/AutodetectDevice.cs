@@ -68,16 +68,16 @@ namespace GALRALIX.Autodetect
 		public static void SetCallbackProgress()
 		{
 			CallbackProgressMarshalHandler = new CallbackProgressMarshal(DoCallbackProgressMarshal);
-			// The native side receives only the delegate's hash code as an int, not a function
-			// pointer; the delegate is kept in a static field so it stays referenced for as long
+			// The native side receives the delegate's function pointer as an int; the delegate
+			// is kept in a static field so it stays referenced for as long
 			// as the library may call back.
-			SetCallbackProgressUpdate(CallbackProgressMarshalHandler.GetHashCode()); 
+			SetCallbackProgressUpdate(Marshal.GetFunctionPointerForDelegate(CallbackProgressMarshalHandler).ToInt32()); 
 		}
 
 		public static void SetCallbackDeviceFound()
 		{
 			CallbackDeviceMarshalFoundHandler = new CallbackDeviceFoundMarshal(DoCallbackDeviceFoundMarshal);
-			SetCallbackDiveceFoundUpdate(CallbackDeviceMarshalFoundHandler.GetHashCode());
+			SetCallbackDiveceFoundUpdate(Marshal.GetFunctionPointerForDelegate(CallbackDeviceMarshalFoundHandler).ToInt32());
 		}
 		#endregion
 		
