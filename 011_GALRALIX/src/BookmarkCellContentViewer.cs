@@ -37,12 +37,12 @@ namespace GALRALIX
             String cellValue = cell.DisplayValue as String;
             bool markedColor = false;
             // The grid's Tag must be null or a List of Bookmark; any other type makes the foreach
-            // throw. The comparison also expects DisplayValue to be a string.
+            // throw. A DisplayValue that is not a string never matches a bookmark.
             if (cell.GridControl.Tag != null)
             {
                 foreach (var item in cell.GridControl.Tag as List<Bookmark>)
                 {
-                    if (cellValue.Equals(((Bookmark)item).ToString()))
+                    if (cellValue != null && cellValue.Equals(((Bookmark)item).ToString()))
                     {
                         using (var brush = new SolidBrush(Common.Options.SearchColor))
                         {
@@ -55,6 +55,11 @@ namespace GALRALIX
                         break;
                     }
                 }
+            }
+
+            if (cell.DisplayValue == null)
+            {
+                return;
             }
 
             // The style is a clone of the inherited one and must be a TextCellStyle, or the cast
