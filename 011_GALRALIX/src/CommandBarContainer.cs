@@ -28,11 +28,11 @@ namespace GALRALIX
 		///     The CommandBar object at the specified indexed location in the CommandBarCollection.
 		public ICommandBar this[int index] 
 		{
-			// Count and this indexer read the items list, which Add, AddRange, Remove and
-			// RemoveAll never change; those work on the child controls.
+			// Count and this indexer's getter read the child controls, which Add, AddRange,
+			// Remove and RemoveAll work on; the setter writes the items list.
 			get
 			{
-				return (ICommandBar)items[index];
+				return (ICommandBar)this.Controls[index];
 			}
 			set
 			{
@@ -62,7 +62,7 @@ namespace GALRALIX
 		{
 			get
 			{
-				return items.Count;
+				return this.Controls.Count;
 			}
 		}
 		///
