@@ -85,9 +85,9 @@ namespace GALRALIX.Controls
             // графическое заполнение будет последующим.
             Int32 maxCount = captions.Count / columnCount;
             // Rows per column, counted before any layout: captions divided by columns, plus one
-            // extra row when exactly one caption is left over. For example, 7 captions in 2
+            // extra row when any caption is left over. For example, 7 captions in 2
             // columns give 7 / 2 = 3 with remainder 1, so 4 rows.
-            if (captions.Count % columnCount == 1)
+            if (captions.Count % columnCount != 0)
             {
                 maxCount++;
             }
@@ -118,7 +118,7 @@ namespace GALRALIX.Controls
                     stringNumber = 0;
                     radioButton.Location = new Point(3 + columnNumber * radioButton.Size.Width, stringNumber * radioButton.Size.Height);
                     ++stringNumber;
-                    currentCount = 0;
+                    currentCount = 1;
                 }
 
                 radioButton.Parent = panelMain;
@@ -192,6 +192,7 @@ namespace GALRALIX.Controls
             // Every button is rebuilt from the captions and the current size, font and column
             // settings. Changes to any of these show only after this call.
             panelMain.Controls.Clear();
+            checkedButton = null;
             CreatingRadioButtons();
         } // RefreshList()
 
@@ -229,6 +230,7 @@ namespace GALRALIX.Controls
         public void Clear()
         {
             panelMain.Controls.Clear();
+            checkedButton = null;
             captions.Clear();
         } // Clear()
 
