@@ -203,6 +203,14 @@ namespace GALRALIX.Converter
 				// The tree is converted before the case info, and everything is saved before
 				// either model is closed.
 				ConvertTreeItems( oldModel.Root, newModel.Root, newModel );
+				if( abort_ )
+				{
+					newModel.Close();
+					oldModel.Close();
+					modelPool_.Remove(oldModel);
+					modelPool_.Remove(newModel);
+					return;
+				}
 				ConvertCaseInfo( oldModel, newModel );
 
 				newModel.Save();
@@ -364,11 +372,10 @@ namespace GALRALIX.Converter
 		/// </summary>
 		public void OnConvertionInterrupted()
 		{
+			// abort_ is set whether or not a handler is subscribed to ConvertionInterrupted.
+			abort_ = true;
 			if (OnConvertionInterruptedEvent != null)
 			{
-				// abort_ is set only when a handler is subscribed to ConvertionInterrupted.
-				// Without a subscriber, Cancel changes nothing.
-				abort_ = true;
 				OnConvertionInterruptedEvent(this, new EventArgs());
 			}
 		}
@@ -415,6 +422,8 @@ namespace GALRALIX.Converter
 				// with any other meaning are converted as leaves, and their children are not copied.
 				foreach( TreeItem oldItem in oldCaseItem )
 				{
+					if( abort_ )
+						return;
 					// Each child node is created under the new parent before the recursive call,
 					// so the child has a parent to attach to when its own children are created.
 					TreeItem newItem = newModel.Factory.CreateTreeNode( newCaseItem, oldItem.GetPath().FullBaseName, oldItem.Meaning );
