@@ -139,8 +139,8 @@ namespace GALRALIX
         private static string GetFileNameWithoutExtension_And_ReplaceUnicodeNames(string fullname, bool replaceUnicodeNames)
         {
             // The UTF-8 byte count equals the character count only when every character is ASCII.
-            // Only then is the extension stripped. Otherwise the result is "_" or the name
-            // returned unchanged.
+            // Otherwise the result is "_" or, when Unicode names are kept, the name with its
+            // extension stripped.
             int byteCount = Encoding.UTF8.GetByteCount(fullname);
 
             string name = string.Empty;
@@ -151,7 +151,7 @@ namespace GALRALIX
             }
             else
             {
-                name = replaceUnicodeNames ? "_" : fullname;
+                name = replaceUnicodeNames ? "_" : Path.GetFileNameWithoutExtension(fullname);
             }
 
             return name;
