@@ -199,7 +199,7 @@ namespace GALRALIX
                     {
                         // Column 1 is "Value". A row matches when its value cell equals the
                         // selected property.
-                        if ((d.ItemArray[1] as PropertyCell).Equals(Common.Manager.SelectedProperty))
+                        if (object.Equals(d.ItemArray[1] as PropertyCell, Common.Manager.SelectedProperty))
                         {
                             dr = d;
                             found = true;
@@ -525,21 +525,24 @@ namespace GALRALIX
                     foreach (Model.Data.Row r in grid)
                     {
                         int i = 0;
+                        System.Data.DataRow row = propGrid.NewRow();
                         foreach (Model.Data.Cell c in r)
                         {
                             if(!Common.AcquisitionManager.IsInternalProperty(c))
                             {
-                                System.Data.DataRow row = propGrid.NewRow();
                                 switch (i)
                                 {
                                     case 0: row["Name"] = c; break;
                                     case 1: row["Value"] = c; break;
                                 }
-                                propGrid.Rows.Add(row);
                             }
                             // i counts every cell, including skipped internal ones, so position 0
                             // always maps to Name and position 1 to Value.
                             i++;
+                        }
+                        if (!row.IsNull("Name") || !row.IsNull("Value"))
+                        {
+                            propGrid.Rows.Add(row);
                         }
                     }
                     propertyGrid.SetDataBinding(propGrid, "");
