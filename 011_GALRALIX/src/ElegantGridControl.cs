@@ -82,13 +82,15 @@ namespace GALRALIX
 		#region IDisposable Members
 
 		/// <summary>
-		/// This detaches the handlers from the search manager, which would otherwise keep calling
-		/// this control. The manager handlers are not touched here.
+		/// This detaches the handlers from the search manager and the manager, which would otherwise
+		/// keep calling this control, and then releases the control's resources.
 		/// </summary>
 		public void Dispose()
 		{
 			// unhook the control from all events
 			UnhookFromSearchManager();
+			UnhookFromManager();
+			base.Dispose();
 		}
 
 		#endregion
@@ -246,6 +248,7 @@ namespace GALRALIX
 				try
 				{		
 					boundGrid.Tag = v;
+					curFindValueNum_ = -1;
 					Refresh();
 					// Select passes over a first hit that has the focus already, so the focus handler shows it here.
 					if (boundGrid.FocusedCell != null && ((object)v[0]).Equals(boundGrid.FocusedCell.DataValue))
@@ -353,7 +356,8 @@ namespace GALRALIX
 		private void menuItemCopyFocused_Click(object sender, System.EventArgs e)
 		{
 			// Group, check box and stream reference cells are not copied.
-			if (!(boundGrid.FocusedCell is GroupRowCell) &&
+			if (boundGrid.FocusedCell != null &&
+				!(boundGrid.FocusedCell is GroupRowCell) &&
 				!(boundGrid.FocusedCell is CheckBoxCell) &&
 				DataType.StreamReference != (boundGrid.FocusedCell.DataValue as Cell).DataType)
 			{
@@ -825,6 +829,10 @@ namespace GALRALIX
                     }
 
                     Table table = node as Table;
+                    if (table == null) {
+                        this.boundGrid.EndUpdate();
+                        return;
+                    }
                     Model.Data.Header header = table.Header;
                     // no columns, nothing to show
                     if (header.SubItemsCount == 0) {
@@ -859,11 +867,12 @@ namespace GALRALIX
                             // 62.
                             if (cell.DataType == DataType.String || cell.DataType == DataType.Text) {
                                 // widen the column so the text fits
-                                Graphics g = this.CreateGraphics();
-                                TextCellStyle style = GetTextStyle();
-                                Size textSize = g.MeasureString(cell.ToString(), style.TextFont).ToSize();
-                                if (this.boundGrid.Columns[x].Width < textSize.Width + 5)
-                                    this.boundGrid.Columns[x].Width = textSize.Width + 5;
+                                using (Graphics g = this.CreateGraphics()) {
+                                    TextCellStyle style = GetTextStyle();
+                                    Size textSize = g.MeasureString(cell.ToString(), style.TextFont).ToSize();
+                                    if (this.boundGrid.Columns[x].Width < textSize.Width + 5)
+                                        this.boundGrid.Columns[x].Width = textSize.Width + 5;
+                                }
                             } else if (cell.DataType == DataType.StreamReference) {
                                 // widen the column so the image fits
                                 try {
@@ -1041,15 +1050,15 @@ namespace GALRALIX
 			{
 				foreach (DataRow dataRowFromGrid in gridDataTable_.Rows)
 				{
-					// cnt indexes both the grid column and the data row, so this lookup relies on
-					// grid column n being data column n.
+					// cnt indexes the grid column, and the data row is read through the column's
+					// DataPropertyName, which names its data column.
 					for (int cnt = 0; cnt < boundGrid.Columns.Count; cnt++)
 					{
 						Column ownerColumn = boundGrid.Columns[cnt];
 						if (ownerColumn.CellType != typeof(CheckBoxCell))
 						{
 							// get the cell rendered
-							Cell cellFromGrid = dataRowFromGrid[cnt] as Cell;
+							Cell cellFromGrid = dataRowFromGrid[ownerColumn.DataPropertyName] as Cell;
 							// A null cell ends the whole scan, not just the row.
 							if (cellFromGrid == null)
 								return;
@@ -1094,7 +1103,7 @@ namespace GALRALIX
 					foreach (int ColumnIndex in columnIndexes)
 					{
 						Cell cell = dataRow.ItemArray[ColumnIndex] as Cell;
-						reportRow.Values.Add(new ExportLibrary.ReportCell(cell.ToString(), cell));
+						reportRow.Values.Add(cell == null ? new ExportLibrary.ReportCell(string.Empty) : new ExportLibrary.ReportCell(cell.ToString(), cell));
 					}
 				}
 			}
@@ -1120,7 +1129,7 @@ namespace GALRALIX
 					foreach (int ColumnIndex in columnIndexes)
 					{
 						Cell cell = dataRow.ItemArray[ColumnIndex] as Cell;
-						reportRow.Values.Add(new ExportLibrary.ReportCell(cell.ToString(), cell));
+						reportRow.Values.Add(cell == null ? new ExportLibrary.ReportCell(string.Empty) : new ExportLibrary.ReportCell(cell.ToString(), cell));
 					}
 				}
 			}
@@ -1240,6 +1249,7 @@ namespace GALRALIX
 			TextCellStyle style = this.GetTextStyle();
 			int stringWidth = Convert.ToInt32
 					(g.MeasureString(title, style.TextFont).Width) + 5;
+			g.Dispose();
 			return stringWidth;
 		}
 
@@ -1321,6 +1331,11 @@ namespace GALRALIX
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				UnhookFromSearchManager();
+				UnhookFromManager();
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();
