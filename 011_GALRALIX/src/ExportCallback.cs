@@ -373,11 +373,22 @@ namespace GALRALIX
 								headers.Add(new ReportColumn(pair.Key.ToString(), pair.Key));
 							}
 
-							// Property values are appended in this row's own order, not matched to
-							// header positions. For example, if a row's first key is header 3, its
-							// value still lands in column 3 of the row, which is the first
-							// property column.
-							row.Values.Add(new ReportCell(pair.Value.ToString(), pair.Value));
+							// Property values are placed at the position of their header, after the
+							// Path and Type cells. Gaps are filled with empty cells.
+							int columnIndex = 2;
+							foreach (ReportColumn column in headers)
+							{
+								if (column.ToString() == pair.Key.ToString())
+								{
+									break;
+								}
+								columnIndex++;
+							}
+							while (row.Values.Count <= columnIndex)
+							{
+								row.Values.Add(new ReportCell(""));
+							}
+							row.Values[columnIndex] = new ReportCell(pair.Value.ToString(), pair.Value);
 						}
 					}
 
