@@ -92,7 +92,7 @@ namespace GALRALIX.GUI.MWF
 							MessageBoxButtons.YesNo);
 						if(check == DialogResult.Yes)
 						{
-							tmp_end = start + MAXLENGTHTEXT10K;
+							tmp_end = Math.Min(end, start + MAXLENGTHTEXT10K);
 						}
 						else
 						{
