@@ -99,11 +99,13 @@ namespace GALRALIX.GUI.MWF
 
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
+			bool saveChecked = false;
 			try
 			{
 				// When ConditionalSave returns true the close is cancelled. The constructor is
 				// closed only when the window really closes.
 				e.Cancel = Common.MainLogic.FileCommands.ConditionalSave();
+				saveChecked = true;
 
 				if(!e.Cancel)
 				{	
@@ -111,7 +113,10 @@ namespace GALRALIX.GUI.MWF
 				}
 			}
 			catch
-			{ }
+			{
+				// A save check that failed keeps the window, so unsaved work is not lost.
+				e.Cancel = !saveChecked;
+			}
 
 			base.OnClosing (e);
 		}
