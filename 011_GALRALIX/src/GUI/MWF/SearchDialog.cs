@@ -616,6 +616,15 @@ namespace GALRALIX.GUI.MWF
       SearchManager.ProgressChanged += new GALRALIX.Search.SearchManager.ProgressChangedEventHandler(SearchManager_ProgressChanged);
     }
 
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+      {
+        UnhookFromSearchManager();
+      }
+      base.Dispose(disposing);
+    }
+
     private void UnhookFromSearchManager()
     {
       SearchManager.SearchStarted -= new GALRALIX.Search.SearchManager.SearchEventHandler(SearchManager_SearchStarted);
