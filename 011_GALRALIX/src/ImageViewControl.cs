@@ -99,6 +99,11 @@ namespace GALRALIX
 					imageOriginal_ = (Image) value.Clone();
 					imageState_	= new ImageState(RotatePosition.None, imageOriginal_.Width, imageOriginal_.Height);	
 				}
+				else
+				{
+					imageOriginal_ = null;
+					imageState_	= new ImageState(RotatePosition.None, 0, 0);
+				}
 
 				pictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
 				pictureBox.Image = value;
