@@ -170,7 +170,7 @@ namespace Link2.MVC
         /// </summary>
         public void RemoveCase ( int index )
         {
-            if ( index >= 0 && index < cases_.Count ) {
+            if ( index >= 0 ) {
                 int i = -1;
                 DataModel.DSCase theCase = null;
                 DataModel.AcquisitionSession session = null;
@@ -195,9 +195,9 @@ namespace Link2.MVC
                         }
                     }
                 }
-                // The case leaves the in-memory list even when it still has other sessions,
-                // although it was deleted from the database only when its last session went.
-                if ( theCase != null ) {
+                // The case leaves the in-memory list only when its last session went, as it
+                // was deleted from the database only then.
+                if ( theCase != null && theCase.Sessions.Count == 0 ) {
                     // Zero or 1 cases
                     cases_.Remove ( theCase );
                     theCase = null;
