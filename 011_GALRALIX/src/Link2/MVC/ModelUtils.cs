@@ -258,10 +258,10 @@ namespace Link2.MVC {
                                         if (tmpNumber == string.Empty) {
                                             tmpNumber = messNumber.RawNumber;
                                         }
-                                        // Only "INBOX" counts as incoming here. "INCOM" types,
-                                        // which the timeline treats as incoming, are counted as
-                                        // outgoing messages.
-                                        if (message.MessageType.ToUpper().Contains("INBOX")) {
+                                        // "INBOX" and "INCOM" types count as incoming here, as in
+                                        // the timeline.
+                                        if (message.MessageType.ToUpper().Contains("INBOX") ||
+                                            message.MessageType.ToUpper().Contains("INCOM")) {
                                             tmpInMes++;
                                         } else {
                                             tmpOutMes++;
@@ -412,8 +412,9 @@ namespace Link2.MVC {
                 }
                 row.Values.Add(new ReportCell(message.HeaderText));
                 row.Values.Add(new ReportCell(message.Text));
-                // Unlike the timeline, only "INBOX" uses the received time.
-                if (message.MessageType.ToUpper().Contains("INBOX")) {
+                // "INBOX" and "INCOM" types use the received time, as in the timeline.
+                if (message.MessageType.ToUpper().Contains("INBOX") ||
+                    message.MessageType.ToUpper().Contains("INCOM")) {
                     row.Values.Add(new ReportCell(message.TimeReceived));
                 } else if (message.TimeSent == "") {
                     row.Values.Add(new ReportCell(message.TimeCreated));
