@@ -96,6 +96,8 @@ namespace Link2.Parsers
             foreach (Cell cell in row)
             {
                 val = header.ItemAt(f).Cell.ToString();
+                if (val.ToUpper() == "NAME")
+                    contact.NameFirst = cell.ToString();
                 if (val.ToUpper() == "NUMBER")
                 {
                     number = new Model.Data.Link2.ContactNumber();
@@ -152,6 +154,7 @@ namespace Link2.Parsers
             message.IsSimMessage = 0;
             int f = 0;
             string colCaption;
+            string date = null;
             foreach (Cell cell in row)
             {
                 colCaption = header.ItemAt(f).Cell.ToString();
@@ -218,15 +221,18 @@ namespace Link2.Parsers
                 }
                 if (colCaption.ToUpper().Contains("DATE"))
                 {
-                    // MessageType is set only by a Status column, so a date column that comes
-                    // before Status, or a table with no Status, leaves MessageType unset when it
-                    // is read here.
-                    if (message.MessageType.ToUpper().Contains("OUT"))
-                        message.TimeSent = cell.ToString();
-                    else
-                        message.TimeReceived = cell.ToString();
+                    // MessageType is set only by a Status column, so the date is kept until the
+                    // whole row has been read.
+                    date = cell.ToString();
                 }
                 f++;
+            }
+            if (date != null)
+            {
+                if (message.MessageType != null && message.MessageType.ToUpper().Contains("OUT"))
+                    message.TimeSent = date;
+                else
+                    message.TimeReceived = date;
             }
         }
 
