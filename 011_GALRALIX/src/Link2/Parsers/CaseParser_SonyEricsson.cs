@@ -117,10 +117,15 @@ namespace Link2.Parsers
                 decPlaces++;
             }
             // set status of message
-            if (message.Status.ToUpper() == "READ")
-                message.MessageType = "Inbox";
-            else
+            if (message.Status.ToUpper() == "SUBMIT" ||
+                message.Status.ToUpper() == "SENT" ||
+                message.Status.ToUpper() == "UNSENT" ||
+                message.Status.ToUpper() == "SAVED" ||
+                message.Status.ToUpper() == "OUTBOX" ||
+                message.Status.ToUpper() == "DELIVERED")
                 message.MessageType = "Outbox";
+            else
+                message.MessageType = "Inbox";
 
             // reinitialize decPlaces
             decPlaces = 0;
