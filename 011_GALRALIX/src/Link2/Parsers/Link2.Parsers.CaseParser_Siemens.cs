@@ -170,12 +170,12 @@ namespace Link2.Parsers
                     
                     message.Numbers.Add(mn);
                 }
-                // Here DELIV counts as sent time while SUBMIT does not, so the set differs from
-                // the direction test above. Each column containing DATE overwrites the earlier
-                // value.
+                // DELIV and the outgoing types of the direction test above count as sent time.
+                // Each column containing DATE overwrites the earlier value.
                 if(columnName.ToUpper().Contains("DATE"))
                 {                      
                     if(message.MessageType.ToUpper().Contains("DELIV") ||
+                       message.MessageType.ToUpper().Contains("SUBMIT") ||
                        message.MessageType.ToUpper().Contains("SENT") ||
                        message.MessageType.ToUpper().Contains("SAVED") ||
                        message.MessageType.ToUpper().Contains("OUTBOX"))
