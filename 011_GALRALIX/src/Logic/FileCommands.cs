@@ -255,7 +255,9 @@ namespace GALRALIX.Logic
             if (Common.Manager.CallSaveAs)
             {
                 string oldPath = Common.Model.GetPath();
-                if (Common.MainLogic.FileCommands.SaveAs() == DialogResult.OK)
+                conditionalSaveCancel_ = false;
+                waitEvent_.Reset();
+                if (Common.MainLogic.FileCommands.SaveAs() == DialogResult.OK && waitEvent_.WaitOne() && !conditionalSaveCancel_)
                 {
                     try
                     {
@@ -483,6 +485,7 @@ namespace GALRALIX.Logic
                 catch( Exception excp )
                 {
                     MessageBox.Show( excp.Message, Common.ResourceManager.GetString( "Application.Name.Full" ) + ": " + Common.ResourceManager.GetString( "Application.Save.Failed" ), MessageBoxButtons.OK, MessageBoxIcon.Error );
+                    result = DialogResult.Cancel;
                 }
             } 
 
