@@ -62,7 +62,7 @@ namespace GALRALIX.Logic
 						{
 							// The text is copied into memory allocated inside the other process,
 							// because an address in this process would mean nothing there.
-							IntPtr hnd = OpenProcess((0x10 | 0x20 | 0x400), 0, Instance.Id);
+							IntPtr hnd = OpenProcess((0x08 | 0x10 | 0x20 | 0x400), 0, Instance.Id);
 							IntPtr mem = VirtualAllocEx(hnd, IntPtr.Zero, message.Length, (0x1000), (0x04));
 							byte[] lpBuffer = Encoding.Unicode.GetBytes(message);
 							IntPtr str = Marshal.AllocHGlobal(lpBuffer.Length);
