@@ -66,10 +66,10 @@ namespace GALRALIX
 					value = cell.DisplayValue.ToString();
 				}
 
-				// Text color priority, from lowest to highest: the inactive selected color by
-				// default; the selected color when the cell is selected; the inactive color again
+				// Text color priority, from lowest to highest: the plain text color by
+				// default; the selected color when the cell is selected; the inactive selected color
 				// when the grid is unfocused; the plain text color when the cell is a search hit.
-				Color color = textStyle.InactiveSelectedTextColor;
+				Color color = textStyle.TextColor;
 				if (cell.Selected)
 				{
 					color = textStyle.SelectedTextColor;
