@@ -28,6 +28,7 @@ namespace GALRALIX
 		private System.ComponentModel.IContainer components;
 		private ImageList imageListIcon = new ImageList();
 		private GALRALIX.MainTreeList treeListView;
+		private IStorageModel hookedModel;
 
 		#region Construction
 
@@ -268,8 +269,9 @@ namespace GALRALIX
 		private void HookToModel()
 		{
 			// hooking to database events
-			Common.Model.DatabaseOpened += Model_DatabaseOpened;
-			Common.Model.DatabaseClosing += Model_DatabaseClosing;
+			hookedModel = Common.Model;
+			hookedModel.DatabaseOpened += Model_DatabaseOpened;
+			hookedModel.DatabaseClosing += Model_DatabaseClosing;
 		}
 
 		/// <summary>
@@ -278,8 +280,11 @@ namespace GALRALIX
 		private void UnhookFromModel()
 		{
 			// unhooking to database events
-			Common.Model.DatabaseOpened -= Model_DatabaseOpened;
-			Common.Model.DatabaseClosing -= Model_DatabaseClosing;
+			if ( hookedModel == null )
+				return;
+			hookedModel.DatabaseOpened -= Model_DatabaseOpened;
+			hookedModel.DatabaseClosing -= Model_DatabaseClosing;
+			hookedModel = null;
 		}
 
 		#endregion
@@ -299,6 +304,7 @@ namespace GALRALIX
 		void Common_ModelSwitched(IStorageModel model)
 		{
 			// Each model switch hooks the handlers to the model that is current at that moment.
+			UnhookFromModel();
 			HookToModel();
 		}
 
