@@ -33,6 +33,7 @@ namespace GALRALIX
 
         GALRALIX.MapViewer.MapWrapper mapWrapper_ = null;
         GALRALIX.MapViewer.MapWrapper mapWrapperPending_ = null;
+        volatile GALRALIX.MapViewer.MapWrapper mapWrapperSelected_ = null;
 
         GALRALIX.MapViewer.MapViewControl mapView_ = null;
         GALRALIX.MapViewer.MapTreeViewControl mapTreeView_ = null;
@@ -452,6 +453,8 @@ namespace GALRALIX
         {
             lock (lock_)
             {
+                mapWrapperSelected_ = wrapper;
+
                 if (wrapper == null)
                 {
                     if (mapView_ != null)
@@ -510,19 +513,30 @@ namespace GALRALIX
         }
         private void MapViewManager_MapParsed(GALRALIX.MapViewer.MapWrapper wrapper)
         {
+            GALRALIX.MapViewer.MapViewControl mapView = null;
+            GALRALIX.MapViewer.MapTreeViewControl mapTreeView = null;
+
             lock (lock_)
             {
-                if (wrapper == null) return;
+                if (wrapper == null || wrapper != mapWrapperSelected_) return;
+
+                mapView = mapView_;
+                mapTreeView = mapTreeView_;
+            }
 
                 // The tree waits for the map view unless the view has already failed. In that case
                 // mapViewFailed_ lets the tree load anyway.
                 bool isReady = true;
 
-                if (mapView_ != null)
+                if (mapView != null)
                 {
-                    CrossThreadOperation.Invoke(this.mapView_, delegate()
+                    CrossThreadOperation.Invoke(mapView, delegate()
                     {
-                        if (this.mapView_.IsReady)
+                        if (wrapper != mapWrapperSelected_)
+                        {
+                            isReady = false;
+                        }
+                        else if (mapView.IsReady)
                         {
                             this.LoadMapView(wrapper);
                             mapWrapperPending_ = null;
@@ -534,17 +548,17 @@ namespace GALRALIX
                         }
                     });
                 }
-                if (mapTreeView_ != null)
+                if (mapTreeView != null)
                 {
                     if (isReady)
                     {
-                        CrossThreadOperation.Invoke(this.mapTreeView_, delegate()
+                        CrossThreadOperation.Invoke(mapTreeView, delegate()
                         {
-                            this.LoadMapTreeView(wrapper);
+                            if (wrapper == mapWrapperSelected_)
+                                this.LoadMapTreeView(wrapper);
                         });
                     }
                 }
-            }
         }
 
         /// <summary>
@@ -553,27 +567,21 @@ namespace GALRALIX
         /// </summary>
         private void MapView_Initialized()
         {
-            lock (lock_)
+            GALRALIX.MapViewer.MapViewControl mapView = mapView_;
+            if (mapView == null) return;
+
+            // MapParsed sets the pending wrapper on the UI thread, so it is taken there too, without
+            // lock_: a thread holding lock_ never waits for the UI thread here.
+            CrossThreadOperation.Invoke(mapView, delegate()
             {
-                if (mapWrapperPending_ == null) return;
-
-                if (mapView_ != null)
-                {
-                    CrossThreadOperation.Invoke(this.mapView_, delegate()
-                    {
-                        this.LoadMapView(mapWrapperPending_);
-                    });
-                }
-                if (mapTreeView_ != null)
-                {
-                    CrossThreadOperation.Invoke(this.mapTreeView_, delegate()
-                    {
-                        this.LoadMapTreeView(mapWrapperPending_);
-                    });
-                }
-
+                GALRALIX.MapViewer.MapWrapper pending = mapWrapperPending_;
                 mapWrapperPending_ = null;
-            }
+                if (pending == null) return;
+
+                this.LoadMapView(pending);
+                if (mapTreeView_ != null)
+                    this.LoadMapTreeView(pending);
+            });
         }
         /// <summary>
         /// The map view cannot show anything, but the tree is still filled with the pending
@@ -581,22 +589,18 @@ namespace GALRALIX
         /// </summary>
         private void MapView_Failed(bool isCOMFailed)
         {
-            lock (lock_)
+            mapViewFailed_ = true;
+
+            GALRALIX.MapViewer.MapViewControl mapView = mapView_;
+            if (mapView == null) return;
+
+            CrossThreadOperation.Invoke(mapView, delegate()
             {
-                mapViewFailed_ = true;
-
-                if (mapWrapperPending_ == null) return;
-
-                if (mapTreeView_ != null)
-                {
-                    CrossThreadOperation.Invoke(this.mapTreeView_, delegate()
-                    {
-                        this.LoadMapTreeView(mapWrapperPending_);
-                    });
-                }
-
+                GALRALIX.MapViewer.MapWrapper pending = mapWrapperPending_;
                 mapWrapperPending_ = null;
-            }
+                if (pending != null && mapTreeView_ != null)
+                    this.LoadMapTreeView(pending);
+            });
         }
 
         /// <summary>
