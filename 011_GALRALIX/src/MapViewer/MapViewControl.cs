@@ -46,6 +46,7 @@ namespace GALRALIX.MapViewer
 		private int parentHandle_ = 0;
 
 		private bool leftPanelVisible_ = false;
+		private bool leftPanelSaved_ = false;
 
         private int widthOffset_ = 0;
 		private int heightOffset_ = 0;
@@ -659,6 +660,7 @@ namespace GALRALIX.MapViewer
         private bool CreateApplication(out bool isCOMFailed)
         {
             isCOMFailed = !SetupGooglePanel("LeftPanel", false, out leftPanelVisible_);
+            leftPanelSaved_ = !isCOMFailed;
             if (isCOMFailed == false)
             {
                 // Up to three creation attempts, 500 ms apart; setting stopEvent_ ends the retries
@@ -792,7 +794,12 @@ namespace GALRALIX.MapViewer
             RestoreRenderWindow();
             KillProcessByHandle(mainHandle_);
 
-            SetupGooglePanel("LeftPanel", this.leftPanelVisible_, out leftPanelVisible_);
+            if (leftPanelSaved_ == true)
+            {
+                bool current;
+                SetupGooglePanel("LeftPanel", this.leftPanelVisible_, out current);
+                leftPanelSaved_ = false;
+            }
 
             this.mainHandle_ = 0;
             this.renderHandle_ = 0;
