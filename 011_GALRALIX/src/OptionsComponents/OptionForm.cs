@@ -583,6 +583,7 @@ namespace GALRALIX.OptionsComponents
 			this.tabcontrolOptions.Controls.Add(this.tabPageAutoSorting);
 			this.tabcontrolOptions.Controls.Add(this.tabPageEncodings);
 			this.tabcontrolOptions.Controls.Add(this.tabPageLocales);
+			this.tabcontrolOptions.Controls.Add(this.tabPageSearchColor);
 			this.tabcontrolOptions.HotTrack = true;
 			this.tabcontrolOptions.ItemSize = new System.Drawing.Size(49, 20);
 			this.tabcontrolOptions.Location = new System.Drawing.Point(8, 8);
