@@ -190,10 +190,14 @@ namespace GALRALIX
 				this.menuItemFindNext.Enabled = false;
 				this.menuItemFindPrev.Enabled = false;
 			}
-			// In read-only mode bookmarks cannot be added; the item is never re-enabled here.
+			// In read-only mode bookmarks cannot be added; otherwise the item is enabled again.
 			if(Common.Model.ReadOnlyMode)
 			{
 				this.menuItemAddBookmarks.Enabled = false;
+			}
+			else
+			{
+				this.menuItemAddBookmarks.Enabled = true;
 			}
 		}
 
@@ -383,6 +387,7 @@ namespace GALRALIX
 		protected override void UnhookFromManager()
 		{
 			this.UnhookFormModel();
+			Common.ModelPool.ModelSwitched -= new ModelPool.ModelSwitchedEventHandler( Common_ModelSwitched );
 			Common.Manager.SelectAll -= new GuiEventHandler(this.Manager_SelectAll);
 			Common.Manager.Copy -= new GuiEventHandler(this.Manager_Copy);
 			Common.SearchManager.FoundInRTF -= new GALRALIX.Search.SearchManager.SearchEventHandler(this.SearchManager_FoundInRTF);
