@@ -508,9 +508,9 @@ namespace GALRALIX {
             Common.SearchManager.RunFullSearchInNode(abstractItem as TreeItem);
           } else if (abstractItem is Bookmark) {
               List<Bookmark> res = new List<Bookmark>();
-              // The bookmark list comes from the current search result, not from the clicked row's
-              // parent, and all of its bookmarks are passed on, not only the clicked one.
-              foreach (var nodeRes in Common.SearchManager.CurrentFindResult.Nodes) {
+              // The bookmark list comes from the clicked row's parent search result, and all of its
+              // bookmarks are passed on, not only the clicked one.
+              foreach (var nodeRes in findResult.Nodes) {
                 if (nodeRes is Bookmark) {
                   res.Add(nodeRes as Bookmark);
                 }
