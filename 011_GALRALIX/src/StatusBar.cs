@@ -10,8 +10,8 @@ namespace GALRALIX
 	public class StatusBar : System.Windows.Forms.StatusBar, IStatusBar, IContainer
 	{
 		/// <summary>
-		/// The indexer and Count read this list, but Add and Remove change only Controls, so this
-		/// list stays empty unless the indexer setter fills it.
+		/// The indexer and Count read this list. Add, AddRange, Remove and RemoveAll keep it in
+		/// step with Controls.
 		/// </summary>
 		private ArrayList items = new ArrayList();
 		public StatusBar()
@@ -44,11 +44,13 @@ namespace GALRALIX
 		{
 			// Each item must be a Control or the cast throws.
 			Controls.Add((Control)statusBarItem);
+			items.Add(statusBarItem);
 		}
 
         public void Add(object value)
         {
             Controls.Add((Control)value);
+            items.Add(value);
         }
 
         public void AddRange(object[] containerItem)
@@ -56,21 +58,25 @@ namespace GALRALIX
             // This works only when the array really is a Control[], not an object[] that happens
             // to hold controls.
             Controls.AddRange((Control[])containerItem);
+            items.AddRange(containerItem);
         }
 
 		public void Remove(IStatusBarItem statusBarItem)
 		{
 			Controls.Remove((Control)statusBarItem);
+			items.Remove(statusBarItem);
 		}
 
         public void Remove(object value)
         {
             Controls.Remove((Control)value);
+            items.Remove(value);
         }
 
 		public void RemoveAll()
 		{
 			Controls.Clear();
+			items.Clear();
 		}
 
 		
