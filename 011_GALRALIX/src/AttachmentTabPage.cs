@@ -455,6 +455,7 @@ namespace GALRALIX
         #region Common_ModelSwitched
         private void Common_ModelSwitched(Model.Data.Storage.IStorageModel model)
 		{
+			this.UnhookFromModel();
 			this.HookToModel();
 		} 
         #endregion

@@ -11,6 +11,7 @@ namespace GALRALIX {
     }
 
     private void Common_ModelSwitched(Model.Data.Storage.IStorageModel model) {
+      Unhook();
       Hook();
     }
 

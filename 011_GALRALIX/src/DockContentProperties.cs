@@ -42,6 +42,7 @@ namespace GALRALIX
         private void Common_ModelSwitched(IStorageModel model)
         {
             // This subscribes to the database events of Common.Model as it is after the switch.
+            UnhookFromModel();
             HookToModel();
         }
 

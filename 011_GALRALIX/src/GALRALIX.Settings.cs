@@ -177,6 +177,8 @@ namespace GALRALIX
 
 		private void HookToModel()
 		{			
+			Common.Model.DatabaseOpened -=new IStorageModel.DatabaseOpenEventHandler(Model_DatabaseOpened);
+			Common.Model.DatabaseCreated -=new IStorageModel.DatabaseCreateEventHandler(Model_DatabaseCreated);
 			Common.Model.DatabaseOpened +=new IStorageModel.DatabaseOpenEventHandler(Model_DatabaseOpened);
 			Common.Model.DatabaseCreated +=new IStorageModel.DatabaseCreateEventHandler(Model_DatabaseCreated);
 		}

@@ -132,6 +132,7 @@ namespace GALRALIX
 		/// </summary>
 		private void Common_ModelSwitched(Model.Data.Storage.IStorageModel model)
 		{
+			UnhookFormModel();
 			HookToModel();
 		}
 

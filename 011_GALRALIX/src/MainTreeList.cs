@@ -121,6 +121,7 @@ namespace GALRALIX
 
 		void Common_ModelSwitched(IStorageModel model)
 		{
+			UnHookFromModel();
 			HookToModel();
 		}
 

@@ -265,6 +265,9 @@ namespace GALRALIX
 		/// </summary>
 		private void HookToModel()
 		{
+			Common.Model.DatabaseClosing -= new IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
+			Common.Model.Components.Bookmarks.BookmarkDeleted -= new Model.Data.Components.BookmarksComponent.BookmarkEventHandler(View_BookmarkDeleted);
+			Common.Model.NodeDeleting -= new IStorageModel.NodeDeletedEventHandler(Data_NodeDeleting);
 			Common.Model.DatabaseClosing += new IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
 			Common.Model.Components.Bookmarks.BookmarkDeleted += new Model.Data.Components.BookmarksComponent.BookmarkEventHandler(View_BookmarkDeleted);
 			Common.Model.NodeDeleting += new IStorageModel.NodeDeletedEventHandler(Data_NodeDeleting);

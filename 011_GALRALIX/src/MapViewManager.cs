@@ -153,6 +153,7 @@ namespace GALRALIX
         }
         private void HookToModel()
         {
+            Common.Model.DatabaseClosing -= Model_DatabaseClosing;
             Common.Model.DatabaseClosing += Model_DatabaseClosing;
         }
         private void HookToMapView()

@@ -285,6 +285,7 @@ namespace GALRALIX
         /// </summary>
         private void Common_ModelSwitched(IStorageModel model)
         {
+            UnhookFromModel();
             HookToModel();
         }
 

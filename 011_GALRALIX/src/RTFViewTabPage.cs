@@ -378,6 +378,7 @@ namespace GALRALIX
 
 		private void Common_ModelSwitched( IStorageModel model )
 		{
+			this.UnhookFormModel();
 			this.HookToModel();
 		}
 

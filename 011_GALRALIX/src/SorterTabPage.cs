@@ -61,6 +61,7 @@ namespace GALRALIX
         /// </summary>
         private void Common_ModelSwitched(Model.Data.Storage.IStorageModel model)
         {
+            UnhookFromModel();
             HookToModel();
         }
 

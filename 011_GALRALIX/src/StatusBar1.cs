@@ -34,7 +34,8 @@ namespace GALRALIX
 		void Common_ModelSwitched(IStorageModel model)
 		{
 			// Attaches to whatever Common.Model is after the switch; a model that becomes active
-			// again is subscribed once more.
+			// again is unsubscribed first, so it is subscribed once.
+			Common.Model.DatabaseClosing -=new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
 			Common.Model.DatabaseClosing +=new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
 		}
 

@@ -445,8 +445,8 @@ namespace GALRALIX
         /// </summary>
         protected override void HookToManager()
         {
-            // ModelSwitched is subscribed here but not removed in UnhookFromManager, and each
-            // switch adds another DatabaseClosing subscription through HookToModel.
+            // ModelSwitched is subscribed here and removed in UnhookFromManager; each switch
+            // renews the DatabaseClosing subscription through HookToModel.
             Common.ModelPool.ModelSwitched += new ModelPool.ModelSwitchedEventHandler(Common_ModelSwitched);
             Common.Manager.GoTo += new GuiEventHandler(Manager_GoTo);
             Common.Manager.SelectAll += new GuiEventHandler(Manager_SelectAll);
@@ -461,6 +461,7 @@ namespace GALRALIX
         /// <param name="model">Активная модель.</param>
         private void Common_ModelSwitched(IStorageModel model)
         {
+            UnhookFormModel();
             HookToModel();
         }
 
@@ -470,6 +471,7 @@ namespace GALRALIX
         protected override void UnhookFromManager()
         {
             UnhookFormModel();            
+            Common.ModelPool.ModelSwitched -= new ModelPool.ModelSwitchedEventHandler(Common_ModelSwitched);
             
             Common.Manager.GoTo -= new GuiEventHandler(Manager_GoTo);
             Common.Manager.SelectAll -= new GuiEventHandler(Manager_SelectAll);

@@ -394,6 +394,7 @@ namespace GALRALIX
 
         void Common_ModelSwitched(IStorageModel model)
         {
+            UnhookFormModel();
             HookToModel();
         }
 

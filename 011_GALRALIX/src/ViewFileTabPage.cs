@@ -175,6 +175,7 @@ namespace GALRALIX
 
         private void Common_ModelSwitched(IStorageModel model)
         {
+            UnhookFormModel();
             HookToModel();
         }
 

@@ -101,8 +101,9 @@ namespace GALRALIX.Logic
 		/// <param name="model">Model instance</param>
 		private void Common_ModelSwitched( Model.Data.Storage.IStorageModel model )
 		{
-			// These are added on every switch and never removed. If the same manager is switched
-			// to again, its handlers run more than once.
+			// Removed first, so a manager that is switched to again runs its handlers once.
+			Common.Model.Services.OperationsManager.Error -= new OperationsManager.ErrorEventHandler( OperationsManager_Error );
+			Common.Model.Services.OperationsManager.Done -= new OperationsManager.DoneEventHandler( OperationsManager_Done );
 			Common.Model.Services.OperationsManager.Error += new OperationsManager.ErrorEventHandler( OperationsManager_Error );
 			Common.Model.Services.OperationsManager.Done += new OperationsManager.DoneEventHandler( OperationsManager_Done );
         }
