@@ -5,8 +5,8 @@ using System.Collections;
 namespace GALRALIX
 {
     /// <summary>
-    /// Command bar whose indexer reads a private list while Add and Remove change only the Controls
-    /// collection, so Count and the indexer never see items added through Add.
+    /// Command bar whose indexer reads a private list that Add and Remove keep in step with the
+    /// Controls collection.
     /// </summary>
     public class ToolBar : System.Windows.Forms.ToolStrip, Elegant.Ui.ICommandBar, Elegant.Ui.IContainer
     {
@@ -26,21 +26,21 @@ namespace GALRALIX
         /// Every added item must be a Control; anything else throws InvalidCastException on the
         /// cast.
         /// </summary>
-        public void Add ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Add ( (Control)containerItem ); }
+        public void Add ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Add ( (Control)containerItem ); items.Add ( containerItem ); }
 
-        public void Add ( object value ) { Controls.Add ( (Control)value ); }
+        public void Add ( object value ) { Controls.Add ( (Control)value ); items.Add ( value ); }
 
         /// <summary>
         /// The array itself must be a Control array, not an object array holding controls, or the
         /// cast throws.
         /// </summary>
-        public void AddRange ( object [ ] containerItem ) { Controls.AddRange ( (Control [ ])containerItem ); }
+        public void AddRange ( object [ ] containerItem ) { Controls.AddRange ( (Control [ ])containerItem ); items.AddRange ( containerItem ); }
 
-        public void Remove ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Remove ( (Control)containerItem ); }
+        public void Remove ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Remove ( (Control)containerItem ); items.Remove ( containerItem ); }
 
-        public void Remove ( object value ) { Controls.Remove ( (Control)value ); }
+        public void Remove ( object value ) { Controls.Remove ( (Control)value ); items.Remove ( value ); }
 
-        public void RemoveAll ( ) { Controls.Clear ( ); }
+        public void RemoveAll ( ) { Controls.Clear ( ); items.Clear ( ); }
 
 
     }
