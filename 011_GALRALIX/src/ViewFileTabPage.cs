@@ -30,7 +30,6 @@ namespace GALRALIX
 
         public ViewFileTabPage()
         {
-            CleanRegistry();
             InitializeComponent();
             InitializeResources();
         }
