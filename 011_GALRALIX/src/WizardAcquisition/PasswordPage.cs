@@ -103,7 +103,7 @@ namespace GALRALIX.WizardAcquisition
 			// The entering page is stored so OnNext can send the user back to it.
 			previousPage = PrevPage; 
 			this.Wizard.EnableButton(WizardButtons.Cancel, true);
-			// Next starts disabled; nothing shown here enables it again.
+			// Next starts disabled; typing a password enables it again.
 			this.Wizard.EnableButton(WizardButtons.Next, false);
 			this.Wizard.EnableButton(WizardButtons.Back, true);
 			// The box is cleared on every entry, so an earlier password is never reused.
@@ -138,7 +138,14 @@ namespace GALRALIX.WizardAcquisition
 			this.Icon = Common.ResourceManager.GetImage("icon.bmp", Common.Service);
 			this.Title = Common.ResourceManager.GetString("WizardAcquisition.PasswordPage.Title");
 			this.Subtitle = Common.ResourceManager.GetString("WizardAcquisition.PasswordPage.Subtitle");
+			this.editPassword.TextChanged += new EventHandler(editPassword_TextChanged);
 
+		}
+
+		private void editPassword_TextChanged(object sender, EventArgs e)
+		{
+			if (this.Wizard != null)
+				this.Wizard.EnableButton(WizardButtons.Next, this.editPassword.Text.Length > 0);
 		}
 
 	}
