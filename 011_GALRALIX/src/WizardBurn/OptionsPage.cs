@@ -453,6 +453,7 @@ namespace GALRALIX.WizardBurn
             if (!string.IsNullOrEmpty(mediaInfo_.VolumeName))
             {
                 textBoxVolumeName_.Text = mediaInfo_.VolumeName;
+                GALRALIX.WizardBurn.Common.WizardBurnManager.VolumeName = textBoxVolumeName_.Text;
             }
 
             // If both used and free bytes are 0, the total is 0. This check avoids dividing by
@@ -555,7 +556,7 @@ namespace GALRALIX.WizardBurn
 
         private void textBoxVolumeName_Leave(object sender, EventArgs e)
         {
-            // The volume name is stored only when the text box loses focus.
+            // A typed volume name is stored when the text box loses focus.
             GALRALIX.WizardBurn.Common.WizardBurnManager.VolumeName = textBoxVolumeName_.Text;
         }
     }
