@@ -307,6 +307,7 @@ namespace GALRALIX
             Clean();
             Form exportForm = Manager.GUIFactory.CreateExportForm();
             exportForm.ShowDialog(parentForm);
+            exportForm.Dispose();
         }
 
         /// <summary>

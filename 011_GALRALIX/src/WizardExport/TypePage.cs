@@ -38,6 +38,7 @@ namespace GALRALIX.WizardExport
 
 		protected override void Dispose( bool disposing )
 		{
+			if (disposing) UnhookFromManager();
 			if (disposing) if (components != null) components.Dispose();
 			base.Dispose( disposing );
 		}
