@@ -154,7 +154,7 @@ namespace GALRALIX.WizardImport {
 					// form. The form then stays open until the abort handler shows the failure
 					// page.
 					if (WizardImport.SelectedPage.Equals(6)) {
-						internalClosing = true;
+						internalClosing = false;
 						Common.WizardBackupImportManager.Session.Abort();
 					} else {
 						Close();
