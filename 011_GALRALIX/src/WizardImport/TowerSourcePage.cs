@@ -329,7 +329,7 @@ namespace GALRALIX.WizardImport
         pageNext = -2;
 
       // With no calls file, the import data is built here and the wizard goes straight to page 5.
-      if (this.callsSourceTextBox_.Text == string.Empty)
+      if (pageNext != -2 && this.callsSourceTextBox_.Text == string.Empty)
       {
         pageNext = 5;
         // The XML is written beside the running assembly, so that folder has to be writable.
