@@ -262,6 +262,7 @@ namespace GALRALIX
 			Common.Manager.SelectedNode = Common.Manager.SelectedNode;
 			reportForm = Manager.GUIFactory.CreateReportForm();
 			reportForm.ShowDialog(parentForm);
+			reportForm.Dispose();
 		}
 
 		private void Report()

@@ -32,7 +32,7 @@ namespace GALRALIX.WizardReport
 
         /// <summary>
         /// Called from the constructor, so this page follows the manager's open, close and
-        /// selection events for as long as it lives.
+        /// selection events until it is disposed.
         /// </summary>
         private void HookToManager()
         {
@@ -60,6 +60,7 @@ namespace GALRALIX.WizardReport
         {
             if (disposing)
             {
+                this.UnhookFromManager();
                 if(components != null)
                 {
                     components.Dispose();
