@@ -469,10 +469,21 @@ namespace GALRALIX
 		private void SaveGrid(ReportTableNode grid, string dirName, string htmlDirName)
 		{
 			int rowInd = 0;
+			int modelRowCount = 0;
+			foreach(Model.Data.Row countedRow in (Model.Data.Table)((ReportTableNode)grid).TreeItem)
+			{
+				modelRowCount++;
+			}
+			// When the grid holds fewer rows than the table, FillTable kept only checked rows.
+			bool allRows = grid.Rows.Count == modelRowCount;
 			// Report rows and cells are matched to model rows and cells by position. grid.Rows[n]
-			// must correspond to the nth row of the table.
+			// must correspond to the nth included row of the table.
 			foreach(Model.Data.Row treeItemRow in (Model.Data.Table)((ReportTableNode)grid).TreeItem)
 			{
+				if (!allRows && ((Model.Data.AbstractItemModel)treeItemRow).CheckState != Model.Data.CheckState.Checked)
+				{
+					continue;
+				}
 				ReportRow row = grid.Rows[rowInd];
 
 				int colInd = 0;
@@ -613,7 +624,13 @@ namespace GALRALIX
 						int actuallyRead = inputStream.Read(rawData, 0, rawData.Length);
 						fileStreamCell.Write(rawData, 0, actuallyRead);
 
-						byte[] rawDataPreview = DSUtils.ConvertByte(rawData);
+						byte[] readData = rawData;
+						if (actuallyRead < rawData.Length)
+						{
+							readData = new byte[actuallyRead];
+							Array.Copy(rawData, readData, actuallyRead);
+						}
+						byte[] rawDataPreview = DSUtils.ConvertByte(readData);
 						fileStreamTxt.Write(rawDataPreview, 0, rawDataPreview.Length);
 						fileStreamTxt.Write(newLine, 0, newLine.Length);
 					}
