@@ -51,8 +51,8 @@ namespace GALRALIX.Tests
 
 		/// <summary>
 		/// A double-click on a line opens its compare (MainForm.OpenFileComparer): the grid compare
-		/// for the table paints the changed cell pink with its text; the hex compare marks the
-		/// changed bytes.
+		/// for the table paints the changed cell pink with its text and takes the column widths the
+		/// main grid kept for the table; the hex compare marks the changed bytes.
 		/// </summary>
 		[Fact]
 		public void ADoubleClickOnALineOpensItsGridOrHexCompare()
@@ -64,10 +64,13 @@ namespace GALRALIX.Tests
 
 				Compare(second, delegate (ComparerForm form, ComparerView view)
 				{
-					Rows(form, view);
+					Dictionary<string, TreeLine> lines = Rows(form, view);
+					// The widths the main grid saves for the table when it leaves it.
+					Common.View.AddNodeSettings((TreeItem)lines["Log"].LeftItem.Tag, new System.Collections.ArrayList { new GridColumnSettings("1", 120, true, false, true), new GridColumnSettings("2", 90, true, false, true) });
 					DoubleClick<GALRALIX.Comparer.GridsComparer>(view, "Log", delegate (GALRALIX.Comparer.GridsComparer grids)
 					{
 						Control left = Field<Control>(grids, "leftGridView");
+						Assert.Equal(120, ((Elegant.Grid.BoundGridControl)left).Columns[1].Width);
 						System.Collections.ArrayList changed = (System.Collections.ArrayList)left.Tag;
 						Assert.Equal(new[] { "Alice" }, changed.Cast<Cell>().Select(c => c.ToString()).ToArray());
 						Assert.True(TextPixelsInPink(left) > 0);
@@ -105,6 +108,12 @@ namespace GALRALIX.Tests
 					Assert.Equal(new[] { "Calls", "Log", "OnlyLeft", "Same", "photo.bin", "same.bin" }, lines.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray());
 					Assert.All(lines.Values, l => Assert.Same(l.LeftItem.Tag, l.RightItem.Tag));
 					Assert.All(lines.Values, l => Assert.Equal(TreeLine.Comparing.Equal, l.ComparingResult));
+					// A line inside a folder selected, Collapse all hides it: no line is selected.
+					for (int row = view.Items.Count - 1; view.SelectedLine.LeftItem.Text != "same.bin"; Click(view, --row, 1))
+					{
+					}
+					Field<ToolStripMenuItem>(form, "menuItemCollapseAll").PerformClick();
+					Assert.Null(view.SelectedLine);
 				});
 			});
 		}
