@@ -213,6 +213,18 @@ namespace GALRALIX.Tests
 			Assert.Contains("\"Alice\"\t\"+1 555 0100\"", File.ReadAllText(Path.Combine(target, "Nokia 6230", "Phonebook", "Contacts.csv"), Encoding.Unicode));
 			Assert.Equal(ExportCase.Photo, File.ReadAllBytes(Path.Combine(target, "Nokia 6230", "Phonebook", "photo.bin")));
 			Assert.Equal("examiner note", File.ReadAllText(Path.Combine(target, "Attachments", "note.txt")));
+
+			// A binary named in Cyrillic keeps its one extension (Unicode names are not replaced here).
+			var factory = Common.Model.Factory;
+			Binary photo = (Binary)factory.CreateTreeNode(ExportCase.Find<TreeItem>(Common.Model.Root, "Phonebook"), "фото.jpg", Meaning.Binary);
+			using (Stream stream = factory.CreateBinaryWriteStream(photo))
+			{
+				stream.Write(ExportCase.Photo, 0, ExportCase.Photo.Length);
+			}
+			target = Program.TempPath("plainunicode");
+			Assert.Equal(ExportForm.finish, ExportAll(0, target, out reason));
+			Assert.Equal(ExportCase.Photo, File.ReadAllBytes(Path.Combine(target, "Nokia 6230", "Phonebook", "фото.jpg")));
+			Assert.False(File.Exists(Path.Combine(target, "Nokia 6230", "Phonebook", "фото.jpg.jpg")));
 		}
 
 		[Fact]
