@@ -5,10 +5,14 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using GALRALIX;
 using GALRALIX.WizardReport;
+using Model.Data;
+using Model.Data.Storage;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using RennoVia.Controls.Wizard;
 using Xunit;
+using CheckState = Model.Data.CheckState;
+using Table = Model.Data.Table;
 
 namespace GALRALIX.Tests
 {
@@ -19,14 +23,14 @@ namespace GALRALIX.Tests
 		/// Export to XML does), the whole case, the target, summary, then the process page makes
 		/// the report; returns the page it ends on.
 		/// </summary>
-		private static int Report(string type, string target)
+		private static int Report(string type, string target, bool selected = false)
 		{
 			// The schemes shipped beside the program (Tools > Options > Reports path).
 			string path = Common.Options.Reports.Path;
 			Common.Options.Reports.Path = Path.Combine(Path.GetDirectoryName(typeof(WizardReportManager).Assembly.Location), "Schemes");
 			try
 			{
-				return Run(type, target);
+				return Run(type, target, selected);
 			}
 			finally
 			{
@@ -34,7 +38,7 @@ namespace GALRALIX.Tests
 			}
 		}
 
-		private static int Run(string type, string target)
+		private static int Run(string type, string target, bool selected)
 		{
 			using (Form form = Manager.GUIFactory.CreateReportForm())
 			{
@@ -50,6 +54,10 @@ namespace GALRALIX.Tests
 					wizard.NextClick();
 				}
 				Assert.Equal(ReportsForm.mode, wizard.SelectedPage);
+				if (selected)
+				{
+					ExportCase.Control<ComboBox>(form, "ModeComboBox").SelectedIndex = 1;
+				}
 				wizard.NextClick();
 				Assert.Equal(ReportsForm.target, wizard.SelectedPage);
 				ExportCase.Control<TextBox>(form, "targetTextBox_").Text = target;
@@ -64,18 +72,18 @@ namespace GALRALIX.Tests
 		/// <summary>
 		/// FileCommands.Report: a new manager, then the wizard.
 		/// </summary>
-		private static string ReportOf(string type, string name)
+		private static string ReportOf(string type, string name, bool selected = false)
 		{
 			Common.WizardReportManager = new WizardReportManager();
 			string target = Program.TempPath(name);
-			Assert.Equal(ReportsForm.finish, Report(type, target));
+			Assert.Equal(ReportsForm.finish, Report(type, target, selected));
 			return Common.WizardReportManager.Target;
 		}
 
 		[Fact]
 		public void HtmlReportWritesTheCaseInfoTheRowsAndALinkToTheBinarysFile()
 		{
-			ExportCase.Build("html");
+			IStorageModel model = ExportCase.Build("html");
 			string report = ReportOf("html", "report");
 			Assert.EndsWith("report.html", report);
 
@@ -88,6 +96,14 @@ namespace GALRALIX.Tests
 			Assert.Equal(ExportCase.Photo, File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(report), "report.html Files", "photo.bin")));
 			// The intermediate report XML is not left behind.
 			Assert.False(File.Exists(Path.ChangeExtension(report, ".xml")));
+
+			// Selected mode with Alice's row unchecked: only Bob's row is reported.
+			Table contacts = ExportCase.Find<Table>(model.Root, "Contacts");
+			contacts.Parent.Parent.CheckState = contacts.Parent.CheckState = contacts.CheckState = CheckState.Checked;
+			contacts.Cast<Row>().Last().CheckState = CheckState.Checked;
+			html = File.ReadAllText(ReportOf("html", "selected", true));
+			Assert.Contains("<td>Bob</td>", html);
+			Assert.DoesNotContain("Alice", html);
 		}
 
 		[Fact]
@@ -110,7 +126,14 @@ namespace GALRALIX.Tests
 		[Fact]
 		public void XlsReportWritesTheCaseInformationAndTheTablesSheets()
 		{
-			ExportCase.Build("xls");
+			IStorageModel model = ExportCase.Build("xls");
+			// Binaries with different properties: b.bin has no Size.
+			TreeItem folder = ExportCase.Find<TreeItem>(model.Root, "Phonebook");
+			foreach (string[] file in new[] { new[] { "a.bin", "Size", "10" }, new[] { "a.bin", "Date", "2020-01-01" }, new[] { "b.bin", "Date", "2021-02-02" } })
+			{
+				TreeItem binary = ExportCase.Find<Binary>(model.Root, file[0]) ?? model.Factory.CreateTreeNode(folder, file[0], Meaning.Binary);
+				binary.Properties.Add(model.Factory.CreatePropertyCell(file[1]), model.Factory.CreatePropertyCell(file[2]));
+			}
 			string report = ReportOf("XLS", "report");
 			Assert.EndsWith("report.xls", report);
 
@@ -122,6 +145,11 @@ namespace GALRALIX.Tests
 				string[] contacts = Texts(book.GetSheet("Contacts"));
 				Assert.Contains("Alice", contacts);
 				Assert.Contains("+1 555 0199", contacts);
+				// The file listing puts each value under its own header.
+				ISheet storage = book.GetSheet("Case Storage");
+				IRow b = Enumerable.Range(0, storage.LastRowNum + 1).Select(storage.GetRow).First(r => r != null && r.Cells.Any(c => c.ToString().EndsWith("b.bin")));
+				int date = storage.GetRow(3).Cells.Single(c => c.ToString() == "Date").ColumnIndex;
+				Assert.Equal("2021-02-02", b.GetCell(date).ToString());
 			}
 		}
 
