@@ -88,5 +88,35 @@ namespace GALRALIX.Tests
 				link2.CloseWorkspace();
 			}
 		}
+
+		[Fact]
+		public void ExportToLink2ReadsAMotorolaContactsNameAndASentMessagesDate()
+		{
+			ExportCase.New("motorola");
+			var factory = Common.Model.Factory;
+			TreeItem phone = factory.CreateTreeNode(null, "Motorola V3", Meaning.Device);
+			// The name comes after the location column, the date before the status column.
+			ExportCase.AddTable(phone, "Phonebook", new[] { "Location", "Name", "Number" }, new[] { "SIM", "Alice", "+1 555 0100" });
+			ExportCase.AddTable(factory.CreateTreeNode(phone, "SMS", Meaning.Folder), "Sent",
+				new[] { "Date", "Status", "Number", "Text" }, new[] { "2026-01-03 09:00", "Sent", "+15550100", "Hi" });
+			string workspace = Program.TempPath("motorola.ws");
+			ExportToLink2(workspace);
+
+			MVC_Model link2 = Open(workspace);
+			try
+			{
+				Model.Data.Link2.AcquisitionSession session = link2.GetCases(true).Single().Sessions.Single();
+				Assert.Equal(Model.Data.Link2.PluginIdEnum.MotorolaPhones, session.PluginId);
+				Model.Data.Link2.Contact contact = session.Contacts.Single();
+				Assert.Equal("Alice", contact.NameFirst);
+				Assert.Equal("SIM", contact.Numbers.Single().NumberLocation);
+				Model.Data.Link2.Message message = session.Messages.Single();
+				Assert.Equal("2026-01-03 09:00", message.TimeSent);
+			}
+			finally
+			{
+				link2.CloseWorkspace();
+			}
+		}
 	}
 }

@@ -359,6 +359,14 @@ namespace GALRALIX.Tests
 				shown = bound.Columns.Cast<Elegant.Grid.Column>().Where(col => col.CellType != typeof(Elegant.Grid.CheckBoxCell)).ToArray();
 				Assert.Equal(new[] { "Number", "Name" }, shown.Select(col => col.HeaderText).ToArray());
 				Assert.Equal(new[] { false, true }, shown.Select(col => col.Visible).ToArray());
+
+				// A value selected elsewhere (a bookmark, a search) focuses its own column's cell.
+				Common.Manager.SelectedValue = c.Table.ItemAt(1).ItemAt(0);
+				Application.DoEvents();
+				Assert.Equal("Name", bound.FocusedCellColumn.HeaderText);
+				Views.Activate(grid);
+				Views.Edit("menuItemCopy");
+				Assert.Equal("Falcon Ltd", Clipboard.GetText());
 			});
 		}
 
