@@ -2,6 +2,8 @@ using System.Collections;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using GALRALIX;
 using GALRALIX.GUI.MWF;
 using Model.Data;
@@ -118,6 +120,35 @@ namespace GALRALIX.Tests
 				Assert.Equal(new[] { "Saved" }, Titles(Common.Model.Root));
 				Common.MainLogic.FileCommands.OpenFile(first);
 				Assert.Empty(Titles(Common.Model.Root));
+
+				// A default case (as an acquisition with no case open leaves it) is named on File > Exit;
+				// a Save As into a folder that is not there fails, and the case is kept.
+				Common.Manager.CallSaveAs = true;
+				FileDialog dialog = Common.MainLogic.FileCommands.SaveFileDialog;
+				dialog.InitialDirectory = Path.GetDirectoryName(first);
+				using (PluginJobs.AnswerMessageBoxes(DialogResult.Yes))
+				using (Timer timer = new Timer { Interval = 100 })
+				{
+					timer.Tick += delegate
+					{
+						Form open = (Form)typeof(FileDialog).GetField("form", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+						if (open != null && open.Visible && open.DialogResult == DialogResult.None)
+						{
+							((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text = Path.Combine(Path.GetDirectoryName(first), "missing", "named.case");
+							((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+						}
+						// Had the case been named, its case info window would follow; the user closes it.
+						foreach (Form info in Application.OpenForms.OfType<GALRALIX.WizardCaseInfo.CaseInfoForm>().ToArray())
+						{
+							timer.Stop();
+							info.Close();
+						}
+					};
+					timer.Start();
+					Common.MainLogic.FileCommands.ConditionalSave();
+				}
+				Common.Manager.CallSaveAs = false;
+				Assert.True(File.Exists(first));
 			});
 		}
 
