@@ -455,6 +455,7 @@ namespace GALRALIX
         #region Common_ModelSwitched
         private void Common_ModelSwitched(Model.Data.Storage.IStorageModel model)
 		{
+			this.UnhookFromModel();
 			this.HookToModel();
 		} 
         #endregion
@@ -594,6 +595,8 @@ namespace GALRALIX
 			if (Common.Model != null && Common.Model.ReadOnlyMode)
 			{
 				this.menuItemAdd.Enabled = false;
+				this.menuItemDelete.Enabled = false;
+				this.menuItemEditDesrciption.Enabled = false;
 			}
 		} 
         #endregion
@@ -608,6 +611,9 @@ namespace GALRALIX
         #region menuItemDeleteAttachment_Click
         private void menuItemDeleteAttachment_Click(object sender, EventArgs args)
 		{
+			// The Delete key reaches here without the menu opening, so read-only mode is checked here too.
+			if (Common.Model != null && Common.Model.ReadOnlyMode)
+				return;
 			if (attachmentGrid.SelectedDataSourceItems.Length > 0)
 			{
 				// Button2 makes No the default answer, so pressing Enter does not delete.

@@ -30,7 +30,6 @@ namespace GALRALIX
 
         public ViewFileTabPage()
         {
-            CleanRegistry();
             InitializeComponent();
             InitializeResources();
         }
@@ -175,6 +174,7 @@ namespace GALRALIX
 
         private void Common_ModelSwitched(IStorageModel model)
         {
+            UnhookFormModel();
             HookToModel();
         }
 

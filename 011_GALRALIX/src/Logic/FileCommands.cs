@@ -101,8 +101,9 @@ namespace GALRALIX.Logic
 		/// <param name="model">Model instance</param>
 		private void Common_ModelSwitched( Model.Data.Storage.IStorageModel model )
 		{
-			// These are added on every switch and never removed. If the same manager is switched
-			// to again, its handlers run more than once.
+			// Removed first, so a manager that is switched to again runs its handlers once.
+			Common.Model.Services.OperationsManager.Error -= new OperationsManager.ErrorEventHandler( OperationsManager_Error );
+			Common.Model.Services.OperationsManager.Done -= new OperationsManager.DoneEventHandler( OperationsManager_Done );
 			Common.Model.Services.OperationsManager.Error += new OperationsManager.ErrorEventHandler( OperationsManager_Error );
 			Common.Model.Services.OperationsManager.Done += new OperationsManager.DoneEventHandler( OperationsManager_Done );
         }
@@ -255,7 +256,9 @@ namespace GALRALIX.Logic
             if (Common.Manager.CallSaveAs)
             {
                 string oldPath = Common.Model.GetPath();
-                if (Common.MainLogic.FileCommands.SaveAs() == DialogResult.OK)
+                conditionalSaveCancel_ = false;
+                waitEvent_.Reset();
+                if (Common.MainLogic.FileCommands.SaveAs() == DialogResult.OK && waitEvent_.WaitOne() && !conditionalSaveCancel_)
                 {
                     try
                     {
@@ -483,6 +486,7 @@ namespace GALRALIX.Logic
                 catch( Exception excp )
                 {
                     MessageBox.Show( excp.Message, Common.ResourceManager.GetString( "Application.Name.Full" ) + ": " + Common.ResourceManager.GetString( "Application.Save.Failed" ), MessageBoxButtons.OK, MessageBoxIcon.Error );
+                    result = DialogResult.Cancel;
                 }
             } 
 
