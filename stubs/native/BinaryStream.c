@@ -1,4 +1,4 @@
-/* Stand-in for BinaryStream.dll, the native side of GALRALIX.BinaryStream (011_GALRALIX/src/BinaryStream.cs).
+/* Stand-in for BinaryStream.dll, the native side of GALRALIX.BinaryStream (src/GALRALIX/BinaryStream.cs).
  * ctor_BinaryStream receives the managed stream's callbacks (read, seek, position, length,
  * "has more") by value and returns a native handle holding them, through which native readers
  * (the text and hex views of the original) read the managed stream; dtor_BinaryStream frees it.

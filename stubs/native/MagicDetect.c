@@ -1,5 +1,5 @@
 /* Stand-in for MagicDetect.dll, the program's native file type detector used by the sorter
- * (002_Detectors/src/SorterWrapper.cs). It hands the detection on to libmagic: GetFileInfo reads
+ * (src/Detectors/SorterWrapper.cs). It hands the detection on to libmagic: GetFileInfo reads
  * the start of the stream through its TransferStream table, asks libmagic for the MIME type and
  * maps it onto a detection id of the table below (description, icon name, categories).
  * Category ids are those of Model.Data.Sorter.CategoryType: 1 Images, 2 Text, 3 HTML,

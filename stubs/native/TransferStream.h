@@ -1,4 +1,4 @@
-/* Stand-in header: the native view of Utils.TransferStream (008_GALRALIXPluginManager/src/Utils/TransferStream.cs).
+/* Stand-in header: the native view of Utils.TransferStream (src/Utils/TransferStream.cs).
  * A managed stream handed to native code (ldr plug-ins, MagicDetect, ExportWrapper) arrives as a
  * pointer to this table of C function pointers; each entry takes the table's address first.
  * Read/Write/Seek/Close return 0 on success; origin of Seek: 0 = begin, 1 = current, 2 = end. */

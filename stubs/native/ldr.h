@@ -1,5 +1,5 @@
 /* Stand-in header for ldr.dll, the program's native plug-in loader and licence check
- * (008_GALRALIXPluginManager/src/Loader.cs). Built with the other ldr*.c files into libldr.so,
+ * (src/GALRALIX/PluginManager/Loader.cs). Built with the other ldr*.c files into libldr.so,
  * which Mono loads for DllImport("ldr.dll"). Strings marked LPWStr on the managed side are
  * UTF-16 (ldr_char16); LPStr ones are plain char. */
 #ifndef LDR_H

@@ -1,5 +1,5 @@
 /* Stand-in for ldr.dll, the program's native plug-in loader (plug-in host part: the session,
- * plug-in, feature, import and stick exports of 008_GALRALIXPluginManager).
+ * plug-in, feature, import and stick exports of src/GALRALIX/PluginManager).
  *
  * The real loader hands these calls to the plug-in libraries it loaded. This stand-in hosts the
  * plug-ins of ldr_hosted_plugins (ldr.c) itself, each over a stand-in device made of plain text
@@ -65,7 +65,7 @@
 #define MAX_FIELDS 64
 #define MAX_FOLDERS 256
 
-/* ---- Callback tables (008 NodeCallbacks, FolderCallbacks, TableCallbacks, BinaryCallbacks) ---- */
+/* ---- Callback tables (PluginManager NodeCallbacks, FolderCallbacks, TableCallbacks, BinaryCallbacks) ---- */
 
 typedef struct FolderCallbacks FolderCallbacks;
 typedef struct TableCallbacks TableCallbacks;
@@ -93,7 +93,7 @@ struct BinaryCallbacks
     TransferStream *(*GetReadStreamWithParam)(void *self, uint32_t cashSize);
 };
 
-/* ---- Session event tables (008 BaseSessionProcessEvents and its two extensions) ---- */
+/* ---- Session event tables (PluginManager BaseSessionProcessEvents and its two extensions) ---- */
 
 typedef struct
 {

@@ -1,5 +1,5 @@
 /* Stand-in for wxHTML.dll, the native HTML renderer that the file view's HTMLControl
- * (011_GALRALIX/src/Controls/HTMLViewer/HTMLControl.cs) hosts in its window. Plain stand-in: it
+ * (src/GALRALIX/Controls/HTMLViewer/HTMLControl.cs) hosts in its window. Plain stand-in: it
  * renders nothing. CreateHTMLWindow returns a handle that keeps the last HTML given to
  * HTMLWindow_SetHTML (UTF-16, as the LPWStr marshalling sends it) and reports no child window
  * (htmlWnd stays 0), so the control never moves one; the panel stays blank.

@@ -13,7 +13,7 @@ namespace GALRALIX.Tests
 	public class OldFormatTests
 	{
 		/// <summary>
-		/// An old case written by 007's FastFormat writer: a device folder with a property, a
+		/// An old case written by the FastFormat writer: a device folder with a property, a
 		/// phonebook table, a binary in a sub-folder and a case number in the case info.
 		/// </summary>
 		private static string WriteOldCase()

@@ -1,5 +1,5 @@
 // Stand-in for the command-bar interfaces of the commercial Elegant.Ui library (not served).
-// 011 ToolBar implements ICommandBar and IContainer; the members are the ones that class provides.
+// GALRALIX.ToolBar implements ICommandBar and IContainer; the members are the ones that class provides.
 namespace Elegant.Ui
 {
 	/// <summary>An item that can be placed on a command bar.</summary>

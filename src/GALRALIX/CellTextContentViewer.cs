@@ -8,7 +8,7 @@ namespace GALRALIX
     /// <summary>
     /// Draws a text cell of the main grid (ElegantGridControl). The grid's Tag holds the search
     /// hits of the shown table as a list of model cells; a hit gets the search colour behind its
-    /// text. (001's Comparer.CellTextContentViewer reads an ArrayList Tag instead.)
+    /// text. (The comparer's Comparer.CellTextContentViewer reads an ArrayList Tag instead.)
     /// </summary>
     public class CellTextContentViewer : ICellContentViewer
     {
