@@ -51,7 +51,7 @@ namespace GALRALIX
 			Common.Model.DatabaseClosing += new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
 		}
 		
-		private void UnhookFormModel()
+		private void UnhookFromModel()
 		{
 			Common.Model.DatabaseSaving -= new Model.Data.Storage.IStorageModel.DatabaseSaveEventHandler(Model_DatabaseSaving);			
 			Common.Model.DatabaseClosing -= new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);		
@@ -132,13 +132,13 @@ namespace GALRALIX
 		/// </summary>
 		private void Common_ModelSwitched(Model.Data.Storage.IStorageModel model)
 		{
-			UnhookFormModel();
+			UnhookFromModel();
 			HookToModel();
 		}
 
 		protected override void UnhookFromManager()
 		{
-			UnhookFormModel();
+			UnhookFromModel();
 			Common.Manager.Copy -= new GuiEventHandler(Manager_Copy);			
 			
 			base.UnhookFromManager();

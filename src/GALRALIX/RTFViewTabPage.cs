@@ -134,7 +134,7 @@ namespace GALRALIX
 			Common.Model.DatabaseClosing += new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(this.Model_DatabaseClosing);
 		}
 
-		private void UnhookFormModel()
+		private void UnhookFromModel()
 		{
 			Common.Model.DatabaseClosing -= new Model.Data.Storage.IStorageModel.DatabaseCloseEventHandler(this.Model_DatabaseClosing);
 		}
@@ -378,7 +378,7 @@ namespace GALRALIX
 
 		private void Common_ModelSwitched( IStorageModel model )
 		{
-			this.UnhookFormModel();
+			this.UnhookFromModel();
 			this.HookToModel();
 		}
 
@@ -387,7 +387,7 @@ namespace GALRALIX
 		/// </summary>
 		protected override void UnhookFromManager()
 		{
-			this.UnhookFormModel();
+			this.UnhookFromModel();
 			Common.ModelPool.ModelSwitched -= new ModelPool.ModelSwitchedEventHandler( Common_ModelSwitched );
 			Common.Manager.SelectAll -= new GuiEventHandler(this.Manager_SelectAll);
 			Common.Manager.Copy -= new GuiEventHandler(this.Manager_Copy);

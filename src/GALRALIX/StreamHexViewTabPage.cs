@@ -144,7 +144,7 @@ namespace GALRALIX
         /// <summary>
         /// Снятие подписок на события модели.
         /// </summary>
-        private void UnhookFormModel()
+        private void UnhookFromModel()
         {
             Common.Model.DatabaseClosing -= Model_DatabaseClosing;
         }
@@ -461,7 +461,7 @@ namespace GALRALIX
         /// <param name="model">Активная модель.</param>
         private void Common_ModelSwitched(IStorageModel model)
         {
-            UnhookFormModel();
+            UnhookFromModel();
             HookToModel();
         }
 
@@ -470,7 +470,7 @@ namespace GALRALIX
         /// </summary>
         protected override void UnhookFromManager()
         {
-            UnhookFormModel();            
+            UnhookFromModel();            
             Common.ModelPool.ModelSwitched -= new ModelPool.ModelSwitchedEventHandler(Common_ModelSwitched);
             
             Common.Manager.GoTo -= new GuiEventHandler(Manager_GoTo);

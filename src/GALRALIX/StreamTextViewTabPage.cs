@@ -120,7 +120,7 @@ namespace GALRALIX
         {
             Common.Model.DatabaseClosing += new IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
         }
-        private void UnhookFormModel()
+        private void UnhookFromModel()
         {
             Common.Model.DatabaseClosing -= new IStorageModel.DatabaseCloseEventHandler(Model_DatabaseClosing);
         }
@@ -394,7 +394,7 @@ namespace GALRALIX
 
         void Common_ModelSwitched(IStorageModel model)
         {
-            UnhookFormModel();
+            UnhookFromModel();
             HookToModel();
         }
 
@@ -402,7 +402,7 @@ namespace GALRALIX
         {
             // Unhooking from the model is safe even if ModelSwitched never fired, since removing a
             // handler that was never added does nothing.
-            UnhookFormModel();
+            UnhookFromModel();
             Common.Manager.GoTo -= new GuiEventHandler(Manager_GoTo);
             Common.Manager.SelectAll -= new GuiEventHandler(Manager_SelectAll);
             Common.Manager.Copy -= new GuiEventHandler(Manager_Copy);

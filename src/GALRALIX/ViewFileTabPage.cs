@@ -174,7 +174,7 @@ namespace GALRALIX
 
         private void Common_ModelSwitched(IStorageModel model)
         {
-            UnhookFormModel();
+            UnhookFromModel();
             HookToModel();
         }
 
@@ -182,7 +182,7 @@ namespace GALRALIX
         {
             Common.ViewFileController.ViewFileAsNode -= ViewFileController_ViewFileAsNode;
             Common.ViewFileController.ViewFileAsValue -= ViewFileController_ViewFileAsValue;
-            UnhookFormModel();
+            UnhookFromModel();
             base.UnhookFromManager();
         }
 
@@ -208,7 +208,7 @@ namespace GALRALIX
             }
         }
 
-        private void UnhookFormModel()
+        private void UnhookFromModel()
         {
             Common.Model.DatabaseClosing -= Model_DatabaseClosing;
         }
