@@ -82,14 +82,13 @@ namespace GALRALIX
 		#region IDisposable Members
 
 		/// <summary>
-		/// This detaches the handlers from the search manager and the manager, which would otherwise
-		/// keep calling this control, and then releases the control's resources.
+		/// This detaches the handlers from the search manager, which would otherwise keep calling
+		/// this control, and then releases the control; Dispose(bool) detaches the manager handlers.
 		/// </summary>
 		public void Dispose()
 		{
 			// unhook the control from all events
 			UnhookFromSearchManager();
-			UnhookFromManager();
 			base.Dispose();
 		}
 
