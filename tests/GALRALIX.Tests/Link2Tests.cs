@@ -118,5 +118,51 @@ namespace GALRALIX.Tests
 				link2.CloseWorkspace();
 			}
 		}
+
+		[Fact]
+		public void ExportToLink2ReadsSamsungLgIPhoneAndPalmContactsWholeAndAPalmCallWithNoDuration()
+		{
+			ExportCase.New("parsers");
+			var factory = Common.Model.Factory;
+			// Samsung and LG: the memory type comes before the name; one Samsung cell holds two numbers.
+			TreeItem samsung = factory.CreateTreeNode(null, "Samsung E250", Meaning.Device);
+			ExportCase.AddTable(factory.CreateTreeNode(samsung, "Phonebook", Meaning.Directory), "Contacts",
+				new[] { "Memory Type", "Name", "Number" }, new[] { "SIM", "Carol", "Mobile NUMBER :0123\r\nHome NUMBER :0456" });
+			TreeItem lg = factory.CreateTreeNode(null, "LG KG800", Meaning.Device);
+			ExportCase.AddTable(factory.CreateTreeNode(lg, "Phonebook", Meaning.Directory), "Phonebook",
+				new[] { "Memory Type", "Name", "Mobile Number" }, new[] { "SIM", "Gail", "0789" });
+			TreeItem iphone = factory.CreateTreeNode(null, "iPhone 3G", Meaning.Device);
+			ExportCase.AddTable(factory.CreateTreeNode(iphone, "Parsed Data", Meaning.ParserData), "Address Book",
+				new[] { "First Name", "Last Name", "Middle Name" }, new[] { "Dan", "Brown", "Lee" });
+			// Palm: the names are the row's, and a call without a duration still counts.
+			TreeItem palm = factory.CreateTreeNode(null, "PalmOS Treo", Meaning.Device);
+			TreeItem parsed = factory.CreateTreeNode(palm, "Parsed Data", Meaning.Folder);
+			ExportCase.AddTable(factory.CreateTreeNode(parsed, "AddressDB", Meaning.Folder), "Addresses",
+				new[] { "First Name", "Last Name" }, new[] { "Eve", "Stone" }, new[] { "Finn", "Hill" });
+			ExportCase.AddTable(factory.CreateTreeNode(parsed, "PhoneCallDB", Meaning.Folder), "Missed",
+				new[] { "Number", "Duration" }, new[] { "+15550111", "" });
+			string workspace = Program.TempPath("parsers.ws");
+			ExportToLink2(workspace);
+
+			MVC_Model link2 = Open(workspace);
+			try
+			{
+				var sessions = link2.GetCases(true).Single().Sessions.ToDictionary(s => s.RootNodeName);
+				Model.Data.Link2.Contact carol = sessions["Samsung E250"].Contacts.Single();
+				Assert.Equal("Carol", carol.NameFirst);
+				Assert.Equal(new[] { "0123:SIM", "0456:SIM" }, carol.Numbers.Select(n => n.RawNumber + ":" + n.NumberLocation).ToArray());
+				Assert.Equal("Gail 0789:SIM", sessions["LG KG800"].Contacts.Select(c => c.NameFirst + " " + c.Numbers.Single().RawNumber + ":" + c.Numbers.Single().NumberLocation).Single());
+				Model.Data.Link2.Contact dan = sessions["iPhone 3G"].Contacts.Single();
+				Assert.Equal("Dan Lee Brown", dan.NameFirst + " " + dan.NameMiddle + " " + dan.NameLast);
+				Assert.Equal(new[] { "Eve Stone", "Finn Hill" }, sessions["PalmOS Treo"].Contacts.Select(c => c.NameFirst + " " + c.NameLast).ToArray());
+				Model.Data.Link2.CallHistory call = sessions["PalmOS Treo"].CallHistory.Single();
+				Assert.Equal("+15550111", call.RawNumber);
+				Assert.Equal("Missed", call.CallType);
+			}
+			finally
+			{
+				link2.CloseWorkspace();
+			}
+		}
 	}
 }

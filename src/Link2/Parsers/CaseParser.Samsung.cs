@@ -59,9 +59,6 @@ namespace Link2.Parsers
 				if (headerTxt == "Memory Type")
 				{
 					numberLoc = c.ToString();
-					// Header order must match cell order: once "Memory Type" is seen, the break
-					// stops the scan, so a "Name" column after it is never read.
-					break;
 				}
 				else if (headerTxt == "Name")
 				{
@@ -107,9 +104,6 @@ namespace Link2.Parsers
 						{
 							e.Numbers.Add(cn);
 						}
-						// Only the first non-empty line of a multi-line cell is used, even when
-						// that line yields an empty number.
-						break;
 					}
 				}
 				count++;

@@ -64,8 +64,7 @@ namespace Link2.Parsers
             string sHeader;
 
             // First pass reads the name and memory type so that numbers in the second pass get the
-            // right location regardless of column order. It stops at "Memory Type", so a "Name"
-            // column placed after it is never read.
+            // right location regardless of column order.
             foreach (Cell cell in row)
             {
                 // Header and row cells are matched by position; the header must have at least as
@@ -74,7 +73,6 @@ namespace Link2.Parsers
                 if (sHeader == "Memory Type")
                 {
                     memoryLocation = cell.ToString();
-                    break;
                 }
                 else if (sHeader == "Name")
                 {

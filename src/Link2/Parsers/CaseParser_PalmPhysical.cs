@@ -74,15 +74,17 @@ namespace Link2.Parsers
             // column.
             string location = "Phone Memory";
             string colCaption;
-            // The name fields are taken from header captions, not row cells, so every contact in a
-            // table gets the same caption text as its name.
-            foreach (Column cell in header)
+            // The name fields are the row's cells under the name columns; the header is read by
+            // position.
+            int f = 0;
+            foreach (Cell cell in row)
             {
-                colCaption = cell.ToString();
+                colCaption = header.ItemAt(f).Cell.ToString();
                 if (colCaption.ToUpper().Contains("FIRST NAME"))
                     contact.NameFirst = cell.ToString();
                 if (colCaption.ToUpper().Contains("LAST NAME"))
                     contact.NameLast = cell.ToString();
+                f++;
             }
             string val;
             Model.Data.Link2.ContactNumber number;
@@ -182,9 +184,10 @@ namespace Link2.Parsers
                 }
                 if (colCaption.ToUpper().Contains("DURATION"))
                 {
-                    // Convert.ToInt32 throws on a value that is not a number, which stops the
-                    // whole parse; an empty string also throws.
-                    callHistory.Duration = Convert.ToInt32(cell.ToString());
+                    // A value that is not a number, or an empty one, leaves the duration at 0.
+                    int duration;
+                    int.TryParse(cell.ToString(), out duration);
+                    callHistory.Duration = duration;
                 }
                 f++;
             }

@@ -62,7 +62,7 @@ namespace Link2.Parsers
                     contact.NameLast = cell.ToString ( );
                 }
                 if ( cellName.ToUpper ( ) == "MIDDLE NAME" ) {
-                    contact.NameLast = cell.ToString ( );
+                    contact.NameMiddle = cell.ToString ( );
                 }
                 headerCellIndex++;
             }
