@@ -59,11 +59,15 @@ namespace GALRALIX.Tests
 				Binary second = (Binary)Common.Model.Factory.CreateTreeNode((TreeItem)node.Parent, "trip.kml", Meaning.Map);
 				using (Stream stream = Common.Model.Factory.CreateBinaryWriteStream(second))
 				{
-					byte[] data = Encoding.UTF8.GetBytes(ThreePlacemarks.Replace("Track", "Trip"));
+					// Work becomes a route written over indented lines, its points without altitude.
+					byte[] data = Encoding.UTF8.GetBytes(ThreePlacemarks.Replace("Track", "Trip").Replace("30.6100,50.4300,95", "\n\t\t30.6100,50.4300\n\t\t30.7000,50.5000\n\t"));
 					stream.Write(data, 0, data.Length);
 				}
 				Common.Manager.SelectedNode = second;
 				Pump(() => tree.Nodes.Count > 0 && tree.Nodes[0].Text == "Trip");
+				GTLTreeNode route = tree.Nodes[0].Nodes[1];
+				Assert.Equal(2, route.Nodes.Count);
+				Assert.Equal("30.7000 50.5000 0", string.Join(" ", route.Nodes[1].SubItems[1].Text, route.Nodes[1].SubItems[2].Text, route.Nodes[1].SubItems[3].Text));
 				var host = (EARTHLib.IApplicationGE)typeof(MapViewControl).GetField("application_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(map);
 				var names = new System.Collections.Generic.List<string>();
 				foreach (EARTHLib.FeatureGE feature in host.GetTemporaryPlaces().GetChildren())

@@ -295,19 +295,20 @@ namespace GALRALIX.MapViewer
 				return coords;
 			}
 
-			// Values are read as x,y,z triples. For example, "1.5,2.5,0 3,4,0" gives two points.
-			string[] coordsArr = value.Split(new[] { " ", ", ", "," }, StringSplitOptions.None);
+			// Points are x,y[,z] tuples separated by white space, on one line or several; the
+			// altitude is 0 when left out. For example, "1.5,2.5,0 3,4" gives two points.
 			double x, y, z;
-			// Trailing values that don't complete a triple are ignored, and a triple with any
-			// unparsable member is dropped.
-			for ( int i = 0; i < coordsArr.Length - 2; i += 3 )
+			// A tuple with fewer than two values, or with any unparsable member, is dropped.
+			foreach ( string tuple in value.Replace(", ", ",").Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries) )
 			{
-				if ( double.TryParse(coordsArr[i],
+				string[] coordsArr = tuple.Split(',');
+				z = 0;
+				if ( coordsArr.Length >= 2 && double.TryParse(coordsArr[0],
 					NumberStyles.Float, NumberFormatInfo.InvariantInfo, out x) &&
-					 double.TryParse(coordsArr[i + 1],
+					 double.TryParse(coordsArr[1],
 					NumberStyles.Float, NumberFormatInfo.InvariantInfo, out y) &&
-					 double.TryParse(coordsArr[i + 2],
-					NumberStyles.Float, NumberFormatInfo.InvariantInfo, out z) )
+					 (coordsArr.Length < 3 || double.TryParse(coordsArr[2],
+					NumberStyles.Float, NumberFormatInfo.InvariantInfo, out z)) )
 				{
 					coords.Add(new Point(x, y, z));
 				}
