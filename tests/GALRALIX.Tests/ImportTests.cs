@@ -121,6 +121,32 @@ namespace GALRALIX.Tests
 		}
 
 		[Fact]
+		public void NoToCancelOnTheProcessPageLetsTheOneImportGoOn()
+		{
+			MainWindow.Run(delegate
+			{
+				PluginJobs.NewCase("goon");
+				string backup = PluginJobs.Write(Program.TempPath("big.bak"), new[] { "DEVICE|Backup of Dave", "TABLE|Phonebook|Contacts|Name|Number" }
+					.Concat(Enumerable.Range(0, 1000).Select(i => "ROW|Dave|+" + i)).ToArray());
+
+				Form form = StartImport("Stand-in");
+				Common.WizardBackupImportManager.ImportedSource = backup;
+				WizardControl wizard = PluginJobs.WizardOf(form);
+				wizard.NextClick();
+				wizard.NextClick();
+				Assert.Equal(6, wizard.SelectedPage);
+				using (PluginJobs.AnswerMessageBoxes(DialogResult.No))
+				{
+					wizard.CancelClick();
+				}
+				PluginJobs.Pump(() => wizard.SelectedPage == FinishPage || wizard.SelectedPage == FailedPage, () => wizard.SelectedPage);
+				Assert.Equal(FinishPage, wizard.SelectedPage);
+				wizard.NextClick();
+				Assert.Equal("Backup of Dave", Common.Model.Root.Cast<TreeItem>().Single().GetPath().FullBaseName);
+			});
+		}
+
+		[Fact]
 		public void AnUnreadableBackupEndsOnTheFailedPageWithThePluginsStatus()
 		{
 			MainWindow.Run(delegate

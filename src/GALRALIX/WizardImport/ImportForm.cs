@@ -160,9 +160,8 @@ namespace GALRALIX.WizardImport {
 						Close();
 					}
 				} else {
-					// When the user declines while on the process page, that page's enter logic is
-					// run again.
-					if (WizardImport.SelectedPage.Equals(6)) _process.OnEnterPage(e, 6);
+					// When the user declines while on the process page, the running import goes
+					// on.
 					internalClosing = false;
 				}
 			} else {
