@@ -139,6 +139,7 @@ namespace GALRALIX
 		protected override void UnhookFromManager()
 		{
 			UnhookFromModel();
+			Common.ModelPool.ModelSwitched -= Common_ModelSwitched;
 			Common.Manager.Copy -= new GuiEventHandler(Manager_Copy);			
 			
 			base.UnhookFromManager();

@@ -315,6 +315,7 @@ namespace GALRALIX
 		{
 			// unhooking to manager events
 			Common.Manager.Copy -= Manager_Copy;
+			Common.ModelPool.ModelSwitched -= Common_ModelSwitched;
 			UnhookFromModel();
 		}
 

@@ -403,6 +403,7 @@ namespace GALRALIX
             // Unhooking from the model is safe even if ModelSwitched never fired, since removing a
             // handler that was never added does nothing.
             UnhookFromModel();
+            Common.ModelPool.ModelSwitched -= new ModelPool.ModelSwitchedEventHandler(Common_ModelSwitched);
             Common.Manager.GoTo -= new GuiEventHandler(Manager_GoTo);
             Common.Manager.SelectAll -= new GuiEventHandler(Manager_SelectAll);
             Common.Manager.Copy -= new GuiEventHandler(Manager_Copy);

@@ -182,6 +182,7 @@ namespace GALRALIX
         {
             Common.ViewFileController.ViewFileAsNode -= ViewFileController_ViewFileAsNode;
             Common.ViewFileController.ViewFileAsValue -= ViewFileController_ViewFileAsValue;
+            Common.ModelPool.ModelSwitched -= Common_ModelSwitched;
             UnhookFromModel();
             base.UnhookFromManager();
         }
