@@ -126,9 +126,10 @@ namespace GALRALIX.WizardAcquisition
           List<TreeItem> list = Common.AcquisitionManager.GetContAcqNodes( item );
           if ( list.Count != 0 )
           {
-            // Only the first node is used to choose the plugin, while CheckPluginForDevice accepts
-            // a match on any node.
-            int pluginId = list[ 0 ].InternalInfo.PluginId;
+            // The first node with a loaded plugin chooses it, as CheckPluginForDevice accepts a
+            // match on any node.
+            TreeItem node = list.Find( n => Array.Exists( Common.Loader.AcquisitionPlugins, plugin => plugin.Id == n.InternalInfo.PluginId ) ) ?? list[ 0 ];
+            int pluginId = node.InternalInfo.PluginId;
             foreach ( PluginInfo info in Common.Loader.AcquisitionPlugins )
             {
               if ( info.Id == pluginId )
