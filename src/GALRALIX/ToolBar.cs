@@ -23,24 +23,24 @@ namespace GALRALIX
         public int Count { get { return items.Count; } }
 
         /// <summary>
-        /// Every added item must be a Control; anything else throws InvalidCastException on the
-        /// cast.
+        /// Every added item must be a ToolStripItem; anything else throws InvalidCastException on
+        /// the cast.
         /// </summary>
-        public void Add ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Add ( (Control)containerItem ); items.Add ( containerItem ); }
+        public void Add ( Elegant.Ui.ICommandBarItem containerItem ) { Items.Add ( (ToolStripItem)containerItem ); items.Add ( containerItem ); }
 
-        public void Add ( object value ) { Controls.Add ( (Control)value ); items.Add ( value ); }
+        public void Add ( object value ) { Items.Add ( (ToolStripItem)value ); items.Add ( value ); }
 
         /// <summary>
-        /// The array itself must be a Control array, not an object array holding controls, or the
-        /// cast throws.
+        /// The array itself must be a ToolStripItem array, not an object array holding items, or
+        /// the cast throws.
         /// </summary>
-        public void AddRange ( object [ ] containerItem ) { Controls.AddRange ( (Control [ ])containerItem ); items.AddRange ( containerItem ); }
+        public void AddRange ( object [ ] containerItem ) { Items.AddRange ( (ToolStripItem [ ])containerItem ); items.AddRange ( containerItem ); }
 
-        public void Remove ( Elegant.Ui.ICommandBarItem containerItem ) { Controls.Remove ( (Control)containerItem ); items.Remove ( containerItem ); }
+        public void Remove ( Elegant.Ui.ICommandBarItem containerItem ) { Items.Remove ( (ToolStripItem)containerItem ); items.Remove ( containerItem ); }
 
-        public void Remove ( object value ) { Controls.Remove ( (Control)value ); items.Remove ( value ); }
+        public void Remove ( object value ) { Items.Remove ( (ToolStripItem)value ); items.Remove ( value ); }
 
-        public void RemoveAll ( ) { Controls.Clear ( ); items.Clear ( ); }
+        public void RemoveAll ( ) { Items.Clear ( ); items.Clear ( ); }
 
 
     }
