@@ -108,12 +108,11 @@ namespace GALRALIX.DatabaseModel.Storage.Ole2.Windows
 			{
 				try
 				{
-					// Any failed operation clears isValidStream_. The next Write then returns
-					// without writing and sets it back.
+					// Any failed operation clears isValidStream_. The next Write sets it back and
+					// writes.
 					if ( isValidStream_ == false ) 
 					{
 						isValidStream_ = true;
-						return;
 					}
 					if ( this.stream_ == null )
 						throw( new System.ObjectDisposedException(this.ToString()) );
